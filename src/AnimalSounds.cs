@@ -1,0 +1,6 @@
+public class AnimalSounds : UnityEngine.MonoBehaviour
+{
+	public UnityEngine.AudioClip[] screamClipsSnuggle;
+
+	public UnityEngine.AudioClip[] babyScreamClipsSnuggle;
+}

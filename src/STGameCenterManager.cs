@@ -1,0 +1,7 @@
+/*
+ * An empty MonoBehaviour; attaching it adds no behaviour.
+ */
+using UnityEngine;
+
+public class STGameCenterManager : MonoBehaviour {
+}
