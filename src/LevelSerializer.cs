@@ -26,6 +26,7 @@ public class LevelSerializer : MonoBehaviour {
 		XmlTextWriter xmlWriter = new XmlTextWriter(stream, System.Text.Encoding.ASCII);
 		
 		xmlWriter.Formatting = Formatting.Indented;
+		xmlWriter.WriteStartDocument();
 		xmlWriter.WriteStartElement("level");
 		xmlWriter.WriteAttributeString("name",level.Name);
 		xmlWriter.WriteAttributeString("description",level.ShortDescription);

@@ -195,7 +195,7 @@ public class SteamLeaderboards : MonoBehaviour
 			
 			GUIDialogs.Singleton.EnableProgressDialog("Loading...");
 			SteamworksManager.DownloadLeaderboardEntries(leaderboardName, startRange, endRange + 1);
-			waitingToShowLeaderboard = false;
+			waitingToShowLeaderboard = true;
 			cancelTimerActive = false;
 			StartCoroutine(CancelTimer(leaderboardName));
 		}
@@ -226,6 +226,7 @@ public class SteamLeaderboards : MonoBehaviour
 						GUIDialogs.Singleton.EnableModalDialog("Error", "Could not bring up leaderboard.\nPlease try again soon.");
 					}
 				}
+				waitingToShowLeaderboard = false;
 				yield break;
 			}
 			yield return null;

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Native iOS alerts, numbered as iPhoneUtilities numbers them.
+public enum iAlertType
+{
+	RESTORE_PURCHASES = 2
+}
