@@ -16,12 +16,12 @@ public class AdManager : MonoBehaviour
     
 	// Use this for initialization
 	void Awake () {
-        Instance = this;
 
 		if(instance != null && instance != this) {
 			Destroy(gameObject);
 			return;
 		}
+        Instance = instance = this;
 
         Load();
 	}

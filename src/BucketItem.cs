@@ -14,7 +14,7 @@ public class BucketItem : MonoBehaviour {
 	
 	[System.NonSerialized] public int index;
 	[System.NonSerialized] public Bucket bucket;
-	[System.NonSerialized] public List<LevelItem> levelItems;
+	[System.NonSerialized] public List<LevelItem> levelItems = new List<LevelItem>();
 	
 	/// <summary>
 	/// Starts true without touching the renderers, so only assigning Visible brings them into step.

@@ -196,6 +196,8 @@ public class GameController : MenuController
         if (Utilities.IsLevelEditor)
         {
             LevelEditor.singleton.LevelEditorModeChanged += HandleLevelEditorModeChanged;
+            LevelEditor.singleton.Initialize();
+            LevelEditorCam.singleton.Initialize();
         }
 
         BoxColliderCreator.singleton.GenerateColliders();
@@ -205,6 +207,10 @@ public class GameController : MenuController
             GameObject.Find("barr").renderer.sharedMaterial.color = new Color(0f, 0f, 0f, 0f);
         }
         LevelSelectControllerGrid = LevelSelect.Singleton.GetComponent<ControllerGrid>();
+        if (Utilities.IsLevelEditor)
+        {
+            LevelEditor.singleton.ChangeLevelEditorMode(true);
+        }
 
     }
     public static Level CreateLevelFromLevelObject()
@@ -234,6 +240,7 @@ public class GameController : MenuController
             }
         }
         Screen.showCursor = editModeEntered;
+        gameCamScript.enabled = !editModeEntered;
         this.enabled = !editModeEntered;
     }
 
@@ -453,6 +460,14 @@ public class GameController : MenuController
                     PauseGame();
                 }
             }
+        }
+        else if (action == "duplicate")
+        {
+            LevelEditor.singleton.DuplicateSelected();
+        }
+        else if (action == "levelSettings")
+        {
+            GUIDialogs.Singleton.ShowSubmitDialog = true;
         }
         else if (action == "play")
         {

@@ -3,4 +3,4 @@
  */
 using UnityEngine;
 
-public enum HighlightType { None, Circle, RoundedRect }
+public enum HighlightType { None, Circle, RoundedRect, InnerOutline }

@@ -105,7 +105,7 @@ public class LevelEditorCam : MonoBehaviour {
 			return;
 		}
 
-		movementAllowed = LevelEditor.singleton.enabled && LevelEditor.singleton.state == LevelEditor.State.Editing && !LevelEditor.singleton.downClickedOnHUD;
+		movementAllowed = LevelEditor.singleton.enabled && LevelEditor.singleton.state == LevelEditor.States.none && !LevelEditor.singleton.downClickedOnHUD;
 
 		if (Input.touchCount == 2 && movementAllowed) {
 			zooming = true;

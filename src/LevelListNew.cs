@@ -98,9 +98,9 @@ public class LevelListNew : LevelList {
         // deferred
         if(this.freeLevelItemQuery == null)
         {
-          this.freeLevelItemQuery = from item in this.levelItems
-                                     where !item.Visible
-                                     select item;
+          this.freeLevelItemQuery = from free in this.levelItems
+                                     where !free.Visible
+                                     select free;
         }
 
         LevelItem item = this.freeLevelItemQuery.FirstOrDefault<LevelItem>();
@@ -118,9 +118,9 @@ public class LevelListNew : LevelList {
         // deferred
         if(this.freeLevelSeparatorQuery == null)
         {
-          this.freeLevelSeparatorQuery = from item in this.levelSeparators
-                                          where !item.active
-                                          select item;
+          this.freeLevelSeparatorQuery = from free in this.levelSeparators
+                                          where !free.active
+                                          select free;
         }
 
         GameObject item = this.freeLevelSeparatorQuery.FirstOrDefault<GameObject>();
@@ -230,6 +230,7 @@ public class LevelListNew : LevelList {
         }
         
 		this.t = this.transform;
+		this.camT = this.cam.transform;
 		
 		base.useGUILayout = false;
 

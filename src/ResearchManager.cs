@@ -165,8 +165,10 @@ public class ResearchManager : MonoBehaviour {
 	}
 
 	void LogEvent(string evn){
+		FlurryBinding.logEvent(evn);
 	}
 	
 	void LogEventWithData(string evn, Dictionary<string, string> dict){
+		FlurryBinding.logEventWithParameters(evn, dict);
 	}
 }

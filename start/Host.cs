@@ -1,7 +1,7 @@
 // The host: boots a scene through the tables (Scenes, Prefabs) and plays the player's part. Usable in-process by tests:
 //   var host = Host.Boot("Loader"); host.Exec("wait 3"); string seen = host.Exec("look");
-// Commands (one a line): look | click NAME | gui TEXT | type TEXT | key KEY [SECONDS] | axis NAME VALUE [SECONDS] |
-// wait SECONDS | quit. Every command but look and quit runs frames; Exec returns what the command printed.
+// Commands (one a line): look | click NAME | drag NAME|X,Y DX DY | scroll DY | gui TEXT | type TEXT | key KEY [SECONDS] |
+// axis NAME VALUE [SECONDS] | wait SECONDS | quit. Every command but look and quit runs frames; Exec returns what the command printed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,6 +57,8 @@ public class Host
 		{
 			case "look": Look(); break;
 			case "click": Click(rest); break;
+			case "drag": Drag(string.Join(" ", words, 1, words.Length - 3), words[words.Length - 2], words[words.Length - 1]); break;
+			case "scroll": Input.SetScroll(new Vector2(0f, float.Parse(rest, CultureInfo.InvariantCulture))); RunFrames(SettleFrames); break;
 			case "gui": GUI.Click(rest); RunFrames(SettleFrames); break;
 			case "type": Input.TypeText(rest); RunFrames(SettleFrames); break;
 			case "wait": RunFrames(Frames(rest)); break;
@@ -111,20 +113,47 @@ public class Host
 	// presses and releases the left button over it.
 	void Click(string name)
 	{
-		GameObject target = null;
-		foreach (Button b in (Button[])Object.FindObjectsOfType(typeof(Button)))
-			if (b.action == name && (target == null || Seeing(target, out _) == null)) target = b.gameObject;
-		if (target == null) target = GameObject.Find(name);
-		if (target == null) { Console.WriteLine("no such object: " + name); return; }
-		Camera cam = Seeing(target, out Vector3 screen);
-		if (cam == null) { Console.WriteLine("not on screen: " + name); return; }
-		Input.SetMousePosition(new Vector3(screen.x, screen.y, 0f));
+		if (!Aim(name, out Vector3 screen)) return;
+		Input.SetMousePosition(screen);
 		RunFrames(1);
 		Input.SetMouseButton(0, true);
 		RunFrames(2);
 		Input.SetMouseButton(0, false);
 		RunFrames(SettleFrames);
 		Console.WriteLine("clicked " + name);
+	}
+
+	// Presses the left button over NAME (as click finds it) or at the screen point "X,Y", moves the mouse DX, DY pixels
+	// in 10 frames and releases it there.
+	void Drag(string name, string dx, string dy)
+	{
+		string[] xy = name.Split(',');
+		Vector3 from;
+		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)) from = new Vector3(x, float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
+		else if (!Aim(name, out from)) return;
+		var by = new Vector3(float.Parse(dx, CultureInfo.InvariantCulture), float.Parse(dy, CultureInfo.InvariantCulture), 0f);
+		Input.SetMousePosition(from);
+		RunFrames(1);
+		Input.SetMouseButton(0, true);
+		for (int i = 1; i <= 10; i++) { RunFrames(1); Input.SetMousePosition(from + by * (i / 10f)); }
+		RunFrames(1);
+		Input.SetMouseButton(0, false);
+		RunFrames(SettleFrames);
+		Console.WriteLine("dragged " + name);
+	}
+
+	// The screen point of a Button (by its action) or an object (by name or path) through the camera that sees it.
+	bool Aim(string name, out Vector3 screen)
+	{
+		screen = Vector3.zero;
+		GameObject target = null;
+		foreach (Button b in (Button[])Object.FindObjectsOfType(typeof(Button)))
+			if (b.action == name && (target == null || Seeing(target, out _) == null)) target = b.gameObject;
+		if (target == null) target = GameObject.Find(name);
+		if (target == null) { Console.WriteLine("no such object: " + name); return false; }
+		if (Seeing(target, out screen) == null) { Console.WriteLine("not on screen: " + name); return false; }
+		screen.z = 0f;
+		return true;
 	}
 
 	// The camera that shows the object (its collider's, else its renderer's centre, else its position; a camera whose

@@ -17,5 +17,6 @@ public static partial class Scenes
 		Obj("ApplicationEx").Add<ApplicationEx>();
 		Obj("FadePlane", pos: new Vector3(0.5f, 0.5f, 0f)).Add<FadePlane>();
 		Obj("PersistentGameController").Add<PersistentGameController>();
+		Obj("Steamworks").Add<Steamworks>();
 	}
 }

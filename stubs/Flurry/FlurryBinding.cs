@@ -1,5 +1,5 @@
-// Stand-in for the Flurry analytics plugin (FlurryBinding): nothing is sent. Each call is kept
-// in calls and written to the log.
+// Stand-in for the Flurry analytics plugin (FlurryBinding): nothing is sent. Each call (session,
+// event with its parameters) is kept in calls and written to the log.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,6 +26,19 @@ public static class FlurryBinding
 	public static void setSessionReportsOnPauseEnabled(bool enabled)
 	{
 		Record("setSessionReportsOnPauseEnabled " + enabled);
+	}
+
+	public static void logEvent(string eventName)
+	{
+		Record("logEvent " + eventName);
+	}
+
+	public static void logEventWithParameters(string eventName, Dictionary<string, string> parameters)
+	{
+		var pairs = new List<string>();
+		foreach (KeyValuePair<string, string> p in parameters)
+			pairs.Add(p.Key + "=" + p.Value);
+		Record("logEvent " + eventName + " {" + string.Join(", ", pairs) + "}");
 	}
 
 	static void Record(string call)

@@ -43,7 +43,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, double>> doomed = new List<KeyValuePair<Object, double>>();
 
 		// The simulated clock: time and fixedTime are scaled, realtime is not.
-		internal static double time, fixedTime, realtime, levelStart;
+		internal static double time, fixedTime, realtime;
 		internal static float deltaTime, timeScale = 1f, fixedDeltaTime = 0.02f;
 		internal static int frameCount;
 		internal static bool inFixed;
@@ -60,7 +60,7 @@ namespace UnityEngine
 			foreach (GameObject go in templates) Gone(go);
 			objects.Clear(); templates.Clear(); behaviours.Clear(); coroutines.Clear(); doomed.Clear();
 			mode = Mode.Play;
-			time = fixedTime = realtime = levelStart = 0;
+			time = fixedTime = realtime = 0;
 			deltaTime = 0f; timeScale = 1f; fixedDeltaTime = 0.02f;
 			frameCount = fixedRounds = 0;
 			inFixed = false;
@@ -186,7 +186,6 @@ namespace UnityEngine
 			if (!built) Debug.LogError("Scene '" + name + "' has no builder.");
 			loadedLevel = SceneNames.IndexOf(name);
 			loadedLevelName = name;
-			levelStart = time;
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (!b.destroyed && !b.awoken && b.go.activeInHierarchy) Awaken(b);
 			if (notify)

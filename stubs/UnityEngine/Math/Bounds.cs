@@ -76,11 +76,6 @@ namespace UnityEngine
 			distance = tMin;
 			return true;
 		}
-		public float SqrDistance(Vector3 point)
-		{
-			Vector3 c = Vector3.Min(Vector3.Max(point, min), max);
-			return (point - c).sqrMagnitude;
-		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
 		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }

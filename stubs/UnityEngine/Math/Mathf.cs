@@ -23,8 +23,6 @@ namespace UnityEngine
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Exp(float p) { return (float)Math.Exp(p); }
 		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int v) { return Math.Abs(v); }
 
@@ -89,12 +87,6 @@ namespace UnityEngine
 			if (Abs(target - current) <= maxDelta) return target;
 			return current + Sign(target - current) * maxDelta;
 		}
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta) return target;
-			return MoveTowards(current, current + delta, maxDelta);
-		}
 		public static float SmoothStep(float from, float to, float t)
 		{
 			t = Clamp01(t);
@@ -153,13 +145,6 @@ namespace UnityEngine
 			int lower = 1;
 			while (lower * 2 <= value) lower *= 2;
 			return (value - lower) < (lower * 2 - value) ? lower : lower * 2;
-		}
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-		public static int NextPowerOfTwo(int value)
-		{
-			int p = 1;
-			while (p < value) p *= 2;
-			return p;
 		}
 	}
 }

@@ -47,11 +47,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Matrix4x4 m = identity;
@@ -95,16 +90,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 t = new Matrix4x4();
-				for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r];
-				return t;
-			}
-		}
-		public bool isIdentity { get { return this == identity; } }
 		public Matrix4x4 inverse { get { return Inverse(this); } }
 		// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
 		public static Matrix4x4 Inverse(Matrix4x4 m)
@@ -176,7 +161,12 @@ namespace UnityEngine
 		}
 		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !(a == b); }
 		public override bool Equals(object other) { return other is Matrix4x4 && this == (Matrix4x4)other; }
-		public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1); }
+		public override int GetHashCode()
+		{
+			int h = 0;
+			for (int i = 0; i < 16; i++) h = h * 31 + this[i].GetHashCode();
+			return h;
+		}
 		public override string ToString()
 		{
 			return string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",

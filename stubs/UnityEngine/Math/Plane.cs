@@ -11,23 +11,12 @@ namespace UnityEngine
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-		public Plane(Vector3 a, Vector3 b, Vector3 c)
-		{
-			m_Normal = Vector3.Cross(b - a, c - a).normalized;
-			m_Distance = -Vector3.Dot(m_Normal, a);
-		}
 
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
+		public Vector3 normal { get { return m_Normal; } }
+		public float distance { get { return m_Distance; } }
 
 		public float GetDistanceToPoint(Vector3 inPt) { return Vector3.Dot(m_Normal, inPt) + m_Distance; }
 		public bool GetSide(Vector3 inPt) { return GetDistanceToPoint(inPt) > 0f; }
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1) { return GetSide(inPt0) == GetSide(inPt1); }
 		// Like Unity: false when parallel or behind; enter is then 0 or the negative distance.
 		public bool Raycast(Ray ray, out float enter)
 		{
