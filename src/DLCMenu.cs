@@ -390,10 +390,11 @@ public class DLCMenu : MonoBehaviour
             MoveTowardItemInstant(currentItemSelected + 1);
         }
 
-        if (Input.GetButtonDown("JoystickMenuSelect") && dlcItemList[currentItemSelected].dlcPurchased)
+        if (Input.GetButtonDown("JoystickMenuSelect") && dlcItemList[currentItemSelected].dlcPurchased && dlcItemList[currentItemSelected].togglePlayerPref != string.Empty)
         {
             int val = 1 - PlayerPrefs.GetInt(dlcItemList[currentItemSelected].togglePlayerPref);
             PlayerPrefs.SetInt(dlcItemList[currentItemSelected].togglePlayerPref, val);
+            StartCoroutine(RefreshInfo());
 
             if (val == 0)
             {
@@ -646,6 +647,7 @@ public class DLCMenu : MonoBehaviour
         {
             if (Platforms.IsiOS || Platforms.IsAndroid)
 			{
+				PurchaseManager.BuyProduct(item.productIdentifier);
 			}
             else if (Platforms.platform == Platform.Steam || Platforms.platform == Platform.Steam16)
             {

@@ -31,8 +31,8 @@ public class DropShip : MonoBehaviour {
         }
         else
         {
-            StartCoroutine(FlyAcross());
 			carRigidbody = GameObject.Find("/Car").GetComponent<Rigidbody>();
+            StartCoroutine(FlyAcross());
         }
     }
 

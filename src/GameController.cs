@@ -196,8 +196,6 @@ public class GameController : MenuController
         if (Utilities.IsLevelEditor)
         {
             LevelEditor.singleton.LevelEditorModeChanged += HandleLevelEditorModeChanged;
-            LevelEditor.singleton.Initialize();
-            LevelEditorCam.singleton.Initialize();
         }
 
         BoxColliderCreator.singleton.GenerateColliders();
@@ -209,6 +207,8 @@ public class GameController : MenuController
         LevelSelectControllerGrid = LevelSelect.Singleton.GetComponent<ControllerGrid>();
         if (Utilities.IsLevelEditor)
         {
+            LevelEditor.singleton.Initialize();
+            LevelEditorCam.singleton.Initialize();
             LevelEditor.singleton.ChangeLevelEditorMode(true);
         }
 

@@ -84,6 +84,14 @@ public class JControlledCar : JCar {
 		rb.maxAngularVelocity = 2f;
 		SyncWheelShinePositions();
 
+		// Lower drag while gravity is modified
+		if (Physics.gravity.y != -12) {
+			this.rigidbody.drag = 0.1f;
+		}
+		else {
+			this.rigidbody.drag = 0.25f;
+		}
+
 		// The start pose is kept so entering edit mode can put the car back where the level placed
 		// it.
 		carStartingPos = t.position;
@@ -186,14 +194,6 @@ public class JControlledCar : JCar {
 		// Read acceleration input
 		acceleration = Mathf.Clamp(GameInput.CarAcceleration * Mathf.Max(Mathf.Abs(accelerationMinMax.x), Mathf.Abs(accelerationMinMax.y)), accelerationMinMax.x, accelerationMinMax.y);
 
-		// Lower drag while gravity is modified
-		if (Physics.gravity.y != -12) {
-			this.rigidbody.drag = 0.1f;
-		}
-		else {
-			this.rigidbody.drag = 0.25f;
-		}
-
 		// Read tilt input
 		tilt = GameInput.CarTilt;
 		SyncWheelShinePositions();
@@ -262,6 +262,7 @@ public class JControlledCar : JCar {
 				if (Physics.Raycast(new Ray(t.position, Vector3.down), out rayHit, Mathf.Infinity, layerMask)
 					&& noContactDuration > noContactStartTimeThreshold && rayHit.distance > noContactHeightThreshold) {
 					inFlight = true;
+					lastAngle = rb.rotation;
 				}
 			}
 			else {

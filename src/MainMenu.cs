@@ -563,7 +563,7 @@ public class MainMenu : MenuController
 				scrollingCredits.position = newPos;
 			} else {
 				guiCtrl.GoToScreen("start");
-				yield return false;
+				yield break;
 			}
 			yield return 0;
 		}

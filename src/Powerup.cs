@@ -144,10 +144,10 @@ public class Powerup : MonoBehaviour {
 			this.ToggleCargoNetColliders(true);
 		}
 		
+		this.RefreshPowerupBoosts();
 		int numUpsLeft = PlayerPrefs.GetInt("dlcNumUpPowerupsLeft");
 		PlayerPrefs.SetInt("dlcNumUpPowerupsLeft", Mathf.Clamp(numUpsLeft - 1, 0, int.MaxValue));
 		
-		this.RefreshPowerupBoosts();
 		this.powerupButton.renderer.enabled = false;
 
 		if (pt == PowerupType.rocket) {

@@ -70,8 +70,7 @@ public class iPhoneUtilities : MonoBehaviour
 		}
 		else if (type == (int)iAlertType.RESTORE_PURCHASES)
 		{
-			// The store has nothing paid to hand back, so no item is restored.
-			Debug.Log("iOS store: no purchases to restore");
+			PurchaseManager.RestorePurchases();
 		}
 	}
 }

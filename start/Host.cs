@@ -1,6 +1,6 @@
 // The host: boots a scene through the tables (Scenes, Prefabs) and plays the player's part. Usable in-process by tests:
 //   var host = Host.Boot("Loader"); host.Exec("wait 3"); string seen = host.Exec("look");
-// Commands (one a line): look | click NAME | drag NAME|X,Y DX DY | scroll DY | gui TEXT | type TEXT | key KEY [SECONDS] |
+// Commands (one a line): look | click NAME | drag NAME|X,Y DX DY | scroll DY | gui TEXT | type TEXT | key KEY[+KEY] [SECONDS] |
 // axis NAME VALUE [SECONDS] | wait SECONDS | quit. Every command but look and quit runs frames; Exec returns what the command printed.
 using System;
 using System.Collections;
@@ -64,12 +64,12 @@ public class Host
 			case "wait": RunFrames(Frames(rest)); break;
 			case "quit": Engine.QuitRequested = true; break;
 			case "key":
-				// A KeyCode (any case), else a named button (Input.GetButton); held SECONDS, else one frame.
+				// A KeyCode (any case), else a named button (Input.GetButton), or several held together (LeftShift+D); held
+				// SECONDS, else one frame.
 				int hold = words.Length > 2 ? Math.Max(1, Frames(words[2])) : 1;
-				bool isKey = Enum.TryParse(words[1], true, out KeyCode key);
-				if (isKey) Input.SetKey(key, true); else Input.SetButton(words[1], true);
+				foreach (string k in words[1].Split('+')) Press(k, true);
 				RunFrames(hold);
-				if (isKey) Input.SetKey(key, false); else Input.SetButton(words[1], false);
+				foreach (string k in words[1].Split('+')) Press(k, false);
 				RunFrames(SettleFrames);
 				break;
 			case "axis":
@@ -80,6 +80,11 @@ public class Host
 				break;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
 		}
+	}
+
+	static void Press(string name, bool down)
+	{
+		if (Enum.TryParse(name, true, out KeyCode key)) Input.SetKey(key, down); else Input.SetButton(name, down);
 	}
 
 	// What the player sees: the scene, the menu screen, visible 3-D texts and buttons, the last frame's OnGUI controls,

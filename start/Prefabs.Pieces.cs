@@ -141,13 +141,13 @@ public static partial class Prefabs
 		return boulder;
 	}
 
-	// JumpPlatform and Elevator: a low deck (obstacle layer) that rises once the truck is over it.
+	// JumpPlatform and Elevator: a deck level with the ground (obstacle layer) that rises once the truck is over it.
 	[Prefab("JumpPlatform"), Prefab("Elevator")]
 	static GameObject Lift(string name)
 	{
 		GameObject lift = Obj(name, tag: "obstacle", box: new Vector3(8f, 6f, 6f), trigger: true);
 		lift.GetComponent<BoxCollider>().center = new Vector3(0f, 3f, 3f);
-		GameObject deck = Obj(name == "Elevator" ? "elevator" : "platform", lift, layer: Layers.obstacleLayer, pos: new Vector3(0f, -0.2f, 3f), mesh: true, box: new Vector3(8f, 0.6f, 6f));
+		GameObject deck = Obj(name == "Elevator" ? "elevator" : "platform", lift, layer: Layers.obstacleLayer, pos: new Vector3(0f, -0.3f, 3f), mesh: true, box: new Vector3(8f, 0.6f, 6f));
 		if (name == "Elevator") lift.Add<Elevator>(e => { e.elevator = deck.transform; e.speed = 2f; e.heightDelta = 6f; });
 		else lift.Add<JumpPlatform>(j => { j.platform = deck.transform; j.speed = 5f; j.heightDelta = 3f; });
 		return lift;
@@ -163,14 +163,14 @@ public static partial class Prefabs
 		return seesaw;
 	}
 
-	// A sand mound 1 high that sinks to the ground (its collider's local y from 4.6 to the floor of 3.6) under the truck.
+	// Sand level with the ground that sinks up to 1 (its collider's local y from 4.6 to the floor of 3.6) under the truck.
 	[Prefab("Quicksand")]
 	static GameObject Quicksand()
 	{
-		GameObject sand = Obj("Quicksand", tag: "obstacle", box: new Vector3(8f, 4f, 6f), trigger: true);
+		GameObject sand = Obj("Quicksand", tag: "obstacle", box: new Vector3(8f, 4f, 12f), trigger: true);
 		sand.GetComponent<BoxCollider>().center = new Vector3(0f, 1.5f, 0f);
 		GameObject mound = Obj("quicksandCollider", sand, layer: Layers.obstacleLayer, pos: new Vector3(0f, 4.6f, 0f), mesh: true);
-		mound.Add<BoxCollider>(c => { c.center = new Vector3(0f, -4.1f, 0f); c.size = new Vector3(8f, 1f, 6f); });
+		mound.Add<BoxCollider>(c => { c.center = new Vector3(0f, -5.1f, 0f); c.size = new Vector3(8f, 1f, 12f); });
 		sand.Add<Quicksand>(q => { q.quicksandCollider = mound.transform; q.quicksandSpeed = 2f; });
 		return sand;
 	}
@@ -242,7 +242,7 @@ public static partial class Prefabs
 	[Prefab("bonusPlane")]
 	static GameObject BonusPlane()
 	{
-		GameObject plane = Obj("bonusPlane", tag: "bonusPlane", layer: Layers.hudLayer, pos: new Vector3(100f, 3f, 0f), mesh: true);
+		GameObject plane = Obj("bonusPlane", tag: "bonusPlane", layer: Layers.hudLayer, pos: new Vector3(105f, 3f, 3f), mesh: true);
 		plane.Add<Animation>(a => a.clip = Art<AnimationClip>("babyCaught"));
 		return plane;
 	}

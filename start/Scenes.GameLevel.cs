@@ -1,7 +1,8 @@
 // Scene "GameLevel": a level is played here (GameController.levelObj, set by the level select, else "Take It Easy").
-// The level runs along +z; the main camera looks along -x at the truck from offset (35,3,5). The HUD lies at x=100 in
-// front of its camera (x=90, looking along +x, where the level select slides in at the end): the "game" screen at y=0,
-// the pause menu at y=-40 and the death menu at y=-80. The level "Tutorial" also gets its hint signs.
+// The level runs along +z; the main camera looks along -x at the truck from offset (35,3,5). The HUD camera looks along
+// +x from (95,1,0) at the HUD (x=105, y -4.8..6.8 in view), where the level select (at x=105, turned to face it, as the
+// menu camera sees it) slides in at the end; the pause menu is at y=-40, the death menu at y=-80, and the achievement
+// banner drops from y=12 to y=8 further back (x=110). The level "Tutorial" also gets its hint signs.
 using UnityEngine;
 using static Builder;
 using Object = UnityEngine.Object;
@@ -19,19 +20,19 @@ public static partial class Scenes
 
 	static Button HudButton(string action, GameObject parent, Vector3 pos, string label)
 	{
-		GameObject go = Obj(action, parent, layer: HudLayer, pos: pos, text: label, box: new Vector3(0.2f, 1.6f, 7f));
+		GameObject go = Obj(action, parent, layer: HudLayer, pos: pos, text: label, box: new Vector3(0.2f, 1.4f, 5f));
 		return go.Add<Button>(b => b.action = action);
 	}
 
 	// A menu screen of the HUD: its camera anchor, title, buttons and the gamepad grid over them.
 	static ControllerGrid HudMenu(string name, GameObject hud, float y, string title, string[] actions, string[] labels, out GameObject anchor)
 	{
-		anchor = Obj(name + "Screen", hud, pos: new Vector3(90f, y, 0f));
-		HudText(name + "Title", hud, new Vector3(100f, y + 5f, 0f), title);
+		anchor = Obj(name + "Screen", hud, pos: new Vector3(95f, y, 0f));
+		HudText(name + "Title", hud, new Vector3(105f, y + 4f, 0f), title);
 		var blocks = new ControllerGridBlock[actions.Length];
 		for (int i = 0; i < actions.Length; i++)
-			blocks[i] = new ControllerGridBlock { Obj = HudButton(actions[i], hud, new Vector3(100f, y + 2f - 2.5f * i, 0f), labels[i]).gameObject, Y = -i };
-		GameObject icon = Obj(name + "SelectIcon", hud, layer: HudLayer, pos: new Vector3(100f, y + 2f, 4.5f), mesh: true, scale: new Vector3(0.1f, 0.8f, 0.8f));
+			blocks[i] = new ControllerGridBlock { Obj = HudButton(actions[i], hud, new Vector3(105f, y + 2f - 2f * i, 0f), labels[i]).gameObject, Y = -i };
+		GameObject icon = Obj(name + "SelectIcon", hud, layer: HudLayer, pos: new Vector3(105f, y + 2f, 3f), mesh: true, scale: new Vector3(0.1f, 0.8f, 0.8f));
 		return anchor.Add<ControllerGrid>(g => { g.Blocks = blocks; g.CurrentUIBlock = blocks[0].Obj; g.SelectedIcon = icon; });
 	}
 
@@ -113,29 +114,30 @@ public static partial class Scenes
 
 		// The HUD: clock, progress bar, pause button, countdown, achievement banner and the two menus.
 		GameObject hud = Obj("HUD");
-		Camera hudCam = Obj("HUDCamera", hud, pos: new Vector3(90f, 0f, 0f), rot: new Vector3(0f, 90f, 0f))
-			.Add<Camera>(c => { c.orthographic = true; c.orthographicSize = 10f; c.cullingMask = 1 << HudLayer; });
-		GameObject gameScreen = Obj("gameScreen", hud, pos: new Vector3(90f, 0f, 0f));
+		Camera hudCam = Obj("HUDCamera", hud, pos: new Vector3(95f, 1f, 0f), rot: new Vector3(0f, 90f, 0f))
+			.Add<Camera>(c => c.cullingMask = (1 << HudLayer) | (1 << Layers.defaultLayer));
+		GameObject gameScreen = Obj("gameScreen", hud, pos: new Vector3(95f, 1f, 0f));
 		GameObject top = Obj("topHUD", hud);
 		Animation topAnim = top.Add<Animation>(a => a.clip = A<AnimationClip>("topHUDOut"));
 		GameObject bottom = Obj("bottomHUD", hud);
 		Animation bottomAnim = bottom.Add<Animation>(a => a.clip = A<AnimationClip>("bottomHUDOut"));
-		LevelTimer timer = HudText("clock", top, new Vector3(100f, 8.5f, 0f), "00:00:00").Add<LevelTimer>();
+		LevelTimer timer = HudText("clock", top, new Vector3(105f, 6f, 0f), "00:00:00").Add<LevelTimer>();
 		timer.clockText = timer.GetComponent<TextMesh>();
-		Button pause = HudButton("pause", top, new Vector3(100f, 8.5f, -11.5f), "II");
-		Obj("babyIcon", top, layer: HudLayer, pos: new Vector3(100f, 8.5f, 11.5f), mesh: true).Add<BabyHUDTextureChooser>();
-		GameObject bar = Obj("progressBar", bottom, layer: HudLayer, pos: new Vector3(100f, -8.5f, 0f), scale: new Vector3(0.1f, 0.4f, 20f), mesh: true);
-		GameObject truckMarker = Obj("truckMarker", bottom, layer: HudLayer, pos: new Vector3(99f, -8.5f, 9.5f), mesh: true, scale: new Vector3(0.1f, 0.8f, 1.2f));
-		bar.Add<LevelProgress>(p => { p.truckPlane = truckMarker.transform; p.car = car.transform; p.progressRenderer = bar.renderer; p.babyHUDPrefab = Prefab("babyHUD"); p.babyMarkerOffset = new Vector3(-1f, 0.8f, 0f); });
+		Button pause = HudButton("pause", top, new Vector3(105f, 6f, -7f), "II");
+		pause.GetComponent<BoxCollider>().size = new Vector3(0.2f, 1f, 1f);
+		Obj("babyIcon", top, layer: HudLayer, pos: new Vector3(105f, 6f, 7f), mesh: true).Add<BabyHUDTextureChooser>();
+		GameObject bar = Obj("progressBar", bottom, layer: HudLayer, pos: new Vector3(105f, -4f, 0f), scale: new Vector3(0.1f, 0.3f, 12f), mesh: true);
+		GameObject truckMarker = Obj("truckMarker", bottom, layer: HudLayer, pos: new Vector3(104.9f, -4f, 5.5f), mesh: true, scale: new Vector3(0.1f, 0.6f, 0.9f));
+		bar.Add<LevelProgress>(p => { p.truckPlane = truckMarker.transform; p.car = car.transform; p.progressRenderer = bar.renderer; p.babyHUDPrefab = Prefab("babyHUD"); p.babyMarkerOffset = new Vector3(-0.1f, 0.6f, 0f); });
 		var numbers = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			numbers[i] = Obj("countdown" + (3 - i), hud, layer: HudLayer, pos: new Vector3(100f, 2f, 0f), mesh: true);
+			numbers[i] = Obj("countdown" + (3 - i), hud, layer: HudLayer, pos: new Vector3(105f, 2f, 0f), mesh: true);
 			numbers[i].Add<Animation>(a => a.clip = A<AnimationClip>("countdownPop"));
 		}
-		GameObject go = Obj("countdownGo", hud, layer: HudLayer, pos: new Vector3(100f, 2f, 0f), mesh: true);
+		GameObject go = Obj("countdownGo", hud, layer: HudLayer, pos: new Vector3(105f, 2f, 0f), mesh: true);
 		go.Add<Animation>(a => a.clip = A<AnimationClip>("countdownPop"));
-		GameObject banner = Obj("achievementBanner", hud, layer: HudLayer, pos: new Vector3(100f, 12f, 0f));
+		GameObject banner = Obj("achievementBanner", hud, layer: HudLayer, pos: new Vector3(110f, 12f, 0f));
 		TextMesh bannerText = HudText("achievementText", banner, Vector3.zero, "").GetComponent<TextMesh>();
 		banner.Add<Achievement>(a => a.achievementText = bannerText);
 		Obj("Score").Add<Score>(s => { s.bonusPlanePrefab = Prefab("bonusPlane"); s.initialObjectCount = 2; });

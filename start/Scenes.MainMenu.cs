@@ -63,15 +63,8 @@ public static partial class Scenes
 				if (rows[y, x] != null) blocks.Add(new ControllerGridBlock { Obj = rows[y, x], X = x, Y = -y, SelectOffsetX = -1.5f });
 		ControllerGrid grid = Obj("MainMenuControllerGrid").Add<ControllerGrid>(g => { g.Blocks = blocks.ToArray(); g.CurrentUIBlock = play; g.SelectedIcon = icon; });
 
-		// The store: its panels belong to the store's table; with no items it only waits for the menu to open it.
-		GameObject store = Obj("DLCMenu", levelSelect, pos: new Vector3(0f, 0f, -2f));
-		store.Add<DLCMenu>(d =>
-		{
-			d.nameText = Obj("DLCName", store, text: "").GetComponent<TextMesh>();
-			d.descText = Obj("DLCDescription", store, text: "").GetComponent<TextMesh>();
-			d.buyButton = Obj("DLCBuy", store, box: Vector3.one);
-			d.hiddenMenuTransform = d.itemListParent = store.transform;
-		});
+		// The store (Scenes.Store.cs).
+		Store(levelSelect);
 
 		MenuGUIController gui = guiGO.Add<MenuGUIController>(g =>
 		{

@@ -1,6 +1,6 @@
 // Scenes the host starts by name (`dotnet run --project start SceneName`): the ad SDK's two sample scenes and the
-// empty scenes they load next, and the developer benches (BoxVsMeshCollider, CreateMesh, ServerLevelCrashTester and
-// MakeBucketFromServerLevels, the last two on top of the scene they drive).
+// empty scenes they load next, and the developer benches (BoxVsMeshCollider, CreateMesh, MedalScale,
+// ServerLevelCrashTester and MakeBucketFromServerLevels, the last two on top of the scene they drive).
 using UnityEngine;
 using static Builder;
 
@@ -45,7 +45,9 @@ public static partial class Scenes
 	static void CreateMeshBench()
 	{
 		Obj("Main Camera", tag: "MainCamera", pos: new Vector3(30f, 0f, 0f), rot: new Vector3(0f, -90f, 0f)).Add<Camera>();
-		Obj("CreateMesh").Add<CreateMesh>(c =>
+		GameObject terrain = Obj("CreateMesh");
+		terrain.Add<Infinite>();
+		terrain.Add<CreateMesh>(c =>
 		{
 			c.tilePrefab = Prefab("TerrainTile");
 			c.rockPrefab = Prefab("TerrainRock");
@@ -57,12 +59,27 @@ public static partial class Scenes
 		});
 	}
 
+	// Space presents the next medal the way a finished level does (hidden planes fly in, punch and line up).
+	[Scene("MedalScale")]
+	static void MedalScaleBench()
+	{
+		Obj("Main Camera", tag: "MainCamera", pos: new Vector3(0f, 0f, -20f)).Add<Camera>();
+		var medals = new GameObject[3];
+		for (int i = 0; i < medals.Length; i++)
+		{
+			medals[i] = Obj("medal" + i, pos: new Vector3(-7f, 7f, 0f), rot: new Vector3(-90f, 0f, 0f), mesh: true);
+			medals[i].renderer.enabled = false;
+		}
+		Obj("MedalScale").Add<MedalScale>(m => m.medalPlanes = medals);
+	}
+
 	// GameLevel with the soak tester: T starts the loop (newest server level, play, auto-win, again).
 	[Scene("ServerLevelCrashTester")]
 	static void ServerLevelCrashTesterBench()
 	{
 		Build("GameLevel");
 		Obj("ServerLevelCrashTester").Add<ServerLevelCrashTester>();
+		Obj("TestFixes").Add<TestFixes>();
 	}
 
 	// MainMenu with the bucket maker: it searches each of its server levels, collects their data and writes the files.

@@ -6,7 +6,7 @@ using System.Reflection;
 
 public static partial class Scenes
 {
-	public static readonly string[] Order = { "Loader", "MainMenu", "GameLevel", "LevelEditorScene", "BasicExampleScene", "BasicNextScene", "AdvancedExampleScene", "AdvancedNextScene", "BoxVsMeshCollider", "CreateMesh", "ServerLevelCrashTester", "MakeBucketFromServerLevels" };
+	public static readonly string[] Order = { "Loader", "MainMenu", "GameLevel", "LevelEditorScene", "BasicExampleScene", "BasicNextScene", "AdvancedExampleScene", "AdvancedNextScene", "BoxVsMeshCollider", "CreateMesh", "MedalScale", "ServerLevelCrashTester", "MakeBucketFromServerLevels" };
 	static Dictionary<string, Action> table;
 
 	public static bool Build(string name)

@@ -25,14 +25,17 @@ public class LevelDataTests : GameTest
 	}
 
 	[Fact]
-	public void LevelFromResourcesIsBuiltInTheWorld()
+	public void GameLevelBuildsItsLevelFromResources()
 	{
-		Boot();
-		LevelObject lo = LevelLoader.LoadLevelFromResources("Take It Easy");
-		Level level = new Level(lo);
+		Boot("GameLevel");
+		LevelObject lo = GameController.levelObj;
+		Level level = GameController.level;
+		Assert.Equal("Take It Easy", lo.Name);
 
 		Assert.Same(level.gameObject, GameObject.Find("Level"));
-		Assert.Equal(lo.GroundTiles.Count + lo.Decorations.Count + lo.Obstacles.Count + lo.Specials.Count + lo.Babies.Count, level.transform.childCount);
+		// One piece per entry under the root (the game adds its buried "dirtItem" decoration beside them).
+		Assert.Equal(lo.GroundTiles.Count + lo.Decorations.Count + lo.Obstacles.Count + lo.Specials.Count + lo.Babies.Count,
+			level.transform.Cast<Transform>().Count(c => !c.name.StartsWith("dirtItem")));
 		Assert.Equal(lo.GroundTiles.Select(t => t.type + V(t.pos)), level.groundTiles.Select(g => LevelSerializer.CleanName(g.name) + V(g.transform.localPosition)));
 		Assert.All(level.groundTiles, g => Assert.Equal("ground", g.tag));
 		Assert.Equal(lo.Decorations.Select(d => d.type + V(d.pos)), level.decorations.Select(g => LevelSerializer.CleanName(g.name) + V(g.transform.localPosition)));

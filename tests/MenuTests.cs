@@ -109,6 +109,8 @@ public class MenuTests : GameTest
 		Assert.Contains("text: Locked", first);
 		Assert.DoesNotContain("text: Pinecone Pass", first);
 		Assert.Contains("text: 0/5 medals", first);
+		Assert.True(GameObject.Find("1:0").GetComponent<LevelItem>().lockRenderer.enabled);
+		Assert.False(GameObject.Find("0:0").GetComponent<LevelItem>().lockRenderer.enabled);
 
 		PlayerPrefs.SetInt("playerPoints", 7);
 		string later = Menu(true);

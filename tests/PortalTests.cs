@@ -14,6 +14,7 @@ public class PortalTests : GameTest
 
 	public PortalTests()
 	{
+		Engine.Reset();
 		server = new PortalServer(serverFolder);
 		Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
 	}
@@ -42,19 +43,34 @@ public class PortalTests : GameTest
 
 	string[] Names(System.Collections.Generic.List<LevelObject> list) { return list.Select(l => l.Name).ToArray(); }
 
-	[Fact]
-	public void MyLevelsAreCreatedFromATemplateAndSurviveARestartUntilDeleted()
+	// The level select of the main menu (the portal tutorial already seen).
+	string Menu()
 	{
+		PlayerPrefs.SetInt("levelPortalTutorialShown", 1);
 		Boot();
-		Portal.CreateNewLevel("UndergroundSource");
-		Portal.CreateNewLevel("ForestSource");
-		Boot();
-		Assert.Equal(new[] { "Level(1)", "Level(2)" }, Names(Portal.completeUserLevelList));
+		return Do("wait 3", "click startgame", "wait 1");
+	}
+
+	static string Header { get { return LevelSelect.Singleton.levelNameText.text; } }
+
+	[Fact]
+	public void MyLevelsAreMadeFromAStyleSurviveARestartAndGoAfterTheConfirm()
+	{
+		Menu();
+		Do("click MyLevels", "wait 1", "click NewLevel", "gui undergroundPreview", "wait 1");
+		Assert.Contains("text: Level(2)", Do("click NewLevel", "gui forestPreview", "wait 1", "look"));
+		Assert.Equal("Level(2)", Header);
+		Menu();
+		string mine = Do("click MyLevels", "wait 1", "look");
+		Assert.Contains("text: Level(1)", mine);
+		Assert.Contains("text: Level(2)", mine);
 		Assert.Equal(LevelObject.LevelTypes.underground, Portal.completeUserLevelList[0].LevelType);
-		Assert.NotEmpty(Portal.completeUserLevelList[0].GroundTiles);
-		Portal.DeleteLocalLevel(Portal.completeUserLevelList[0]);
-		Boot();
+		Assert.Contains("label: Are you sure you want to delete this level?", Do("click deleteLevel", "look"));
+		Do("gui Cancel", "click deleteLevel", "gui OK", "wait 1");
+		Menu();
+		Do("click MyLevels", "wait 1");
 		Assert.Equal(new[] { "Level(2)" }, Names(Portal.completeUserLevelList));
+		Assert.Equal("Level(2)", Header);
 	}
 
 	[Fact]
@@ -62,93 +78,133 @@ public class PortalTests : GameTest
 	{
 		Seed(12);
 		server.Rate(3, "fan", 5);
-		Boot();
-		Portal.LoadNewestList();
-		host.RunFrames(3);
-		Assert.Equal(10, Portal.currLevelList.Count);
-		Assert.Equal("Community 12", Portal.currLevelList[0].Name);
-		Assert.Equal("Builder", Portal.currLevelList[0].Username);
-		Portal.LoadNewestList(10);
-		host.RunFrames(3);
-		Assert.Equal(new[] { "Community 2", "Community 1" }, Names(Portal.currLevelList).Skip(10));
-		Portal.LoadTopRatedList();
-		host.RunFrames(3);
-		Assert.Equal("Community 3", Portal.currLevelList[0].Name);
+		Menu();
+		string newest = Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1", "look");
+		Assert.Contains("text: Community 12", newest);
+		Assert.Equal("Load 10 more", LevelSelect.searchBuckets[1].name);
+		Assert.Equal(10, LevelSelect.searchBuckets[0].levelObjects.Count);
+		LevelSelect.Singleton.BucketClicked("Load 10 more");	// what a click on that row does
+		Do("wait 1");
+		Assert.Equal(new[] { "Newest Levels", "10 - 12", "Load 10 more" }, LevelSelect.searchBuckets.Select(b => b.name));
+		Assert.Equal(new[] { "Community 2", "Community 1" }, Names(LevelSelect.searchBuckets[1].levelObjects));
+		Do("click TopRatedLevels", "wait 1");
+		Assert.Equal("Community 3", Header);
 	}
 
 	[Fact]
-	public void SearchListsMatchesOfNameOrAuthorAndNothingWhenNoneMatch()
+	public void SearchListsMatchesOrNoResultsAndCancelGoesBackToTheLastTab()
 	{
 		Seed(3);
-		Boot();
-		Portal.SearchForList("unity 2");
-		host.RunFrames(3);
-		Assert.Equal(new[] { "Community 2" }, Names(Portal.currLevelList));
-		Portal.SearchForList("builder");
-		host.RunFrames(3);
-		Assert.Equal(3, Portal.currLevelList.Count);
-		Portal.SearchForList("zebra");
-		host.RunFrames(3);
-		Assert.Empty(Portal.currLevelList);
+		Menu();
+		Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1");
+		Assert.Contains("dialog: search", Do("click SearchLevels", "wait 1", "look"));
+		Do("type unity 2", "gui Search", "wait 1");
+		Assert.Equal("Community 2", Header);
+		Assert.Contains("text: No levels found", Do("click SearchLevels", "wait 1", "type zebra", "gui Search", "wait 1", "look"));
+		Do("click SearchLevels", "wait 1", "gui Cancel", "wait 1");
+		Assert.Equal("Community 3", Header);
 	}
 
 	[Fact]
-	public void PlayingACommunityLevelDownloadsItAndKeepsItInSavedLevels()
+	public void PortalSaysSoWhenTheServerIsDown()
+	{
+		Menu();
+		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
+		string shown = Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1", "look");
+		Assert.Contains("dialog: modal", shown);
+		Assert.Contains("label: Unable to connect to the Level Portal. This feature requires a network connection.", shown);
+		Assert.DoesNotContain("dialog: progress", shown);
+	}
+
+	[Fact]
+	public void PlayingACommunityLevelDownloadsItPlaysItAndSavesIt()
 	{
 		Seed(2);
-		Boot();
-		Portal.LoadNewestList();
-		host.RunFrames(3);
-		LevelObject level = Portal.currLevelList[1];
-		Assert.Empty(level.GroundTiles);
-		Portal.LoadLevelData(level);
-		host.RunFrames(3);
-		Assert.NotEmpty(level.GroundTiles);
-		Boot();
-		Assert.Equal(new[] { "Community 1" }, Names(Portal.prevPlayedLevelList));
-		Assert.Equal("Builder", Portal.prevPlayedLevelList[0].Username);
+		Menu();
+		Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1", "key DownArrow");
+		Assert.Equal("Community 1", Header);
+		Do("click play", "wait 4");
+		Assert.Equal("GameLevel", Application.loadedLevelName);
+		Assert.Equal("Community 1", GameController.levelObj.Name);
+		Assert.NotEmpty(GameController.levelObj.GroundTiles);
+		Assert.True(LevelSelect.Singleton.IsSavedBuckets);
+		Menu();
+		Assert.Contains("text: Community 1", Do("click LevelPortal", "wait 1", "look"));
+		Assert.Equal("Community 1", Header);
+		Assert.Equal("Builder", LevelSelect.Singleton.designerText.text);
 	}
 
 	[Fact]
-	public void RatingStoresThePlayersRatingOnTheServer()
+	public void RatingALevelStoresThePlayersStarsOnTheServer()
 	{
 		Seed(1);
 		server.Rate(1, "fan", 2);
-		Boot();
-		Portal.LoadNewestList();
-		host.RunFrames(3);
-		Portal.RateLevel(Portal.currLevelList[0], 5);
-		host.RunFrames(3);
-		Assert.Equal("3.5", server.List("newest", 0, 1).Select(l => l.Average().ToString(System.Globalization.CultureInfo.InvariantCulture)).Single());
-		Portal.LoadNewestList();
-		host.RunFrames(3);
-		Assert.Equal(5, Portal.currLevelList[0].PlayerRating);
+		Menu();
+		Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1", "click rate5", "wait 1");
+		Assert.Equal(3.5, server.List("newest", 0, 1)[0].Average());
+		LevelSelect_BestRunRegion region = LevelSelect.Singleton.bestRunRegion;
+		Assert.Equal(region.starOnMaterial, region.ratingStarRenderers[4].sharedMaterial);
+		Assert.Equal(1, PlayerPrefs.GetInt("hasSeenRatingArea"));
+		Menu();
+		Do("click LevelPortal", "wait 1", "click NewestLevels", "wait 1");
+		Assert.Equal(5, LevelSelect.Singleton.SelectedLevelObject.PlayerRating);
 	}
 
 	[Fact]
-	public void SubmittingFirstAsksForAUserNameAndRefusesATakenOne()
+	public void SubmittingAsksOnceForAFreeUserNameThenPutsTheLevelOnTheServer()
 	{
 		Seed(0);
-		Boot();
-		Portal.CreateNewLevel("DesertSource");
-		LevelObject mine = Portal.completeUserLevelList[0];
-		Portal.selectedLevel = mine;
-		Portal.EditName = "Dune Run";
-		Portal.EditData = LevelSerializer.LevelToString(mine);
-		Portal.SubmitLevel();
-		Assert.True(GUIDialogs.Singleton.ShowUsernameSelectionDialog);
-		Portal.TryChooseUsername("builder");
-		host.RunFrames(3);
-		Assert.True(GUIDialogs.Singleton.ShowUsernameSelectionDialog);
-		Assert.True(GUIDialogs.Singleton.ShowModalDialog);
-		GUIDialogs.Singleton.ShowModalDialog = false;
+		Menu();
+		Do("click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1", "click edit", "wait 3");
+		GameController.singleton.DoButtonAction("levelSettings");	// the editor's Settings button
+		Assert.Contains("dialog: submit", Do("look"));
+		Do("gui nameField", "type " + new string('\b', 8) + "Dune Run", "gui Submit Level");
+		Assert.Contains("dialog: username", Do("look"));
+		Portal.TryChooseUsername("builder");	// what typing the name and Save do
+		string taken = Do("wait 0.5", "look");
+		Assert.Contains("label: The username builder is already taken. Please choose another one.", taken);
+		Assert.Contains("dialog: username", taken);
+		Do("gui OK");
 		Portal.TryChooseUsername("Dunester");
-		host.RunFrames(6);
-		Assert.False(GUIDialogs.Singleton.ShowUsernameSelectionDialog);
-		Assert.Equal(LevelObject.StatusType.Submitted, mine.Status);
-		Assert.Equal(new[] { "Dune Run" }, server.Search("dune").Select(l => l.Name));
+		string done = Do("wait 0.5", "look");
+		Assert.DoesNotContain("dialog: username", done);
+		Assert.DoesNotContain("dialog: submit", done);
+		Assert.Contains("dialog: modal", done);
+		Assert.Equal("Dunester", server.Search("dune").Single().Username);
+		Menu();
+		string mine = Do("click MyLevels", "wait 1", "look");
+		Assert.Contains("text: Dune Run", mine);
+		Assert.DoesNotContain("deleteLevel", mine);
+	}
+
+	[Fact]
+	public void NewsTabShowsTheServersNewsItsPictureAndItsLink()
+	{
 		Boot();
-		Assert.Equal(LevelObject.StatusType.Submitted, Portal.completeUserLevelList[0].Status);
+		Do("wait 3");
+		News news = (News)UnityEngine.Object.FindObjectOfType(typeof(News));
+		Assert.Equal("Level Portal is open!", news.headerText.text);
+		Assert.True(news.newsTab.enabled && news.newItemNotification.enabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("lastNewsSeen"));
+		Do("click newsTab", "wait 1.5");
+		Assert.True(news.bannerPlane.renderer.enabled);
+		Assert.False(news.newItemNotification.enabled);
+		Assert.Contains("OpenURL: http://news.example/portal", Do("click newsBanner"));
+		Do("gui OK", "click newsTab", "wait 1");
+		Assert.False(news.bannerPlane.renderer.enabled);
+		Boot();
+		Do("wait 3");
+		Assert.False(((News)UnityEngine.Object.FindObjectOfType(typeof(News))).newItemNotification.enabled);
+	}
+
+	[Fact]
+	public void NewsBannerSaysNetworkErrorWhenTheServerIsDown()
+	{
+		Boot();
+		Do("wait 3");
+		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:1");
+		Do("click newsTab", "wait 1");
+		Assert.Equal("Network Error", ((News)UnityEngine.Object.FindObjectOfType(typeof(News))).headerText.text);
 	}
 
 	// The rules of the server.

@@ -90,7 +90,7 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
-	public void AGameLevelIsRecordedFromItsStartPausedWithTheGameStoppedAtTheEndAndReviewed()
+	public void AGameLevelIsRecordedFromItsStartPausedWithTheGameAndStoppedAndReplayedAtTheEnd()
 	{
 		PlayerPrefs.SetInt("everyplayActive", 1);
 		string log = Logged(() => Boot("GameLevel"));
@@ -102,9 +102,84 @@ public class ServicesTests : GameTest
 
 		log = Logged(() => { GameController.singleton.EndGame(); Do("wait 10"); });
 		Assert.Contains("Everyplay: recording stopped", log);
-		log = Logged(() => Do("click reviewRecording"));
-		Assert.Matches(@"playing last recording \{level_name=Take It Easy, time=\d+(\.\d+)?, passengers_saved, =\d\}", log);
+		Assert.Matches(@"playing last recording \{level_name=" + LevelSelect.Singleton.SelectedLevelName + @", time=\d+(\.\d+)?, passengers_saved, =\d\}", log);
 		Assert.Contains("logEvent Everyplay: replay reviewed", FlurryBinding.calls);
+	}
+
+	[Fact]
+	public void ReviewRecordingOnTheDeathMenuPlaysTheLastRunBack()
+	{
+		PlayerPrefs.SetInt("everyplayActive", 1);
+		PlayerPrefs.SetInt("hasSeenEveryplay", 1);
+		Boot("GameLevel");
+		Do("wait 4");
+		GameController.singleton.ShowDeathMenu();
+		string log = Logged(() => Do("wait 1", "click reviewRecording"));
+		Assert.Contains("Everyplay: playing last recording {level_name=", log);
+	}
+
+	[Fact]
+	public void ToggleEveryplaySwitchesRecordingOffAndOnAndTheDashboardOpens()
+	{
+		PlayerPrefs.SetInt("everyplayActive", 1);
+		PlayerPrefs.SetInt("hasSeenEveryplay", 1);
+		Boot("MainMenu");
+		Assert.Contains("Everyplay: showing the Everyplay community", Logged(() => Do("click openEveryplayDash")));
+		Do("click startgame", "wait 2", "click toggleEveryplay");
+		Assert.Equal(0, PlayerPrefs.GetInt("everyplayActive"));
+		Do("click toggleEveryplay");
+		Assert.Equal(1, PlayerPrefs.GetInt("everyplayActive"));
+		Assert.Equal(1, PlayerPrefs.GetInt("hasSeenEveryplay"));
+		Assert.Equal(2, FlurryBinding.calls.Count(c => c.StartsWith("logEvent Everyplay: recording ")));
+	}
+
+	[Fact]
+	public void TheHintBubbleAndTheReplayButtonsFollowTheirPrefs()
+	{
+		// Nothing seen yet: the replay buttons remove themselves; after the tutorial, a run on a phone shows the bubble.
+		PlayerPrefs.SetInt("tutorialCompleted", 1);
+		Boot("GameLevel");
+		Assert.Null(GameObject.Find("reviewRecording"));
+		Platforms.platform = Platform.iPhone5;
+		Do("wait 4");
+		GameController.singleton.EndGame();
+		Do("wait 10");
+		Assert.True(GameObject.Find("EveryplayBubble").renderer.enabled);
+		Do("click toggleEveryplayBubble");
+		Assert.Null(GameObject.Find("EveryplayBubble"));
+
+		// Seen, recording off: the dashboard button stays, the death menu's replay button goes.
+		PlayerPrefs.SetInt("hasSeenEveryplay", 1);
+		PlayerPrefs.SetInt("everyplayActive", 0);
+		Boot("MainMenu");
+		Assert.NotNull(GameObject.Find("openEveryplayDash"));
+		Boot("GameLevel");
+		Assert.Null(GameObject.Find("reviewRecording"));
+	}
+
+	[Fact]
+	public void AFinishedRunOnAPhoneShowsAnInterstitialWhenOneIsDue()
+	{
+		Boot("GameLevel");
+		Platforms.platform = Platform.Android;
+		bool showingAtHide = false;
+		Action<string> hide = Unity.Ads.Interstitial.onHideInterstitialSuccess;
+		Unity.Ads.Interstitial.onHideInterstitialSuccess = id => { showingAtHide = LevelList.instance.UnityAdsShowing; hide(id); };
+		Do("wait 4");
+		string log = Logged(() => { GameController.singleton.EndGame(); Do("wait 10"); });
+		Assert.Contains("Unity Ads: interstitial shown", log);
+		Assert.True(showingAtHide);
+		Assert.False(LevelList.instance.UnityAdsShowing);
+		Assert.False(Utilities.CanShowAd);
+	}
+
+	[Fact]
+	public void MoreGamesDoesWhatTheAdManagerDoes()
+	{
+		Boot("MainMenu");
+		string log = Logged(() => Assert.Contains("clicked more_games", Do("click more_games")));
+		Assert.DoesNotContain("Exception", log);
+		Assert.Contains("scene: MainMenu", Do("look"));
 	}
 
 	[Fact]
@@ -119,5 +194,60 @@ public class ServicesTests : GameTest
 		PlayerPrefs.SetInt("everyplayActive", 0);
 		log = Logged(() => Boot("GameLevel"));
 		Assert.DoesNotContain("Everyplay: recording started", log);
+	}
+
+	// The stand-in server, started for a test and seeded with levels by another player, the game pointed at it.
+	PortalServer server;
+	string serverFolder;
+
+	PortalServer Server(params string[] levelNames)
+	{
+		serverFolder = Path.Combine(Path.GetTempPath(), "services-test-" + Guid.NewGuid().ToString("N"));
+		server = new PortalServer(serverFolder);
+		Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
+		string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "DesertSource.xml"));
+		server.ClaimName("other", "Builder");
+		foreach (string name in levelNames)
+			server.Submit("other", "Builder", "", xml.Replace("\"DesertSource\"", "\"" + System.Security.SecurityElement.Escape(name) + "\""));
+		return server;
+	}
+
+	public override void Dispose()
+	{
+		if (server != null)
+		{
+			server.Dispose();
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+			try { Directory.Delete(serverFolder, true); } catch (Exception) { }
+		}
+		base.Dispose();
+	}
+
+	[Fact]
+	public void TheCrashTesterCyclesThroughServerLevelsAndWinsEach()
+	{
+		Server("Server One", "Server Two", "Server Three");
+		Boot("ServerLevelCrashTester");
+		string log = Logged(() => Do("wait 4", "key T", "wait 60"));
+		Assert.Contains("NUM TIMES RUN: 2", log);
+		Assert.Contains("scene: GameLevel", Do("look"));
+		Assert.Contains(new[] { "Server One", "Server Two", "Server Three" }, n => PlayerPrefs.GetString("_level" + n, "") != "");
+	}
+
+	[Fact]
+	public void TheBucketMakerWritesTheServerLevelsAndTheirBucket()
+	{
+		var names = (string[])typeof(MakeBucketFromServerLevels).GetField("levelNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.GetValue(new MakeBucketFromServerLevels());
+		Server(names);
+		Directory.CreateDirectory(Path.Combine(dataFolder, "Resources", "Level XMLs"));
+		Boot("MakeBucketFromServerLevels");
+		Do("wait " + (10 + 4 * names.Length));
+		foreach (string name in new[] { names[0], names[37], names[names.Length - 1] })
+			Assert.Equal(name, new LevelObject(File.ReadAllText(Path.Combine(dataFolder, "Resources", "Level XMLs", name + ".xml"))).Name);
+		string bucket = File.ReadAllText(Path.Combine(dataFolder, "Resources", "BucketsServer.xml"));
+		Assert.Contains("<bucket name=\"Server Levels\" unlock=\"0\">", bucket);
+		Assert.Contains("<level name=\"&quot;Level(1)&quot;\" />", bucket);
+		Assert.Equal(names.Length, bucket.Split("<level ").Length - 1);
 	}
 }

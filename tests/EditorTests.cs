@@ -1,0 +1,259 @@
+// Issue 6 jobs: the level editor (LevelEditorScene) opened on an own level from My Levels, driven with the mouse and keys:
+// select, move, rotate, scale, delete, duplicate, palette drops, pan and zoom, play-testing, level settings, reset.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class EditorTests : GameTest
+{
+	public EditorTests() { Engine.Reset(); }
+
+	// Main menu -> level select -> My Levels -> NewLevel -> desert style -> edit; pieces can go in the new level first.
+	LevelObject Open(Action<LevelObject> prepare = null)
+	{
+		Boot();
+		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1");
+		LevelObject level = PrimaryController.Singleton.selectedLevel;
+		if (prepare != null) { prepare(level); level.WriteData(); }
+		Do("click edit", "wait 4");
+		return level;
+	}
+
+	static void TntAndCactus(LevelObject level)
+	{
+		level.Obstacles.Add(new ObstacleDecoInfo("TNT", new Vector3(0f, 0f, 30f), Vector3.zero, Vector3.one));
+		level.Decorations.Add(new ObstacleDecoInfo("cactus", new Vector3(-1f, 0f, 50f), Vector3.zero, Vector3.one));
+	}
+
+	// The level as stored in My Levels on disk.
+	LevelObject Stored { get { return LocalStorage.Singleton.LoadLevels(LocalStorage.myLevelsFile)[0]; } }
+
+	static GameObject Piece(string name) { return GameObject.Find("/Level/" + name + "(Clone)"); }
+	static GameObject Tile(int i) { return GameController.level.groundTiles[i]; }
+	static float[] TileZs { get { return GameController.level.groundTiles.Select(t => t.transform.localPosition.z).ToArray(); } }
+
+	// The piece's selection box in GUI coordinates, as the editor draws it.
+	static Rect Box(GameObject piece)
+	{
+		return Utilities.BoundsYZToScreenRect(Utilities.GetBoundsContainingRenderers(piece.GetComponentsInChildren<MeshRenderer>()), Camera.main);
+	}
+
+	// A GUI point as a host screen point "X,Y" (y up).
+	static string At(float x, float y) { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", x, Screen.height - y); }
+
+	static string Point(Vector3 screen) { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", screen.x, screen.y); }
+
+	// Pixels on screen for one world unit along z at the level (x=0).
+	static float PixelsPerUnit { get { return Camera.main.WorldToScreenPoint(Vector3.forward).x - Camera.main.WorldToScreenPoint(Vector3.zero).x; } }
+
+	[Fact]
+	public void OpeningALevelBuildsItAndFliesTheCameraToTheStartViewInEditMode()
+	{
+		Boot();
+		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1", "click edit", "wait 3");
+		Assert.Equal("LevelEditorScene", Application.loadedLevelName);
+		Assert.Equal(new[] { "startWithCollider", "ground_flat", "ground_flat", "ground_flat", "EndFlag" },
+			GameController.level.groundTiles.Select(t => LevelSerializer.CleanName(t.name)));
+		Assert.Equal("desert ground", LevelThemeManager.singleton.groundMaterial.mainTexture.name);
+		Assert.NotEqual(new Vector3(265.5339f, 10.5f, 45.55174f), Camera.main.transform.position);
+		Do("wait 1");
+		Assert.Equal(new Vector3(265.5339f, 10.5f, 45.55174f), Camera.main.transform.position);
+		Assert.True(LevelEditor.singleton.enabled);
+		Assert.False(GameController.singleton.enabled);
+		Assert.True(GameObject.Find("/Car").rigidbody.isKinematic);
+		string seen = Do("look");
+		Assert.Contains("text: Ground", seen);
+		Assert.Contains("text: ground_flat", seen);
+		Assert.DoesNotContain("text: Ceiling", seen);
+	}
+
+	[Fact]
+	public void AClickSelectsAPieceAndAClickOnNothingDeselects()
+	{
+		Open(TntAndCactus);
+		Assert.DoesNotContain("button: delete", Do("look"));
+		string selected = Do("click TNT(Clone)", "look");
+		Assert.Contains("button: delete", selected);
+		Assert.Contains("box: ", selected);
+		Assert.DoesNotContain("button: delete", Do("drag " + At(500f, 100f) + " 0 0", "look"));
+	}
+
+	[Fact]
+	public void DraggingTheSelectedPieceMovesItAndTheLevelIsSavedAndReopensSo()
+	{
+		LevelObject level = Open(TntAndCactus);
+		float px = 100f / PixelsPerUnit;
+		Do("click TNT(Clone)", "drag TNT(Clone) 100 0");
+		Assert.Equal(30f + px, level.Obstacles[0].pos.z, 2);
+		Assert.Equal(30f + px, Stored.Obstacles[0].pos.z, 2);
+
+		Boot();
+		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click edit", "wait 4");
+		Assert.Equal(30f + px, Piece("TNT").transform.localPosition.z, 2);
+	}
+
+	[Fact]
+	public void TheRotateHandleTurnsADecoration()
+	{
+		LevelObject level = Open(TntAndCactus);
+		Do("click cactus(Clone)");
+		Rect box = Box(Piece("cactus"));
+		Do("drag " + At(box.xMin - 13f, box.yMin - 13f) + " 30 0");
+		Assert.Equal(30f, level.Decorations[0].rot.x, 1);
+		Assert.Equal(30f, Stored.Decorations[0].rot.x, 1);
+	}
+
+	[Fact]
+	public void TheScaleArrowStretchesAGroundTileAndTheTilesAfterItShift()
+	{
+		LevelObject level = Open();
+		float[] before = TileZs;
+		Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))));
+		Rect box = Box(Tile(1));
+		Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " " + (10f * PixelsPerUnit).ToString(CultureInfo.InvariantCulture) + " 0");
+		Assert.Equal(30f, Tile(1).GetComponent<GroundTile>().ScaledLength, 1);
+		Assert.Equal(new[] { before[0], before[1], before[2] + 10f, before[3] + 10f, before[4] + 10f }, TileZs.Select(z => (float)Math.Round(z, 2)));
+		Assert.Equal(1.5f, level.GroundTiles[1].zScale, 2);
+		Assert.Equal(before[4] + 10f, Stored.GroundTiles[4].pos.z, 1);
+	}
+
+	[Fact]
+	public void TheDeleteIconAndTheDeleteKeyRemovePieces()
+	{
+		LevelObject level = Open(TntAndCactus);
+		Do("click TNT(Clone)", "gui delete");
+		Assert.Null(Piece("TNT"));
+		Assert.Empty(level.Obstacles);
+		Do("click cactus(Clone)", "key Delete");
+		Assert.Null(Piece("cactus"));
+		Assert.Empty(Stored.Decorations);
+		Assert.Empty(Stored.Obstacles);
+	}
+
+	[Fact]
+	public void ShiftDAndTheDuplicateButtonCopyTheSelectedPieceAlongTheLevel()
+	{
+		LevelObject level = Open(TntAndCactus);
+		Do("click TNT(Clone)", "key LeftShift+D");
+		Assert.Equal(new[] { 30f, 32.5f }, level.Obstacles.Select(o => o.pos.z));
+		Do("click duplicate");
+		Assert.Equal(new[] { 30f, 32.5f, 35f }, Stored.Obstacles.Select(o => o.pos.z));
+		Assert.Contains("button: delete", Do("look"));
+	}
+
+	// Drags a palette slot of the open tab to a point of the level (x=0).
+	void DragIn(string slot, Vector3 to)
+	{
+		Vector3 from = GameObject.Find("/HUD/HUDCamera").camera.WorldToScreenPoint(GameObject.Find(slot).collider.bounds.center);
+		Vector3 by = Camera.main.WorldToScreenPoint(to) - from;
+		Do(string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2}", slot, by.x, by.y));
+	}
+
+	[Fact]
+	public void APieceDraggedInFromThePaletteIsDroppedThereButNotOnTheHud()
+	{
+		LevelObject level = Open();
+		Assert.Contains("text: TNT", Do("click tab3", "look"));
+		DragIn("slot0", new Vector3(0f, 2f, 50f));
+		Assert.Equal("TNT", Stored.Obstacles.Single().type);
+		Assert.InRange(level.Obstacles[0].pos.z, 49.5f, 50.5f);
+		Assert.True(Piece("TNT").rigidbody.isKinematic);
+		Do("drag slot1 0 -30");
+		Assert.Single(Stored.Obstacles);
+		Assert.Null(Piece("JumpPlatform"));
+	}
+
+	[Fact]
+	public void GroundFromThePaletteDropsOnlyOnATileEndAndTheTilesAfterShift()
+	{
+		Open();
+		float[] before = TileZs;
+		DragIn("slot1", new Vector3(0f, 0f, 30f));
+		Assert.Equal(5, Stored.GroundTiles.Count);
+		DragIn("slot1", new Vector3(0f, 0f, 40f));
+		var tiles = Stored.GroundTiles.OrderBy(t => t.pos.z).ToList();
+		Assert.Equal(new[] { "startWithCollider", "ground_flat", "ground_up", "ground_flat", "ground_flat", "EndFlag" }, tiles.Select(t => t.type));
+		Assert.Equal(new[] { before[0], before[1], before[2], before[2] + 19.99f, before[3] + 19.99f, before[4] + 19.99f }, tiles.Select(t => (float)Math.Round(t.pos.z, 2)));
+		Assert.Equal(new[] { 0f, 0f, 0f, 4f, 4f, 4f }, tiles.Select(t => t.pos.y));
+	}
+
+	[Fact]
+	public void DraggingEmptySpacePansAndTheWheelZoomsWithinLimits()
+	{
+		Open();
+		Transform cam = Camera.main.transform;
+		Do("drag " + At(500f, 300f) + " -200 0");
+		Assert.Equal(45.55f + 200f * 0.15f * 265.5339f * 0.002f, cam.position.z, 1);
+		Do("drag " + At(500f, 300f) + " 1000 0");
+		Assert.Equal(0f, cam.position.z);
+		Do("scroll 3");
+		Assert.Equal(265.5339f + 15f, cam.position.x, 2);
+		Do("scroll 30", "scroll 30");
+		Assert.Equal(350f, cam.position.x);
+	}
+
+	[Fact]
+	public void ReturnPlaysTheLevelAndEscapePauseDeathAndTheFlagReturnToEditModeWithEverythingReset()
+	{
+		Open(TntAndCactus);
+		Transform car = GameObject.Find("/Car").transform;
+		Vector3 start = car.position;
+		Do("key Return", "wait 0.5");
+		Assert.False(LevelEditor.singleton.enabled);
+		Assert.True(GameController.singleton.enabled);
+		Assert.False(car.rigidbody.isKinematic);
+		Assert.NotNull(GameObject.Find("/GroundBoxColliders"));
+		Do("axis Vertical 1 2");
+		Assert.True(car.position.z > start.z + 1f);
+		Assert.True(GameController.singleton.levelTimer.CurrentTimeInMilliseconds > 0);
+		Do("key Escape");
+		Assert.True(LevelEditor.singleton.enabled);
+		Assert.Equal(start, car.position);
+		Assert.Null(GameObject.Find("/GroundBoxColliders"));
+		Assert.Equal(0, GameController.singleton.levelTimer.CurrentTimeInMilliseconds);
+
+		Do("key Return", "click pause");
+		Assert.True(LevelEditor.singleton.enabled);
+		Do("key Return");
+		GameController.singleton.ShowDeathMenu();
+		Assert.True(LevelEditor.singleton.enabled);
+		Do("key Return");
+		GameController.singleton.EndGame();
+		Do("wait 3");
+		Assert.True(LevelEditor.singleton.enabled);
+	}
+
+	[Fact]
+	public void TheSettingsDialogSavesNameDescriptionAndTimesAndRefusesEmptyOrTakenNames()
+	{
+		LevelObject level = Open();
+		PrimaryController.Singleton.CreateNewLevel("ForestSource");
+		Assert.Contains("dialog: submit", Do("click levelSettings", "look"));
+		string clear = "type " + new string('\b', 8);
+		Assert.Contains("label: Level name can not be empty.", Do("gui nameField", clear, "gui Save", "look"));
+		Assert.Contains("label: A game level by the name Take It Easy already exists.", Do("gui OK", "gui nameField", "type Take It Easy", "gui Save", "look"));
+		Assert.Contains("label: You already have a level by the name Level(2)", Do("gui OK", "gui nameField", clear + "\b\b\b\bLevel(2)", "gui Save", "look"));
+		Do("gui OK", "gui nameField", clear + "Dune Run", "gui descriptionField", "type  Hills!", "gui bronzeField", "type \b\b120", "gui Save");
+		Assert.DoesNotContain("dialog: ", Do("look"));
+		Assert.Equal(new object[] { "Dune Run", "A fresh desert level. Hills!", 120 }, new object[] { Stored.Name, Stored.ShortDescription, Stored.BronzeTime });
+		Assert.Equal("Dune Run", level.Name);
+	}
+
+	[Fact]
+	public void ClearLevelAfterTheConfirmResetsToTheTemplate()
+	{
+		LevelObject level = Open(TntAndCactus);
+		Assert.Contains("Clear Level", Do("click clearLevel", "look"));
+		Do("gui Cancel");
+		Assert.NotNull(Piece("TNT"));
+		Do("click clearLevel", "gui OK", "wait 0.1");
+		Assert.Null(Piece("TNT"));
+		Assert.Empty(Stored.Obstacles);
+		Assert.Empty(level.Decorations);
+		Assert.Equal(5, GameController.level.groundTiles.Count);
+	}
+}
