@@ -1414,6 +1414,8 @@ public class LevelEditor : MonoBehaviour
 		newT.localPosition = localPos;
 		
 		Select(newT);
+		RefreshLevel();
+		SaveLevel();
 	}
 	
 	private Transform DropNewPrefab(Transform selectedT)

@@ -140,7 +140,7 @@ public class SteamLeaderboardDisplay : MonoBehaviour
             return;
         }
 
-		nameHeader.text = string.Format(nameHeaderText, rangeLow, rangeHigh/2);
+		nameHeader.text = string.Format(nameHeaderText, rangeLow, rangeHigh);
 
         nameTexts.ForEach( x => x.text = string.Empty);
         timeTexts.ForEach( x => x.text = string.Empty);

@@ -1,7 +1,8 @@
 // The host: boots a scene through the tables (Scenes, Prefabs) and plays the player's part. Usable in-process by tests:
 //   var host = Host.Boot("Loader"); host.Exec("wait 3"); string seen = host.Exec("look");
-// Commands (one a line): look | click NAME | drag NAME|X,Y DX DY | scroll DY | gui TEXT | type TEXT | key KEY[+KEY] [SECONDS] |
-// axis NAME VALUE [SECONDS] | wait SECONDS | quit. Every command but look and quit runs frames; Exec returns what the command printed.
+// Commands (one a line): look | click NAME|X,Y | drag NAME|X,Y DX DY | scroll DY | gui TEXT | type TEXT |
+// key KEY[+KEY] [SECONDS] | axis NAME VALUE [SECONDS] | wait SECONDS | quit. Every command but look and quit runs frames;
+// Exec returns what the command printed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -128,14 +129,11 @@ public class Host
 		Console.WriteLine("clicked " + name);
 	}
 
-	// Presses the left button over NAME (as click finds it) or at the screen point "X,Y", moves the mouse DX, DY pixels
-	// in 10 frames and releases it there.
+	// Presses the left button over NAME (as click finds it, or the screen point "X,Y"), moves the mouse DX, DY pixels in
+	// 10 frames and releases it there.
 	void Drag(string name, string dx, string dy)
 	{
-		string[] xy = name.Split(',');
-		Vector3 from;
-		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)) from = new Vector3(x, float.Parse(xy[1], CultureInfo.InvariantCulture), 0f);
-		else if (!Aim(name, out from)) return;
+		if (!Aim(name, out Vector3 from)) return;
 		var by = new Vector3(float.Parse(dx, CultureInfo.InvariantCulture), float.Parse(dy, CultureInfo.InvariantCulture), 0f);
 		Input.SetMousePosition(from);
 		RunFrames(1);
@@ -147,10 +145,13 @@ public class Host
 		Console.WriteLine("dragged " + name);
 	}
 
-	// The screen point of a Button (by its action) or an object (by name or path) through the camera that sees it.
+	// The screen point "X,Y", or that of a Button (by its action) or an object (by name or path) through the camera that sees it.
 	bool Aim(string name, out Vector3 screen)
 	{
+		string[] xy = name.Split(',');
 		screen = Vector3.zero;
+		if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out screen.x)
+			&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out screen.y)) return true;
 		GameObject target = null;
 		foreach (Button b in (Button[])Object.FindObjectsOfType(typeof(Button)))
 			if (b.action == name && (target == null || Seeing(target, out _) == null)) target = b.gameObject;

@@ -49,8 +49,8 @@ public static partial class Prefabs
 
 	static Material groundMat, crustMat, mudMat;
 	// The tiles' shared materials, which the level theme retextures.
-	internal static Material GroundMat { get { return groundMat = groundMat ?? Art<Material>("ground"); } }
-	internal static Material CrustMat { get { return crustMat = crustMat ?? Art<Material>("crust"); } }
+	public static Material GroundMat { get { return groundMat = groundMat ?? Art<Material>("ground"); } }
+	public static Material CrustMat { get { return crustMat = crustMat ?? Art<Material>("crust"); } }
 
 	// A ground (ceiling: surface facing down, slabs and front above it) tile whose surface runs from height h0 to h1.
 	static GameObject Tile(string name, float h0, float h1, bool ceiling = false)

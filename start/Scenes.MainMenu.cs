@@ -40,6 +40,26 @@ public static partial class Scenes
 		Obj("LegalTimer", legal, pos: new Vector3(0f, 2f, 0f), text: "").Add<LegalTimer>();
 		MenuButton("gotostart", legal, -5.5f, 5.5f, "Back");
 
+		// News: a tab under the start screen raises the banner (picture, header, body); a click on the banner opens its link.
+		GameObject newsGO = Obj("News", start, pos: new Vector3(0f, -5f, -0.5f));
+		GameObject banner = Obj("NewsBanner", newsGO, scale: new Vector3(8f, 4f, 0.1f), box: Vector3.one, mesh: true);
+		banner.Add<Button>(b => b.action = "newsBanner");
+		banner.renderer.enabled = false;
+		GameObject newsTab = Obj("NewsTab", newsGO, pos: new Vector3(0f, 2.4f, 0f), scale: new Vector3(2f, 0.6f, 0.1f), box: Vector3.one, mesh: true);
+		newsTab.Add<Button>(b => b.action = "newsTab");
+		newsGO.Add<News>(n =>
+		{
+			n.bannerPlane = banner;
+			n.headerText = Obj("NewsHeader", newsGO, pos: new Vector3(0f, 1.2f, -0.1f), text: "").GetComponent<TextMesh>();
+			n.bodyText = Obj("NewsBody", newsGO, pos: new Vector3(0f, 0.5f, -0.1f), text: "").GetComponent<TextMesh>();
+			n.newsTab = newsTab.renderer;
+			n.newsTabGlow = Obj("NewsTabGlow", newsGO, pos: new Vector3(0f, 2.4f, 0.05f), scale: new Vector3(2.2f, 0.8f, 0.1f), mesh: true).renderer;
+			n.newsText = Obj("NewsTabText", newsGO, pos: new Vector3(0f, 2.4f, -0.1f), text: "News").renderer;
+			n.newItemNotification = Obj("NewsNew", newsGO, pos: new Vector3(1.2f, 2.6f, -0.1f), text: "New!").renderer;
+			n.newItemNotification.enabled = false;
+			n.upPosition = n.upPositioniPadStandalone = n.upPositioniPhone5 = -1f;
+		});
+
 		// The menu truck that MainMenu.PlayLevel throws before the level loads.
 		GameObject launcher = Obj("MenuCarLauncher", pos: new Vector3(40f, -3f, 0f));
 		launcher.Add<AudioClips>();

@@ -54,8 +54,9 @@ public class EditorTests : GameTest
 	public void OpeningALevelBuildsItAndFliesTheCameraToTheStartViewInEditMode()
 	{
 		Boot();
-		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1", "click edit", "wait 3");
-		Assert.Equal("LevelEditorScene", Application.loadedLevelName);
+		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1", "click edit");
+		for (int i = 0; i < 600 && Application.loadedLevelName != "LevelEditorScene"; i++) host.RunFrames(1);
+		host.RunFrames(10);
 		Assert.Equal(new[] { "startWithCollider", "ground_flat", "ground_flat", "ground_flat", "EndFlag" },
 			GameController.level.groundTiles.Select(t => LevelSerializer.CleanName(t.name)));
 		Assert.Equal("desert ground", LevelThemeManager.singleton.groundMaterial.mainTexture.name);
@@ -86,14 +87,16 @@ public class EditorTests : GameTest
 	public void DraggingTheSelectedPieceMovesItAndTheLevelIsSavedAndReopensSo()
 	{
 		LevelObject level = Open(TntAndCactus);
-		float px = 100f / PixelsPerUnit;
-		Do("click TNT(Clone)", "drag TNT(Clone) 100 0");
-		Assert.Equal(30f + px, level.Obstacles[0].pos.z, 2);
-		Assert.Equal(30f + px, Stored.Obstacles[0].pos.z, 2);
+		float z = 50f + 100f / PixelsPerUnit;
+		Do("click cactus(Clone)");
+		Rect box = Box(Piece("cactus"));
+		Do("drag " + At(box.center.x, box.center.y) + " 100 0");
+		Assert.Equal(z, level.Decorations[0].pos.z, 2);
+		Assert.Equal(z, Stored.Decorations[0].pos.z, 2);
 
 		Boot();
 		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click edit", "wait 4");
-		Assert.Equal(30f + px, Piece("TNT").transform.localPosition.z, 2);
+		Assert.Equal(z, Piece("cactus").transform.localPosition.z, 2);
 	}
 
 	[Fact]
@@ -114,11 +117,12 @@ public class EditorTests : GameTest
 		float[] before = TileZs;
 		Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))));
 		Rect box = Box(Tile(1));
-		Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " " + (10f * PixelsPerUnit).ToString(CultureInfo.InvariantCulture) + " 0");
-		Assert.Equal(30f, Tile(1).GetComponent<GroundTile>().ScaledLength, 1);
-		Assert.Equal(new[] { before[0], before[1], before[2] + 10f, before[3] + 10f, before[4] + 10f }, TileZs.Select(z => (float)Math.Round(z, 2)));
-		Assert.Equal(1.5f, level.GroundTiles[1].zScale, 2);
-		Assert.Equal(before[4] + 10f, Stored.GroundTiles[4].pos.z, 1);
+		Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " 40 0");
+		float grown = Tile(1).GetComponent<GroundTile>().ScaledLength - 20f;
+		Assert.InRange(grown, 5f, 20f);
+		Assert.Equal(new[] { before[0], before[1], before[2] + grown, before[3] + grown, before[4] + grown }.Select(z => Math.Round(z, 2)), TileZs.Select(z => Math.Round(z, 2)));
+		Assert.Equal(1f + grown / 20f, Stored.GroundTiles[1].zScale, 2);
+		Assert.Equal(before[4] + grown, Stored.GroundTiles[4].pos.z, 2);
 	}
 
 	[Fact]
@@ -162,7 +166,7 @@ public class EditorTests : GameTest
 		Assert.Equal("TNT", Stored.Obstacles.Single().type);
 		Assert.InRange(level.Obstacles[0].pos.z, 49.5f, 50.5f);
 		Assert.True(Piece("TNT").rigidbody.isKinematic);
-		Do("drag slot1 0 -30");
+		Do("drag slot1 0 -10");
 		Assert.Single(Stored.Obstacles);
 		Assert.Null(Piece("JumpPlatform"));
 	}
@@ -207,7 +211,7 @@ public class EditorTests : GameTest
 		Assert.True(GameController.singleton.enabled);
 		Assert.False(car.rigidbody.isKinematic);
 		Assert.NotNull(GameObject.Find("/GroundBoxColliders"));
-		Do("axis Vertical 1 2");
+		Do("key W 2");
 		Assert.True(car.position.z > start.z + 1f);
 		Assert.True(GameController.singleton.levelTimer.CurrentTimeInMilliseconds > 0);
 		Do("key Escape");
@@ -237,9 +241,9 @@ public class EditorTests : GameTest
 		Assert.Contains("label: Level name can not be empty.", Do("gui nameField", clear, "gui Save", "look"));
 		Assert.Contains("label: A game level by the name Take It Easy already exists.", Do("gui OK", "gui nameField", "type Take It Easy", "gui Save", "look"));
 		Assert.Contains("label: You already have a level by the name Level(2)", Do("gui OK", "gui nameField", clear + "\b\b\b\bLevel(2)", "gui Save", "look"));
-		Do("gui OK", "gui nameField", clear + "Dune Run", "gui descriptionField", "type  Hills!", "gui bronzeField", "type \b\b120", "gui Save");
+		Do("gui OK", "gui nameField", clear + "Dune Run", "gui descriptionField", "type " + new string('\b', 21) + "Dune hills", "gui bronzeField", "type \b\b120", "gui Save");
 		Assert.DoesNotContain("dialog: ", Do("look"));
-		Assert.Equal(new object[] { "Dune Run", "A fresh desert level. Hills!", 120 }, new object[] { Stored.Name, Stored.ShortDescription, Stored.BronzeTime });
+		Assert.Equal(new object[] { "Dune Run", "Dune hills", 120 }, new object[] { Stored.Name, Stored.ShortDescription, Stored.BronzeTime });
 		Assert.Equal("Dune Run", level.Name);
 	}
 

@@ -1,7 +1,7 @@
 // Steam: best times on the level leaderboards, the leaderboard panel of the level select, achievements, the overlay.
 using System.IO;
 using System.Linq;
-using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -31,6 +31,13 @@ public class SteamTests : GameTest
 	}
 
 	string[] Achievements() { return JsonNode.Parse(File.ReadAllText(SteamFile))["Achievements"].AsArray().Select(a => (string)a).ToArray(); }
+
+	// The rows a board shows, "name time" (a name followed by its time on the same line of the screen), and the buttons.
+	static string[] Rows(string seen) { return Regex.Matches(seen, @"text: ([^\n]+)\ntext: (\d\d:\d\d:\d\d)\n").Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray(); }
+	static string[] Buttons(string seen) { return Regex.Match(seen, "buttons: (.*)").Groups[1].Value.Split(", "); }
+
+	// A time in hundredths as the boards show it, mm:ss:hh.
+	static string Clock(int t) { return (t / 6000).ToString("00") + ":" + (t / 100 % 60).ToString("00") + ":" + (t % 100).ToString("00"); }
 
 	// The level select of the main menu with the first level ("Tutorial") selected.
 	void LevelSelect()
@@ -64,27 +71,29 @@ public class SteamTests : GameTest
 	{
 		Seed("Tutorial", Enumerable.Range(0, 23).Select(i => 3000 + 137 * i).ToArray());
 		LevelSelect();
+		string[] Racers(int from, int to) { return Enumerable.Range(from, to - from).Select(i => "Racer" + i.ToString("00") + " " + Clock(3000 + 137 * i)).ToArray(); }
 		string page = Do("click leaderboards", "wait 1", "look");
-		System.Console.Error.WriteLine("PAGE1 " + page);
-		Assert.Contains("text: Racer00\ntext: 00:30:00", page);
-		Assert.Contains("text: Racer09\ntext: 00:42:33", page);
-		Assert.DoesNotContain("Racer10", page);
-		Assert.Contains("next10, closeLeaderboardDisplay", page);
-		Assert.DoesNotContain("previous10", page);
+		Assert.Equal(Racers(0, 10), Rows(page));
+		Assert.Equal("Racer09 00:42:33", Rows(page)[9]);
+		Assert.Contains("text: Name (0-10)", page);
+		Assert.Contains("next10", Buttons(page));
+		Assert.DoesNotContain("previous10", Buttons(page));
 
 		page = Do("click next10", "look");
-		Assert.Contains("text: Racer10\ntext: 00:43:70", page);
-		Assert.Contains("next10, previous10", page);
+		Assert.Equal(Racers(10, 20), Rows(page));
+		Assert.Contains("text: Name (10-20)", page);
+		Assert.Contains("next10", Buttons(page));
+		Assert.Contains("previous10", Buttons(page));
 		page = Do("click next10", "look");
-		Assert.Contains("text: Racer22\ntext: 01:00:14", page);
-		Assert.Contains("previous10, closeLeaderboardDisplay", page);
-		Assert.DoesNotContain("next10", page);
-		Assert.Contains("text: Racer10", Do("click previous10", "look"));
+		Assert.Equal(Racers(20, 23), Rows(page));
+		Assert.Contains("previous10", Buttons(page));
+		Assert.DoesNotContain("next10", Buttons(page));
+		Assert.Equal(Racers(10, 20), Rows(Do("click previous10", "look")));
 
 		page = Do("click closeLeaderboardDisplay", "wait 1", "look");
-		Assert.DoesNotContain("Racer", page);
-		Assert.DoesNotContain("closeLeaderboardDisplay", page);
-		Assert.Contains("leaderboards", page);
+		Assert.Empty(Rows(page));
+		Assert.DoesNotContain("closeLeaderboardDisplay", Buttons(page));
+		Assert.Contains("leaderboards", Buttons(page));
 	}
 
 	[Fact]
@@ -138,15 +147,15 @@ public class SteamTests : GameTest
 		Assert.Contains("text: Fuzzy Catcher\ntext: Catch a fuzzy.", page);
 		Assert.Contains("text: 50 Medals", page);
 		Assert.DoesNotContain("100 Medals", page);
-		Assert.Contains("nextAchievements, closeAchievementDisplay", page);
-		Assert.DoesNotContain("prevAchievements", page);
+		Assert.Contains("nextAchievements", Buttons(page));
+		Assert.DoesNotContain("prevAchievements", Buttons(page));
 
 		page = Do("click nextAchievements", "look");
 		Assert.Contains("text: 100 Medals", page);
 		Assert.Contains("text: All Medals", page);
 		Assert.DoesNotContain("Fuzzy Catcher", page);
-		Assert.Contains("prevAchievements, closeAchievementDisplay", page);
-		Assert.DoesNotContain("nextAchievements", page);
+		Assert.Contains("prevAchievements", Buttons(page));
+		Assert.DoesNotContain("nextAchievements", Buttons(page));
 		Assert.Contains("Fuzzy Catcher", Do("click prevAchievements", "look"));
 		Assert.DoesNotContain("Fuzzy Catcher", Do("click closeAchievementDisplay", "wait 1", "look"));
 	}
@@ -175,8 +184,7 @@ public class SteamTests : GameTest
 		SteamworksManager.SetLeaderboardScore("Tutorial", 1200);
 		Do("wait 0.1");
 		Assert.Equal(1000, MyScore("Tutorial"));
-		System.Console.Error.WriteLine("RANK " + Do("click leaderboards", "wait 1", "look"));
-		Assert.Contains("text: Racer01\ntext: 00:08:00\ntext: Player\ntext: 00:10:00\ntext: Racer00\ntext: 00:15:00", Do("click leaderboards", "wait 1", "look"));
+		Assert.Equal(new[] { "Racer01 00:08:00", "Player 00:10:00", "Racer00 00:15:00" }, Rows(Do("click leaderboards", "wait 1", "look")));
 		SteamworksManager.SetLeaderboardScore("Tutorial", 700);
 		Do("wait 0.1");
 		Assert.Equal(700, MyScore("Tutorial"));
@@ -190,10 +198,10 @@ public class SteamTests : GameTest
 		Seed("Tutorial", Enumerable.Range(0, times).Select(i => 3000 + i).ToArray());
 		LevelSelect();
 		string page = Do("click leaderboards", "wait 1", "look");
-		Assert.Equal(next, page.Contains("next10"));
-		Assert.DoesNotContain("Racer10", page);
+		Assert.Equal(next, Buttons(page).Contains("next10"));
+		Assert.Equal(10, Rows(page).Length);
 		GUIController.sharedInstance.SimulateButtonAction("previous10");	// no page before the first: the panel stays
-		Assert.Contains("text: Racer09", Do("wait 1", "look"));
+		Assert.Equal(Rows(page), Rows(Do("wait 1", "look")));
 	}
 
 	[Fact]
