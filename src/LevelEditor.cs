@@ -1022,7 +1022,7 @@ public class LevelEditor : MonoBehaviour
 			level.RefreshLevelObjectCeilingTiles(levelObj);
 		else if(selectedTag == "decoration")
 			level.RefreshLevelObjectDecorations(levelObj);
-		else if(selectedTag == "obstacle")
+		else if(selectedTag.Contains("obstacle"))
 			level.RefreshLevelObjectObstacles(levelObj);
 		else if(selectedTag == "babyMarker")
 		{

@@ -115,8 +115,8 @@ public class Host
 		}
 	}
 
-	// Points the mouse at a Button (by its action) or an object (by name or path) through the camera that sees it, and
-	// presses and releases the left button over it.
+	// Points the mouse at a Button (by its action) or an object (by name or path) through the camera that sees it, or at
+	// the screen point "X,Y", and presses and releases the left button there.
 	void Click(string name)
 	{
 		if (!Aim(name, out Vector3 screen)) return;
@@ -145,7 +145,8 @@ public class Host
 		Console.WriteLine("dragged " + name);
 	}
 
-	// The screen point "X,Y", or that of a Button (by its action) or an object (by name or path) through the camera that sees it.
+	// The screen point "X,Y", or that of a Button (by its action) or an object (by name or path) through the camera that
+	// sees it.
 	bool Aim(string name, out Vector3 screen)
 	{
 		string[] xy = name.Split(',');

@@ -237,12 +237,12 @@ public static partial class Prefabs
 	}
 
 	[Prefab("babyIndicator"), Prefab("babyHUD")]
-	static GameObject HudMarker(string name) { return Obj(name, layer: Layers.hudLayer, mesh: true, scale: new Vector3(0.1f, 0.8f, 0.8f)); }
+	static GameObject HudMarker(string name) { return Obj(name, layer: Layers.hudLayer, mesh: true, scale: new Vector3(0.05f, 0.3f, 0.3f)); }
 
 	[Prefab("bonusPlane")]
 	static GameObject BonusPlane()
 	{
-		GameObject plane = Obj("bonusPlane", tag: "bonusPlane", layer: Layers.hudLayer, pos: new Vector3(105f, 3f, 3f), mesh: true);
+		GameObject plane = Obj("bonusPlane", tag: "bonusPlane", layer: Layers.hudLayer, pos: new Vector3(100f, 1.5f, 1.5f), mesh: true, scale: new Vector3(0.05f, 0.5f, 1.5f));
 		plane.Add<Animation>(a => a.clip = Art<AnimationClip>("babyCaught"));
 		return plane;
 	}

@@ -1,8 +1,9 @@
 // Scene "GameLevel": a level is played here (GameController.levelObj, set by the level select, else "Take It Easy").
 // The level runs along +z; the main camera looks along -x at the truck from offset (35,3,5). The HUD camera looks along
-// +x from (95,1,0) at the HUD (x=105, y -4.8..6.8 in view), where the level select (at x=105, turned to face it, as the
-// menu camera sees it) slides in at the end; the pause menu is at y=-40, the death menu at y=-80, and the achievement
-// banner drops from y=12 to y=8 further back (x=110). The level "Tutorial" also gets its hint signs.
+// +x from (95,1,0): the HUD lies at x=100 (y -1.9..3.9 and z -3.8..3.8 in view), in front of the level select (x=105,
+// turned to face the camera as the menu camera sees it), which slides in at the end, and of its store (x=101.5); the
+// pause menu is at y=-40, the death menu at y=-80, and the achievement banner (Scenes.Store.cs) drops from y=12 to y=8
+// at x=110. The level "Tutorial" also gets its hint signs.
 using UnityEngine;
 using static Builder;
 using Object = UnityEngine.Object;
@@ -20,7 +21,7 @@ public static partial class Scenes
 
 	static Button HudButton(string action, GameObject parent, Vector3 pos, string label)
 	{
-		GameObject go = Obj(action, parent, layer: HudLayer, pos: pos, text: label, box: new Vector3(0.2f, 1.4f, 5f));
+		GameObject go = Obj(action, parent, layer: HudLayer, pos: pos, text: label, box: new Vector3(0.2f, 0.8f, 3f));
 		return go.Add<Button>(b => b.action = action);
 	}
 
@@ -28,11 +29,11 @@ public static partial class Scenes
 	static ControllerGrid HudMenu(string name, GameObject hud, float y, string title, string[] actions, string[] labels, out GameObject anchor)
 	{
 		anchor = Obj(name + "Screen", hud, pos: new Vector3(95f, y, 0f));
-		HudText(name + "Title", hud, new Vector3(105f, y + 4f, 0f), title);
+		HudText(name + "Title", hud, new Vector3(100f, y + 2.3f, 0f), title);
 		var blocks = new ControllerGridBlock[actions.Length];
 		for (int i = 0; i < actions.Length; i++)
-			blocks[i] = new ControllerGridBlock { Obj = HudButton(actions[i], hud, new Vector3(105f, y + 2f - 2f * i, 0f), labels[i]).gameObject, Y = -i };
-		GameObject icon = Obj(name + "SelectIcon", hud, layer: HudLayer, pos: new Vector3(105f, y + 2f, 3f), mesh: true, scale: new Vector3(0.1f, 0.8f, 0.8f));
+			blocks[i] = new ControllerGridBlock { Obj = HudButton(actions[i], hud, new Vector3(100f, y + 1.3f - i, 0f), labels[i]).gameObject, Y = -i };
+		GameObject icon = Obj(name + "SelectIcon", hud, layer: HudLayer, pos: new Vector3(100f, y + 1.3f, 1.8f), mesh: true, scale: new Vector3(0.05f, 0.4f, 0.4f));
 		return anchor.Add<ControllerGrid>(g => { g.Blocks = blocks; g.CurrentUIBlock = blocks[0].Obj; g.SelectedIcon = icon; });
 	}
 
@@ -121,25 +122,24 @@ public static partial class Scenes
 		Animation topAnim = top.Add<Animation>(a => a.clip = A<AnimationClip>("topHUDOut"));
 		GameObject bottom = Obj("bottomHUD", hud);
 		Animation bottomAnim = bottom.Add<Animation>(a => a.clip = A<AnimationClip>("bottomHUDOut"));
-		LevelTimer timer = HudText("clock", top, new Vector3(105f, 6f, 0f), "00:00:00").Add<LevelTimer>();
+		LevelTimer timer = HudText("clock", top, new Vector3(100f, 3.4f, 0f), "00:00:00").Add<LevelTimer>();
 		timer.clockText = timer.GetComponent<TextMesh>();
-		Button pause = HudButton("pause", top, new Vector3(105f, 6f, -7f), "II");
-		pause.GetComponent<BoxCollider>().size = new Vector3(0.2f, 1f, 1f);
-		Obj("babyIcon", top, layer: HudLayer, pos: new Vector3(105f, 6f, 7f), mesh: true).Add<BabyHUDTextureChooser>();
-		GameObject bar = Obj("progressBar", bottom, layer: HudLayer, pos: new Vector3(105f, -4f, 0f), scale: new Vector3(0.1f, 0.3f, 12f), mesh: true);
-		GameObject truckMarker = Obj("truckMarker", bottom, layer: HudLayer, pos: new Vector3(104.9f, -4f, 5.5f), mesh: true, scale: new Vector3(0.1f, 0.6f, 0.9f));
-		bar.Add<LevelProgress>(p => { p.truckPlane = truckMarker.transform; p.car = car.transform; p.progressRenderer = bar.renderer; p.babyHUDPrefab = Prefab("babyHUD"); p.babyMarkerOffset = new Vector3(-0.1f, 0.6f, 0f); });
+		Button pause = HudButton("pause", top, new Vector3(100f, 3.4f, -3.3f), "II");
+		pause.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.6f, 0.6f);
+		Obj("babyIcon", top, layer: HudLayer, pos: new Vector3(100f, 3.4f, 3.3f), scale: new Vector3(0.05f, 0.4f, 0.4f), mesh: true).Add<BabyHUDTextureChooser>();
+		GameObject bar = Obj("progressBar", bottom, layer: HudLayer, pos: new Vector3(100f, -1.5f, 0f), scale: new Vector3(0.05f, 0.15f, 6f), mesh: true);
+		GameObject truckMarker = Obj("truckMarker", bottom, layer: HudLayer, pos: new Vector3(99.95f, -1.5f, 2.5f), mesh: true, scale: new Vector3(0.05f, 0.3f, 0.45f));
+		bar.Add<LevelProgress>(p => { p.truckPlane = truckMarker.transform; p.car = car.transform; p.progressRenderer = bar.renderer; p.babyHUDPrefab = Prefab("babyHUD"); p.babyMarkerOffset = new Vector3(-0.05f, 0.3f, 0f); });
 		var numbers = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			numbers[i] = Obj("countdown" + (3 - i), hud, layer: HudLayer, pos: new Vector3(105f, 2f, 0f), mesh: true);
+			numbers[i] = Obj("countdown" + (3 - i), hud, layer: HudLayer, pos: new Vector3(100f, 1f, 0f), mesh: true);
 			numbers[i].Add<Animation>(a => a.clip = A<AnimationClip>("countdownPop"));
 		}
-		GameObject go = Obj("countdownGo", hud, layer: HudLayer, pos: new Vector3(105f, 2f, 0f), mesh: true);
+		GameObject go = Obj("countdownGo", hud, layer: HudLayer, pos: new Vector3(100f, 1f, 0f), mesh: true);
 		go.Add<Animation>(a => a.clip = A<AnimationClip>("countdownPop"));
-		GameObject banner = Obj("achievementBanner", hud, layer: HudLayer, pos: new Vector3(110f, 12f, 0f));
-		TextMesh bannerText = HudText("achievementText", banner, Vector3.zero, "").GetComponent<TextMesh>();
-		banner.Add<Achievement>(a => a.achievementText = bannerText);
+		// Where the level select slides in at the end, with its store and the achievement banner (Scenes.Store.cs).
+		Store(Obj("LevelSelectAnchor", pos: new Vector3(105f, 0f, 0f), rot: new Vector3(0f, 90f, 0f)));
 		Obj("Score").Add<Score>(s => { s.bonusPlanePrefab = Prefab("bonusPlane"); s.initialObjectCount = 2; });
 		GameObject pauseAnchor, deathAnchor;
 		ControllerGrid pauseGrid = HudMenu("pause", hud, -40f, "Paused", new[] { "resume", "restart", "backtomenu", "backtolevelselect" },

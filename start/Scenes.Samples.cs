@@ -82,11 +82,12 @@ public static partial class Scenes
 		Obj("TestFixes").Add<TestFixes>();
 	}
 
-	// MainMenu with the bucket maker: it searches each of its server levels, collects their data and writes the files.
+	// MainMenu (and the Loader's objects it needs) with the bucket maker: it searches each of its server levels, collects their data and writes the files.
 	[Scene("MakeBucketFromServerLevels")]
 	static void MakeBucketFromServerLevelsBench()
 	{
 		Build("MainMenu");
+		Persistent();
 		Obj("MakeBucketFromServerLevels").Add<MakeBucketFromServerLevels>();
 	}
 }

@@ -2,7 +2,6 @@
 // select, move, rotate, scale, delete, duplicate, palette drops, pan and zoom, play-testing, level settings, reset.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -10,8 +9,6 @@ using Object = UnityEngine.Object;
 
 public class EditorTests : GameTest
 {
-	public EditorTests() { Engine.Reset(); }
-
 	// Main menu -> level select -> My Levels -> NewLevel -> desert style -> edit; pieces can go in the new level first.
 	LevelObject Open(Action<LevelObject> prepare = null)
 	{
@@ -47,8 +44,8 @@ public class EditorTests : GameTest
 
 	static string Point(Vector3 screen) { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", screen.x, screen.y); }
 
-	// Pixels on screen for one world unit along z at the level (x=0).
-	static float PixelsPerUnit { get { return Camera.main.WorldToScreenPoint(Vector3.forward).x - Camera.main.WorldToScreenPoint(Vector3.zero).x; } }
+	// Pixels on screen for one world unit along z in the plane of the level at x.
+	static float PixelsPerUnit(float x) { return Camera.main.WorldToScreenPoint(new Vector3(x, 0f, 1f)).x - Camera.main.WorldToScreenPoint(new Vector3(x, 0f, 0f)).x; }
 
 	[Fact]
 	public void OpeningALevelBuildsItAndFliesTheCameraToTheStartViewInEditMode()
@@ -80,14 +77,14 @@ public class EditorTests : GameTest
 		string selected = Do("click TNT(Clone)", "look");
 		Assert.Contains("button: delete", selected);
 		Assert.Contains("box: ", selected);
-		Assert.DoesNotContain("button: delete", Do("drag " + At(500f, 100f) + " 0 0", "look"));
+		Assert.DoesNotContain("button: delete", Do("click " + At(500f, 100f), "look"));
 	}
 
 	[Fact]
 	public void DraggingTheSelectedPieceMovesItAndTheLevelIsSavedAndReopensSo()
 	{
 		LevelObject level = Open(TntAndCactus);
-		float z = 50f + 100f / PixelsPerUnit;
+		float z = 50f + 100f / PixelsPerUnit(-1f);
 		Do("click cactus(Clone)");
 		Rect box = Box(Piece("cactus"));
 		Do("drag " + At(box.center.x, box.center.y) + " 100 0");
@@ -206,19 +203,25 @@ public class EditorTests : GameTest
 		Open(TntAndCactus);
 		Transform car = GameObject.Find("/Car").transform;
 		Vector3 start = car.position;
-		Do("key Return", "wait 0.5");
+		Do("key Return");
 		Assert.False(LevelEditor.singleton.enabled);
 		Assert.True(GameController.singleton.enabled);
 		Assert.False(car.rigidbody.isKinematic);
 		Assert.NotNull(GameObject.Find("/GroundBoxColliders"));
-		Do("key W 2");
-		Assert.True(car.position.z > start.z + 1f);
-		Assert.True(GameController.singleton.levelTimer.CurrentTimeInMilliseconds > 0);
+		for (int i = 0; i < 60 && Object.FindObjectOfType(typeof(Baby)) == null; i++) Do("key W 0.1");
+		Assert.True(car.position.z > 40f);
+		Assert.NotNull(Object.FindObjectOfType(typeof(Baby)));
+		Assert.False(Piece("TNT").renderer.enabled);
+		Assert.NotEqual("00:00:00", GameController.singleton.levelTimer.clockText.text);
 		Do("key Escape");
 		Assert.True(LevelEditor.singleton.enabled);
 		Assert.Equal(start, car.position);
+		Assert.True(car.rigidbody.isKinematic);
 		Assert.Null(GameObject.Find("/GroundBoxColliders"));
-		Assert.Equal(0, GameController.singleton.levelTimer.CurrentTimeInMilliseconds);
+		Assert.Equal("00:00:00", GameController.singleton.levelTimer.clockText.text);
+		Assert.Null(Object.FindObjectOfType(typeof(Baby)));
+		Assert.True(Piece("TNT").renderer.enabled);
+		Assert.Equal(new Vector3(0f, 0f, 30f), Piece("TNT").transform.localPosition);
 
 		Do("key Return", "click pause");
 		Assert.True(LevelEditor.singleton.enabled);
@@ -226,9 +229,11 @@ public class EditorTests : GameTest
 		GameController.singleton.ShowDeathMenu();
 		Assert.True(LevelEditor.singleton.enabled);
 		Do("key Return");
-		GameController.singleton.EndGame();
-		Do("wait 3");
+		float reached = 0f;
+		for (int i = 0; i < 100 && !LevelEditor.singleton.enabled; i++) { reached = car.position.z; Do("key W 0.1"); }
+		Assert.InRange(reached, 85f, 110f);
 		Assert.True(LevelEditor.singleton.enabled);
+		Assert.Equal(start, car.position);
 	}
 
 	[Fact]
@@ -259,5 +264,48 @@ public class EditorTests : GameTest
 		Assert.Empty(Stored.Obstacles);
 		Assert.Empty(level.Decorations);
 		Assert.Equal(5, GameController.level.groundTiles.Count);
+	}
+
+	// Rules underneath: tiles after a deleted or resized tile follow it; a tile is at least 2 long.
+	[Fact]
+	public void TheTilesAfterADeletedOrShrunkTileCloseUpAndATileStaysAtLeastTwoLong()
+	{
+		Open(level => level.GroundTiles = new[] { ("startWithCollider", 0f, 0f), ("ground_up", 0f, 19.99f), ("ground_flat", 4f, 39.98f), ("EndFlag", 4f, 59.97f) }
+			.Select(t => new TileInfo(t.Item1, new Vector3(0f, t.Item2, t.Item3), 1f)).ToList());
+		Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))), "key Delete");
+		Assert.Equal(new[] { "startWithCollider 0 0", "ground_flat 0 19.99", "EndFlag 0 39.98" },
+			Stored.GroundTiles.Select(t => string.Format(CultureInfo.InvariantCulture, "{0} {1} {2}", t.type, Math.Round(t.pos.y, 2), Math.Round(t.pos.z, 2))));
+		Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))));
+		Rect box = Box(Tile(1));
+		Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " -300 0");
+		Assert.Equal(2f, Tile(1).GetComponent<GroundTile>().ScaledLength, 3);
+		Assert.Equal(21.98f, Stored.GroundTiles[2].pos.z, 2);
+	}
+
+	// Rules underneath: what a click selects and what the selection allows go by the piece's tag.
+	[Fact]
+	public void GroundOnlyStretchesUniformScalePiecesOnlyScaleEvenlyAndTheTruckIsNoPiece()
+	{
+		Open(level => level.Obstacles.Add(new ObstacleDecoInfo("boulder", new Vector3(0f, 0f, 50f), Vector3.zero, Vector3.one)));
+		Transform cam = Camera.main.transform;
+		Assert.DoesNotContain("button: delete", Do("click Car", "look"));
+
+		string ground = Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))), "key LeftShift+D", "look");
+		Assert.Contains("button: delete", ground);
+		Assert.DoesNotContain("box: ", ground);
+		Assert.Equal(5, Stored.GroundTiles.Count);
+		Do("drag " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))) + " 50 0");
+		Assert.Equal(19.99f, Tile(1).transform.localPosition.z, 2);
+		Assert.NotEqual(45.55174f, cam.position.z);
+
+		Do("click boulder(Clone)");
+		Rect box = Box(Piece("boulder"));
+		Do("drag " + At(box.xMax + 13f, box.center.y) + " 20 0");
+		Assert.Equal(Vector3.one, Piece("boulder").transform.localScale);
+		box = Box(Piece("boulder"));
+		Do("drag " + At(box.xMin - 16f, box.yMax + 16f) + " -20 0");
+		Vector3 scale = Stored.Obstacles[0].scale;
+		Assert.True(scale.z > 1.5f);
+		Assert.Equal(scale.z, scale.y, 3);
 	}
 }

@@ -15,6 +15,7 @@ public abstract class GameTest : IDisposable
 	{
 		Directory.CreateDirectory(dataFolder);
 		Engine.DataFolder = dataFolder;
+		Engine.Reset();
 	}
 
 	// Boots a scene (scene 0 by default) and lets it settle.

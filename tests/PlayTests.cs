@@ -97,7 +97,7 @@ public class PlayTests : GameTest
 		float marker = GameObject.Find("/HUD/bottomHUD/truckMarker").transform.position.z;
 		DriveUntil(() => Object.FindObjectOfType(typeof(Baby)) != null);
 		Assert.True(Car.transform.position.z > 45f);
-		Assert.True(GameObject.Find("/HUD/bottomHUD/truckMarker").transform.position.z < marker - 2f);
+		Assert.True(GameObject.Find("/HUD/bottomHUD/truckMarker").transform.position.z < marker - 1f);
 	}
 
 	[Fact]
@@ -105,18 +105,18 @@ public class PlayTests : GameTest
 	{
 		Boot("GameLevel");
 		PlayerPrefs.SetInt("dlcZooTruckPurchased", 1);
-		Do("wait 3.3", "key W 1.5");
+		Do("wait 3.3", "key A 0.3");
+		Assert.InRange(Car.transform.eulerAngles.x, 270f, 355f);
+		Do("wait 2");
+		Assert.Equal(0f, Car.transform.eulerAngles.x, 0);
+
+		Do("key W 1.5");
 		Assert.True(Car.transform.position.z > 15f);
 		Assert.True(Car.GetComponent<JControlledCar>().CurrentGear >= 2);
 		Assert.Matches(new Regex(@"^00:0[1-9]:\d\d$"), Clock);
-
-		Do("key S 3");
+		Do("key S 2");
 		Assert.True(Car.rigidbody.velocity.z < 0f);
 		Assert.Equal(0, Car.GetComponent<JControlledCar>().CurrentGear);
-
-		Do("wait 2", "key A 0.4");
-		float pitch = Car.transform.eulerAngles.x;
-		Assert.InRange(pitch, 270f, 355f);
 
 		Do("key H");
 		Assert.True(Heard("horn"));
@@ -160,17 +160,18 @@ public class PlayTests : GameTest
 		Boot("GameLevel");
 		UnityEngine.Random.seed = 3;
 		Do("wait 3.3");
+		DriveUntil(() => Object.FindObjectOfType(typeof(Baby)) != null);
 		float slowest = 1f;
 		DriveUntil(() =>
 		{
 			slowest = Mathf.Min(slowest, Time.timeScale);
 			return ImmigrantManager.Singleton.CaughtImmigrants.Any(i => i is Baby);
-		});
+		}, 3f, KeyCode.None);
 		Assert.True(slowest < 0.9f);
+		Assert.Equal(7, ImmigrantManager.Singleton.CaughtImmigrantCount);
 		Assert.Equal(1, PlayerPrefs.GetInt("fuzzyCatchAchievement"));
 		Assert.True(Heard("babyCatchSound"));
 		Assert.Contains(Object.FindObjectsOfType(typeof(Animation)).Cast<Animation>(), a => a.name.StartsWith("bonusPlane") && a.isPlaying);
-		Do("wait 1");
 		Assert.Equal(1f, Time.timeScale);
 	}
 
@@ -422,5 +423,31 @@ public class PlayTests : GameTest
 		Assert.Contains("text: 10 Fuzzy Catches - Achievement unlocked!", Do("look"));
 		Do("wait 4");
 		Assert.Contains("text: Wheelie achievement unlocked!", Do("look"));
+	}
+
+
+
+	[Fact]
+	public void DebugX()
+	{
+		FromMenu(1);
+		Do("wait 3.3");
+		DriveUntil(() => !GameController.singleton.gameEventsEnabled, 25f);
+		for (int i = 0; i < 25; i++)
+		{
+			Do("wait 1");
+			var g = GUIController.sharedInstance;
+			Console.WriteLine($"{i} ts={Time.timeScale} fdt={Time.fixedDeltaTime} input={g.InputEnabled} ls={g.LevelSelectInputEnabled} gen={g.GenericInputEnabled} dlg={g.GUIDialogsInputEnabled} screen={g.currentScreenName} ");
+		}
+		foreach (Button b in (Button[])Object.FindObjectsOfType(typeof(Button)))
+			if (b.action == "play")
+			{
+				Camera cam = GameObject.Find("/HUD/HUDCamera").camera;
+				Vector3 sp = cam.WorldToScreenPoint(b.collider.bounds.center);
+				RaycastHit hit;
+				bool any = Physics.Raycast(cam.ScreenPointToRay(sp), out hit);
+				Console.WriteLine("play at " + b.transform.position + " screen " + sp + " hit " + (any ? hit.collider.name + " " + hit.collider.transform.position + " layer " + hit.collider.gameObject.layer : "none") + " enabled=" + b.buttonEnabled + " active=" + b.gameObject.activeInHierarchy);
+			}
+		Console.WriteLine(Do("click play", "wait 3", "look"));
 	}
 }

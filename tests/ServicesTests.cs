@@ -82,10 +82,10 @@ public class ServicesTests : GameTest
 		Assert.True(terrainEnd() >= rightEdge());
 		int tiles = UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length;
 
-		cam.transform.position += new Vector3(0f, 0f, 500f);
+		cam.transform.position += new Vector3(0f, 0f, 1000f);
 		Do("wait 0.5");
 		Assert.True(terrainEnd() >= rightEdge());
-		Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length > tiles + 50);
+		Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length > tiles + 100);
 		Assert.NotNull(GameObject.Find("TerrainRock(Clone)"));
 	}
 
@@ -136,11 +136,11 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void TheHintBubbleAndTheReplayButtonsFollowTheirPrefs()
 	{
-		// Nothing seen yet: the replay buttons remove themselves; after the tutorial, a run on a phone shows the bubble.
+		// Nothing seen yet: the replay buttons remove themselves; after the tutorial, a run on a phone shows the hint bubble.
 		PlayerPrefs.SetInt("tutorialCompleted", 1);
 		Boot("GameLevel");
 		Assert.Null(GameObject.Find("reviewRecording"));
-		Platforms.platform = Platform.iPhone5;
+		Platforms.platform = Platform.Android;
 		Do("wait 4");
 		GameController.singleton.EndGame();
 		Do("wait 10");
@@ -160,12 +160,15 @@ public class ServicesTests : GameTest
 	[Fact]
 	public void AFinishedRunOnAPhoneShowsAnInterstitialWhenOneIsDue()
 	{
+		// One is due adShowInterval (70 s) after the launch or the last one.
 		Boot("GameLevel");
 		Platforms.platform = Platform.Android;
 		bool showingAtHide = false;
 		Action<string> hide = Unity.Ads.Interstitial.onHideInterstitialSuccess;
 		Unity.Ads.Interstitial.onHideInterstitialSuccess = id => { showingAtHide = LevelList.instance.UnityAdsShowing; hide(id); };
 		Do("wait 4");
+		Assert.False(Utilities.CanShowAd);
+		Do("wait 70");
 		string log = Logged(() => { GameController.singleton.EndGame(); Do("wait 10"); });
 		Assert.Contains("Unity Ads: interstitial shown", log);
 		Assert.True(showingAtHide);

@@ -7,25 +7,24 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-	// A fresh store from this test's folder, so that prefs set before the first boot start from nothing.
-	public StoreTests() { Engine.Reset(); }
-
 	static DLCMenu Menu { get { return DLCMenu.singleton; } }
 
-	// The main menu, then the level select, then the store open (on another platform when one is given).
+	// The main menu, then the level select, then the store open. On another platform the store starts there, while the
+	// level select is still the desktop one that the tables build (the switch comes once it is made).
 	string OpenStore(Platform? platform = null)
 	{
 		host = Host.Boot();
-		if (platform.HasValue) Platforms.platform = platform.Value;
-		host.RunFrames(Host.SettleFrames);
+		while (Application.loadedLevelName != "MainMenu") host.RunFrames(1);
+		if (platform.HasValue && LevelSelect.Singleton != null) Platforms.platform = platform.Value;
 		Do("wait 3", "click startgame", "wait 1");
 		return Do("click dlcMenu", "wait 3", "look");
 	}
 
-	// Steps right through the list with the gamepad until the item is shown.
+	// Steps through the list with the gamepad until the item is shown.
 	string Select(string name)
 	{
-		for (int i = 0; i < 30 && Menu.nameText.text != name; i++) Do("axis JoystickMenuAxisX 1 0.05");
+		int target = Menu.dlcItemList.FindIndex(i => i.dlcName == name);
+		for (int i = 0; i < 30 && Menu.nameText.text != name; i++) Do("axis JoystickMenuAxisX " + (target < Menu.currentItemSelected ? -1 : 1) + " 0.05");
 		Assert.Equal(name, Menu.nameText.text);
 		return Do("wait 1", "look");
 	}
@@ -37,6 +36,7 @@ public class StoreTests : GameTest
 	}
 
 	static int Pref(string key) { return PlayerPrefs.GetInt(key); }
+	static string Buttons(string look) { return look.Split('\n').First(l => l.StartsWith("buttons:")); }
 
 	[Fact]
 	public void StoreOpensOverTheLevelSelectOnceSeenAndClosesBackToIt()
@@ -67,7 +67,7 @@ public class StoreTests : GameTest
 		string item = Select("Up Power-ups");
 		Assert.Contains("text: 10 boosted power-ups. / You have 0 left.", item);
 		Assert.Contains("text: FREE!", item);
-		Assert.Contains("dlcBuy", item);
+		Assert.Contains("dlcBuy", Buttons(item));
 		Assert.Contains("text: Dune Pack", Do("axis JoystickMenuAxisX -1 0.05", "axis JoystickMenuAxisX -1 0.05", "axis JoystickMenuAxisX -1 0.05", "wait 1", "look"));
 	}
 
@@ -81,7 +81,7 @@ public class StoreTests : GameTest
 		Assert.Equal(1, Pref("dlcZooTruckPurchased"));
 		Assert.Equal(1, Pref("carMaterialNumber"));
 		Assert.Contains("text: Owned", bought);
-		Assert.DoesNotContain("dlcBuy", bought);
+		Assert.DoesNotContain("dlcBuy", Buttons(bought));
 		PlayerPrefs.SetInt("carMaterialNumber", 0);
 		Do("click dlcBuy", "wait 1");
 		Assert.Equal(0, Pref("carMaterialNumber"));
@@ -94,13 +94,15 @@ public class StoreTests : GameTest
 		Buy("Jack Lumber Pack");
 		Assert.Equal(1, Pref("enabledDlcJackLumber"));
 		Assert.Equal(10, Pref("carMaterialNumber"));
-		Assert.Contains("dlcItemToggle", Do("look"));
+		Assert.Contains("dlcItemToggle", Buttons(Do("look")));
 		Do("click dlcItemToggle", "wait 1");
 		Assert.Equal(0, Pref("enabledDlcJackLumber"));
 		PlayerPrefs.SetInt("carMaterialNumber", 0);
 		Do("click dlcItemToggle", "wait 1");
 		Assert.Equal(1, Pref("enabledDlcJackLumber"));
 		Assert.Equal(10, Pref("carMaterialNumber"));
+		Do("key JoystickMenuSelect", "wait 1");
+		Assert.Equal(0, Pref("enabledDlcJackLumber"));
 	}
 
 	[Fact]
@@ -109,11 +111,11 @@ public class StoreTests : GameTest
 		PlayerPrefs.SetInt("dlcCharacters1Purchased", 1);
 		OpenStore();
 		Assert.Contains("text: Owned", Select("Critter Pack"));
-		// An item Steam sells (not free) is granted only when Steam owns it: the stand-in owns nothing.
-		DLCItem pack = Menu.dlcItemList[1];
+		// An item sold on Steam (not free) is granted only once Steam owns it: the stand-in owns nothing.
+		Select("Crater Pack");
+		DLCItem pack = Menu.dlcItemList[Menu.currentItemSelected];
 		pack.dlcPrice = "$0.99";
-		Menu.currentItemSelected = 1;
-		string shown = Do("wait 2", "click dlcBuy", "wait 1", "look");
+		string shown = Do("click dlcBuy", "wait 2", "look");
 		Assert.Contains("store page of app 200731", shown);
 		Assert.False(pack.dlcPurchased);
 		Assert.Equal(0, Pref("dlcLevPack2Purchased"));
@@ -170,7 +172,7 @@ public class StoreTests : GameTest
 		Assert.Equal(20, Pref("dlcNumUpPowerupsLeft"));
 		Assert.Contains("You have 20 left.", again);
 		Assert.Contains("text: Bought", again);
-		Assert.Contains("dlcBuy", again);
+		Assert.Contains("dlcBuy", Buttons(again));
 	}
 
 	[Fact]

@@ -66,14 +66,15 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The focused field is the one named by a click, else the first field drawn in the pass; it takes the typed text once.
+		// The focused field is the one named by a click, else the first enabled field drawn in the pass; it takes the typed
+		// text once.
 		internal static string Field(string text, bool multiline)
 		{
 			string name = nextName;
 			nextName = null;
 			if (name != null) drawnNames.Add(name);
-			bool focused = focusName != null ? name == focusName : fieldIndex == 0;
-			fieldIndex++;
+			bool focused = focusName != null ? name == focusName : enabled && fieldIndex == 0;
+			if (enabled) fieldIndex++;
 			if (focused) focusDrawn = true;
 			if (focused && enabled && !typedUsed)
 			{
