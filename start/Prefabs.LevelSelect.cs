@@ -117,6 +117,11 @@ public static partial class Prefabs
 			p.ratioText = ratio.GetComponent<TextMesh>();
 			p.bucketUnlockEmitter = Obj("BucketUnlockParticles", bottom, pos: new Vector3(-5f, 0f, 0f)).Add<ParticleEmitter>(e => e.emit = false);
 		});
+		GameObject everyplay = LsButton("toggleEveryplay", bottom, -4f, 0.9f, 1.4f, 0.5f, "Replays");
+		GameObject bubble = LsButton("toggleEveryplayBubble", bottom, -4f, 1.6f, 2f, 0.6f, null, "EveryplayBubble");
+		Renderer bubbleText = Obj("EveryplayBubbleText", bubble, pos: new Vector3(0f, 0f, -0.1f), text: "Record your runs!").renderer;
+		bubble.renderer.enabled = bubble.collider.enabled = bubbleText.enabled = false;
+		bubble.Add<EveryplayBubble>(b => b.textRenderer = bubbleText);
 		GameObject badge = Obj("SupporterBadge", bottom, pos: new Vector3(-0.8f, 0.9f, 0f), mesh: true);
 		badge.Add<SupporterBadge>(b => b.badgeRenderer = badge.renderer);
 
@@ -218,7 +223,14 @@ public static partial class Prefabs
 			s.medalAudio = new AudioClip[6];
 			s.steamLeaderboardDisplayPrefab = Prefab("LeaderboardDisplay");
 			s.achievementBoardDisplayPrefab = Prefab("AchievementDisplay");
+			s.everyplayButton = everyplay;
+			s.everyplayButtonMaterials = new[] { new Material(), new Material() };
 		});
+		GameObject ads = Obj("AdManager", root);
+		ads.Add<PlayHaven.PlayHavenManager>();
+		ads.Add<AdNetwork>();
+		ads.Add<AdManager>();
+		ads.Add<UnityAdsManager>();
 		return root;
 	}
 

@@ -55,7 +55,7 @@ public static partial class Scenes
 		car.Add<BoxCollider>(c => { c.center = new Vector3(0f, 0.9f, 0f); c.size = new Vector3(2f, 1.8f, 4.6f); });
 		Rigidbody carRb = car.Add<Rigidbody>(r => { r.mass = 100f; r.centerOfMass = new Vector3(0f, -1.2f, 0.3f); });
 		AudioSource engine = car.Add<AudioSource>(a => { a.clip = A<AudioClip>("engineLoop"); a.loop = true; a.volume = 0f; });
-		GameObject carPlane = Obj("carPlane", car, layer: Layers.carLayer, pos: new Vector3(0f, 1.2f, 0f), scale: new Vector3(2f, 2.4f, 4.6f), mesh: true);
+		Obj("carPlane", car, layer: Layers.carLayer, pos: new Vector3(0f, 1.2f, 0f), scale: new Vector3(2f, 2.4f, 4.6f), mesh: true);
 		GameObject cargo = Obj("cargoTrigger", car, layer: Layers.carLayer, pos: new Vector3(0f, 1.8f, -0.9f), box: new Vector3(2f, 2.4f, 2.6f), trigger: true);
 		cargo.Add<CargoTrigger>();
 		Obj("carFlip", car, layer: Layers.carLayer, pos: new Vector3(0f, 2.1f, 1.4f), box: new Vector3(1.8f, 0.4f, 1.6f), trigger: true).Add<CarFlip>(f => f.flipTimeOut = 3f);
@@ -113,7 +113,7 @@ public static partial class Scenes
 		all.Add<ImmigrantManager>(m => { m.immigrantSounds = all.GetComponent<ImmigrantSounds>(); m.animalSounds = all.GetComponent<AnimalSounds>(); });
 		Obj("SlowAllAudio").Add<SlowAllAudio>(s => s.jcar = jcar);
 
-		// The HUD: clock, progress bar, pause button, countdown, achievement banner and the two menus.
+		// The HUD: clock, progress bar, pause button, countdown, the baby-caught planes and the two menus.
 		GameObject hud = Obj("HUD");
 		Camera hudCam = Obj("HUDCamera", hud, pos: new Vector3(95f, 1f, 0f), rot: new Vector3(0f, 90f, 0f))
 			.Add<Camera>(c => c.cullingMask = (1 << HudLayer) | (1 << Layers.defaultLayer));
@@ -146,6 +146,7 @@ public static partial class Scenes
 			new[] { "Resume", "Restart", "Main Menu", "Level Select" }, out pauseAnchor);
 		ControllerGrid deathGrid = HudMenu("gameover", hud, -80f, "Game Over", new[] { "restart", "backtomenu", "backtolevelselect" },
 			new[] { "Restart", "Main Menu", "Level Select" }, out deathAnchor);
+		HudButton("reviewRecording", hud, new Vector3(100f, -81.7f, 0f), "View Replay").gameObject.Add<EveryplayMainMenuButton>(b => b.shouldDestroyIfEveryplayIsDisabled = true);
 		GameGUIController gui = hud.Add<GameGUIController>(g =>
 		{
 			g.cam = hudCam; g.cameraMoveAxes = new Int3(0, 1, 0); g.pauseButton = pause.gameObject;

@@ -17,6 +17,8 @@ public static partial class Scenes
 		Obj("ApplicationEx").Add<ApplicationEx>();
 		Obj("FadePlane", pos: new Vector3(0.5f, 0.5f, 0f)).Add<FadePlane>();
 		Obj("PersistentGameController").Add<PersistentGameController>();
+		Obj("ResearchManager").Add<ResearchManager>();
+		Obj("ScaleAllGUIElements").Add<ScaleAllGUIElements>(s => s.defaultResolution = new Vector2(1024f, 768f));
 		Obj("Steamworks").Add<Steamworks>();
 	}
 }

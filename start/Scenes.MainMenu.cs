@@ -33,6 +33,8 @@ public static partial class Scenes
 		GameObject reset = MenuButton("resetgame", start, 0f, 1f, "Reset Game");
 		GameObject quit = MenuButton("quit", start, 3f, 1f, "Quit");
 		GameObject story = MenuButton("story", start, 0f, -1f, "Story");
+		MenuButton("openEveryplayDash", start, 3f, -1f, "Replays").Add<EveryplayMainMenuButton>();
+		MenuButton("more_games", start, -3f, -1f, "More Games");
 		BackdropChooser backdrop = Obj("Backdrop", start, pos: new Vector3(0f, 1f, 5f), scale: new Vector3(20f, 14f, 1f), mesh: true).Add<BackdropChooser>();
 
 		Transform scrolling = Obj("ScrollingCredits", credits, pos: new Vector3(0f, -17f, 0f), text: "Credits\nGame design, code, art and music\nThanks for playing!").transform;

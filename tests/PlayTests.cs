@@ -54,12 +54,12 @@ public class PlayTests : GameTest
 		host.RunFrames(Host.SettleFrames);
 	}
 
-	// Holds W (or another key) until done holds, frame by frame, or the time is up.
+	// Holds W (or another key, or none) until done holds, frame by frame, or the time is up.
 	void DriveUntil(Func<bool> done, float seconds = 20f, KeyCode key = KeyCode.W)
 	{
-		Input.SetKey(key, true);
+		if (key != KeyCode.None) Input.SetKey(key, true);
 		for (int f = 0; f < seconds * 60f && !done(); f++) host.RunFrames(1);
-		Input.SetKey(key, false);
+		if (key != KeyCode.None) Input.SetKey(key, false);
 		host.RunFrames(1);
 	}
 
@@ -423,31 +423,5 @@ public class PlayTests : GameTest
 		Assert.Contains("text: 10 Fuzzy Catches - Achievement unlocked!", Do("look"));
 		Do("wait 4");
 		Assert.Contains("text: Wheelie achievement unlocked!", Do("look"));
-	}
-
-
-
-	[Fact]
-	public void DebugX()
-	{
-		FromMenu(1);
-		Do("wait 3.3");
-		DriveUntil(() => !GameController.singleton.gameEventsEnabled, 25f);
-		for (int i = 0; i < 25; i++)
-		{
-			Do("wait 1");
-			var g = GUIController.sharedInstance;
-			Console.WriteLine($"{i} ts={Time.timeScale} fdt={Time.fixedDeltaTime} input={g.InputEnabled} ls={g.LevelSelectInputEnabled} gen={g.GenericInputEnabled} dlg={g.GUIDialogsInputEnabled} screen={g.currentScreenName} ");
-		}
-		foreach (Button b in (Button[])Object.FindObjectsOfType(typeof(Button)))
-			if (b.action == "play")
-			{
-				Camera cam = GameObject.Find("/HUD/HUDCamera").camera;
-				Vector3 sp = cam.WorldToScreenPoint(b.collider.bounds.center);
-				RaycastHit hit;
-				bool any = Physics.Raycast(cam.ScreenPointToRay(sp), out hit);
-				Console.WriteLine("play at " + b.transform.position + " screen " + sp + " hit " + (any ? hit.collider.name + " " + hit.collider.transform.position + " layer " + hit.collider.gameObject.layer : "none") + " enabled=" + b.buttonEnabled + " active=" + b.gameObject.activeInHierarchy);
-			}
-		Console.WriteLine(Do("click play", "wait 3", "look"));
 	}
 }
