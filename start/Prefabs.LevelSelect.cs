@@ -42,6 +42,7 @@ public static partial class Prefabs
 		GameObject designer = Obj("Designer", top, pos: new Vector3(6f, 0.3f, 0f));
 		TextMesh designerHeader = LsText("DesignerHeader", designer, 0f, 0.3f);
 		TextMesh designerName = LsText("DesignerName", designer, 0f, -0.3f);
+		Obj("UserProfileIcon", designer, pos: new Vector3(-1.2f, 0f, 0f), scale: new Vector3(0.5f, 0.5f, 0.1f), mesh: true).Add<RotateUserProfile>();
 		LsButton("backtomenu", top, -6.5f, 0.5f, 1.4f, 0.6f, "Back");
 		LevelsTab gameTab = LsTab("GameLevels", top, -6f, "Levels");
 		LevelsTab myTab = LsTab("MyLevels", top, -4f, "My Levels");
@@ -74,9 +75,11 @@ public static partial class Prefabs
 		string[] socketNames = { "bronzeMedal", "silverMedal", "goldMedal", "visaCard", "smugglersRun", "tutorialMedal" };
 		var sockets = new Renderer[6];
 		var shadows = new Renderer[6];
+		// Medals are planes (x-z facing the camera) scaled 15 in a holder scaled 1/15, as LevelSelect's medal animation scales them.
+		GameObject holder = Obj("medals", trophy, scale: Vector3.one / 15f);
 		for (int i = 0; i < 6; i++)
 		{
-			GameObject socket = Obj(socketNames[i], trophy, pos: new Vector3(-3f + 1.2f * i, 0f, -0.1f), scale: new Vector3(1f, 1f, 0.1f), box: Vector3.one, mesh: true);
+			GameObject socket = Obj(socketNames[i], holder, pos: new Vector3(-45f + 18f * i, 0f, -1.5f), rot: new Vector3(-90f, 0f, 0f), scale: new Vector3(15f, 1.5f, 15f), box: Vector3.one, mesh: true);
 			if (i < 5) socket.Add<Button>(b => b.action = "medal:" + i);
 			sockets[i] = socket.renderer;
 			shadows[i] = Obj(socketNames[i] + "Shadow", trophy, pos: new Vector3(-3f + 1.2f * i, 0f, 0f), mesh: true).renderer;
@@ -135,7 +138,8 @@ public static partial class Prefabs
 			.Add<PortalTabSelectionIndicator>(p => { p.acceleration = 60f; p.damping = 8f; p.maxDistanceMagnitude = 10f; p.stopVelocityThreshold = 1f; p.stopDistanceThreshold = 0.05f; });
 		GameObject emptyMy = Obj("EmptyMyLevels", root, pos: new Vector3(-4f, 0.5f, 0f), text: "You have no levels yet", active: false);
 		GameObject emptySaved = Obj("EmptySavedLevels", root, pos: new Vector3(-4f, 0.5f, 0f), text: "No saved levels yet", active: false);
-		GameObject searchBg = Obj("SearchTabBackground", root, pos: new Vector3(-4f, 3.1f, 0.1f), scale: new Vector3(6f, 0.6f, 0.1f), mesh: true, active: false);
+		GameObject searchBg = Obj("SearchTabBackground", root, pos: new Vector3(-4f, 3.1f, 0.1f), scale: new Vector3(6f, 0.6f, 0.1f), mesh: true);
+		searchBg.Add<DeactivateOnAwake>();
 		Renderer noResults = Obj("NoResults", root, pos: new Vector3(-4f, 1f, 0f), text: "No levels found").renderer;
 
 		// The list: its camera, the bounds of its screen rectangle (smaller when portal buttons show), its row prefabs.
@@ -177,6 +181,9 @@ public static partial class Prefabs
 				},
 			};
 		});
+
+		// The immediate-mode list that iOS, BB10 and WP8 use instead (inert elsewhere: no settings match, input stays off).
+		Obj("LevelListGUI", root).Add<LevelListGUI>(l => { l.medalTextures = new Texture2D[7]; l.unlockFX = Prefab("LevelListUnlockFX"); l.settings = new[] { new LevelListGUI.LevelListGUISettings { platform = Platform.iOS, levelStyle = new GUIStyle(), selectedLevelStyle = new GUIStyle(), bucketStyle = new GUIStyle(), windowRect = new Rect(40f, 120f, 420f, 560f), smallerWindowRect = new Rect(40f, 170f, 420f, 510f), levelSize = new Vector2(400f, 50f), bucketSize = new Vector2(400f, 60f), scrollDemonstrationVelocity = 300f } }; });
 
 		root.Add<LevelSelect>(s =>
 		{

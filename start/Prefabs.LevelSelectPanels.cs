@@ -88,6 +88,7 @@ public static partial class Prefabs
 				Step(Section("Scroll the list to pick your next level.", -4f, 0.3f, HighlightType.RoundedRect, true),
 					Section("Medals unlock new groups of levels.", -5f, -3.8f, HighlightType.Circle, false)),
 			};
+		if (!portal) { root.Add<TutorialThumbs>(); Obj("Thumb", root, pos: new Vector3(-4f, 0.3f, -0.1f)).Add<TutorialThumb>(); }
 		if (portal) root.Add<LevelPortal_Tutorial>(t => { t.overlay = overlay; t.tutorialSteps = steps; t.owlbertParentT = owl.transform; t.owlbertRenderer = owl.renderer; t.owlbertAnimation = owl.Add<Animation>(); t.arrowRenderer = arrow.renderer; });
 		else root.Add<LevelSelect_Tutorial>(t => { t.overlay = overlay; t.tutorialSteps = steps; t.owlbertParentT = owl.transform; t.owlbertRenderer = owl.renderer; t.owlbertAnimation = owl.Add<Animation>(); t.arrowRenderer = arrow.renderer; });
 		return root;

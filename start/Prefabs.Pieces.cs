@@ -119,16 +119,16 @@ public static partial class Prefabs
 
 	static GameObject Obstacle(string name, string tag = "obstacle") { return Obj(name, tag: tag, layer: Layers.obstacleLayer); }
 
+	// The crate is a child of the placed piece: entering edit mode puts it back at its local zero.
 	[Prefab("TNT")]
 	static GameObject Tnt()
 	{
-		GameObject tnt = Obstacle("TNT");
-		tnt.Add<MeshFilter>();
-		tnt.Add<MeshRenderer>();
+		GameObject piece = Obstacle("TNT");
+		GameObject tnt = Obj("tnt", piece, layer: Layers.obstacleLayer, mesh: true);
 		tnt.Add<BoxCollider>(c => { c.center = new Vector3(0f, 0.5f, 0f); c.size = Vector3.one; });
 		tnt.Add<Rigidbody>(r => r.mass = 5f);
 		tnt.Add<TNT>(t => { t.explosionPrefab = Prefab("explosion"); t.impactForExplosion = 5f; t.explosionForce = 30000f; t.explosionRadius = 8f; });
-		return tnt;
+		return piece;
 	}
 
 	[Prefab("boulder")]

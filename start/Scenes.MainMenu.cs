@@ -32,9 +32,14 @@ public static partial class Scenes
 		GameObject music = MenuButton("musicToggle", start, -3f, 1f, "Music");
 		GameObject reset = MenuButton("resetgame", start, 0f, 1f, "Reset Game");
 		GameObject quit = MenuButton("quit", start, 3f, 1f, "Quit");
+		quit.Add<SnuggleChanges>(c => c.restrictPlatform = new[] { Platform.Steam, Platform.Steam16, Platform.AmazonSteam, Platform.GamersGate, Platform.DemoPack, Platform.MAC });
 		GameObject story = MenuButton("story", start, 0f, -1f, "Story");
 		MenuButton("openEveryplayDash", start, 3f, -1f, "Replays").Add<EveryplayMainMenuButton>();
 		MenuButton("more_games", start, -3f, -1f, "More Games");
+		Obj("STGameCenterManager").Add<STGameCenterManager>();
+		GameObject gameCenter = MenuButton("gameCenterToggle", start, -5.5f, -3f, null), gameCenterWord = Obj("gameCenterWord", start, pos: new Vector3(-5.5f, -2.4f, 0f), text: "Game Center");
+		GameObject volume = Obj("VolumeSliderWP8", start, pos: new Vector3(5.5f, -3f, 0f), scale: new Vector3(2f, 0.4f, 0.2f), box: Vector3.one, mesh: true);
+		Transform volumeKnob = Obj("Slider", volume, pos: new Vector3(0f, 0f, -0.1f), scale: new Vector3(0.125f, 1.5f, 1f), mesh: true).transform;
 		BackdropChooser backdrop = Obj("Backdrop", start, pos: new Vector3(0f, 1f, 5f), scale: new Vector3(20f, 14f, 1f), mesh: true).Add<BackdropChooser>();
 
 		Transform scrolling = Obj("ScrollingCredits", credits, pos: new Vector3(0f, -17f, 0f), text: "Credits\nGame design, code, art and music\nThanks for playing!").transform;
@@ -110,6 +115,9 @@ public static partial class Scenes
 			m.scrollingCredits = scrolling;
 			m.topHeightScrollingCredits = 12f;
 			m.MainMenuControllerGrid = grid;
+			m.gameCenterToggleRenderer = gameCenter.renderer;
+			m.gameCenterWord = gameCenterWord;
+			m.VolumeSliderWP8 = volume.Add<VolumeSlider>(v => { v.MainCamera = cam; v.Slider = volumeKnob; v.Size = 1f; });
 		});
 	}
 }

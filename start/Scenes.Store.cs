@@ -95,6 +95,7 @@ public static partial class Scenes
 			d.descText = Obj("DLCDescription", info, pos: new Vector3(0f, -0.5f, 0f), text: "").GetComponent<TextMesh>();
 			d.hangTagPrefab = Prefab("DLCHangTag");
 		});
+		store.Add<PurchaseManager>();
 		foreach (Renderer r in hidden.GetComponentsInChildren<Renderer>()) r.enabled = false;
 		return menu;
 	}

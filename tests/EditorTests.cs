@@ -30,6 +30,8 @@ public class EditorTests : GameTest
 	LevelObject Stored { get { return LocalStorage.Singleton.LoadLevels(LocalStorage.myLevelsFile)[0]; } }
 
 	static GameObject Piece(string name) { return GameObject.Find("/Level/" + name + "(Clone)"); }
+	// The TNT crate itself sits on a child of the placed piece.
+	static GameObject Crate { get { return GameObject.Find("/Level/TNT(Clone)/tnt"); } }
 	static GameObject Tile(int i) { return GameController.level.groundTiles[i]; }
 	static float[] TileZs { get { return GameController.level.groundTiles.Select(t => t.transform.localPosition.z).ToArray(); } }
 
@@ -162,7 +164,7 @@ public class EditorTests : GameTest
 		DragIn("slot0", new Vector3(0f, 2f, 50f));
 		Assert.Equal("TNT", Stored.Obstacles.Single().type);
 		Assert.InRange(level.Obstacles[0].pos.z, 49.5f, 50.5f);
-		Assert.True(Piece("TNT").rigidbody.isKinematic);
+		Assert.True(Crate.rigidbody.isKinematic);
 		Do("drag slot1 0 -10");
 		Assert.Single(Stored.Obstacles);
 		Assert.Null(Piece("JumpPlatform"));
@@ -211,7 +213,7 @@ public class EditorTests : GameTest
 		for (int i = 0; i < 60 && Object.FindObjectOfType(typeof(Baby)) == null; i++) Do("key W 0.1");
 		Assert.True(car.position.z > 40f);
 		Assert.NotNull(Object.FindObjectOfType(typeof(Baby)));
-		Assert.False(Piece("TNT").renderer.enabled);
+		Assert.False(Crate.renderer.enabled);
 		Assert.NotEqual("00:00:00", GameController.singleton.levelTimer.clockText.text);
 		Do("key Escape");
 		Assert.True(LevelEditor.singleton.enabled);
@@ -220,7 +222,7 @@ public class EditorTests : GameTest
 		Assert.Null(GameObject.Find("/GroundBoxColliders"));
 		Assert.Equal("00:00:00", GameController.singleton.levelTimer.clockText.text);
 		Assert.Null(Object.FindObjectOfType(typeof(Baby)));
-		Assert.True(Piece("TNT").renderer.enabled);
+		Assert.True(Crate.renderer.enabled);
 		Assert.Equal(new Vector3(0f, 0f, 30f), Piece("TNT").transform.localPosition);
 
 		Do("key Return", "click pause");

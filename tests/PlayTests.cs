@@ -213,7 +213,7 @@ public class PlayTests : GameTest
 		Transform sand = GameObject.Find("Level/Quicksand(Clone)/quicksandCollider").transform;
 		Transform platform = GameObject.Find("Level/JumpPlatform(Clone)/platform").transform;
 		Transform elevator = GameObject.Find("Level/Elevator(Clone)/elevator").transform;
-		GameObject tnt = GameObject.Find("Level/TNT(Clone)");
+		GameObject tnt = GameObject.Find("Level/TNT(Clone)/tnt");
 		Piston piston = (Piston)Object.FindObjectOfType(typeof(Piston));
 		float pistonY = piston.transform.position.y;
 

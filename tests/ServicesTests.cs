@@ -253,4 +253,21 @@ public class ServicesTests : GameTest
 		Assert.Contains("<level name=\"&quot;Level(1)&quot;\" />", bucket);
 		Assert.Equal(names.Length, bucket.Split("<level ").Length - 1);
 	}
+
+	[Fact]
+	public void TheMenuBackdropFollowsTheCharacterPackAndQuitIsForDesktopsOnly()
+	{
+		Boot("MainMenu");
+		Renderer backdrop = GameObject.Find("Backdrop").renderer;
+		Assert.StartsWith("standaloneSnuggle", backdrop.sharedMaterial.name);
+		PlayerPrefs.SetInt("enabledDlcCharactersBrony", 1);
+		backdrop.GetComponent<BackdropChooser>().Refresh();
+		Assert.StartsWith("standaloneBrony", backdrop.sharedMaterial.name);
+		Assert.Contains("text: Quit", Do("look"));
+
+		// On a phone the quit button removes itself.
+		Platforms.platform = Platform.iOS;
+		GameObject.Find("quit").GetComponent<SnuggleChanges>().ApplySnuggleChanges(true);
+		Assert.DoesNotContain("text: Quit", Do("wait 1", "look"));
+	}
 }
