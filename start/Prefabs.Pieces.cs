@@ -105,8 +105,18 @@ public static partial class Prefabs
 		return tile;
 	}
 
-	[Prefab("cactus"), Prefab("rock"), Prefab("tree"), Prefab("bush"), Prefab("crystal"), Prefab("moon_rock")]
+	[Prefab("cactus"), Prefab("rock"), Prefab("tree"), Prefab("bush"), Prefab("moon_rock")]
 	static GameObject Decoration(string name) { return Obj(name, tag: "decoration", mesh: true, scale: new Vector3(1f, 2f, 1f)); }
+
+	// The crystal's light flickers; its glow is kept on fast iOS devices only.
+	[Prefab("crystal")]
+	static GameObject Crystal()
+	{
+		GameObject c = Decoration("crystal");
+		Obj("crystalLight", c, mesh: true).Add<LightFlicker>();
+		Obj("crystalGlow", c, scale: new Vector3(2f, 1f, 0.1f), mesh: true).Add<RemoveOnSlow>();
+		return c;
+	}
 
 	// Marks where a baby is launched; seen in the level editor only.
 	[Prefab("babyMarker")]
@@ -183,6 +193,7 @@ public static partial class Prefabs
 		GameObject boards = Obj("fence", fence, pos: new Vector3(0f, 1f, 0f), scale: new Vector3(8f, 2f, 0.2f), mesh: true);
 		Animation anim = boards.Add<Animation>(a => a.clip = Art<AnimationClip>("smash"));
 		fence.Add<BorderTriggerAnimation>(b => { b.anim = anim; b.fence = true; });
+		fence.Add<BorderThemeManager>();
 		return fence;
 	}
 
@@ -210,6 +221,7 @@ public static partial class Prefabs
 		GameObject pickup = Obj(name, tag: "special", mesh: true, box: new Vector3(2.5f, 2.5f, 2.5f), trigger: true);
 		PowerupType type = name == "powerupRocket" ? PowerupType.rocket : name == "powerupCargoNet" ? PowerupType.cargoNetOnly : PowerupType.freezetime;
 		pickup.Add<Powerup>(p => p.type = type);
+		pickup.Add<RotateMe>(r => { r.y = true; r.speed = 90f; });
 		return pickup;
 	}
 
@@ -236,6 +248,18 @@ public static partial class Prefabs
 		return imm;
 	}
 
+	// The level theme's backdrop behind the level (seen from +x); it repeats its 80-long tiles along z under the camera.
+	[Prefab("background")]
+	static GameObject Background()
+	{
+		GameObject bg = Obj("background", pos: new Vector3(-30f, 10f, 0f));
+		bg.Add<RepeatingBackground>(r => r.backgroundPrefab = Prefab("backgroundTile"));
+		return bg;
+	}
+
+	[Prefab("backgroundTile")]
+	static GameObject BackgroundTile() { return Obj("backgroundTile", mesh: true, scale: new Vector3(1f, 40f, 80f)); }
+
 	[Prefab("babyIndicator"), Prefab("babyHUD")]
 	static GameObject HudMarker(string name) { return Obj(name, layer: Layers.hudLayer, mesh: true, scale: new Vector3(0.05f, 0.3f, 0.3f)); }
 
@@ -244,6 +268,7 @@ public static partial class Prefabs
 	{
 		GameObject plane = Obj("bonusPlane", tag: "bonusPlane", layer: Layers.hudLayer, pos: new Vector3(100f, 1.5f, 1.5f), mesh: true, scale: new Vector3(0.05f, 0.5f, 1.5f));
 		plane.Add<Animation>(a => a.clip = Art<AnimationClip>("babyCaught"));
+		plane.Add<SetRenderQueue>(q => q.queue = 4000);
 		return plane;
 	}
 

@@ -110,6 +110,7 @@ public static partial class Scenes
 		for (int i = 0; i < screams.Length; i++) screams[i] = A<AudioClip>("scream" + i);
 		all.Add<ImmigrantSounds>();
 		all.Add<AnimalSounds>(s => { s.screamClipsSnuggle = screams; s.babyScreamClipsSnuggle = new[] { A<AudioClip>("babyScream") }; });
+		all.Add<BronySounds>(s => { s.screamClips = screams; s.babyScreamClips = new[] { A<AudioClip>("babyScreamBrony") }; });
 		all.Add<ImmigrantManager>(m => { m.immigrantSounds = all.GetComponent<ImmigrantSounds>(); m.animalSounds = all.GetComponent<AnimalSounds>(); });
 		Obj("SlowAllAudio").Add<SlowAllAudio>(s => s.jcar = jcar);
 
@@ -197,7 +198,7 @@ public static partial class Scenes
 		string n = type.ToString();
 		return new LevelTheme
 		{
-			levelType = type, skyColor = sky, skyTexture = A<Texture2D>(n + " sky"), groundTexture = A<Texture2D>(n + " ground"), crustTexture = A<Texture2D>(n + " crust"),
+			levelType = type, backgroundPrefab = Prefab("background"), skyColor = sky, skyTexture = A<Texture2D>(n + " sky"), groundTexture = A<Texture2D>(n + " ground"), crustTexture = A<Texture2D>(n + " crust"),
 			skyTextureScale = Vector2.one, groundTextureScale = Vector2.one, crustTextureScale = Vector2.one
 		};
 	}
@@ -206,7 +207,7 @@ public static partial class Scenes
 	static void TutorialSigns()
 	{
 		GameObject tutorial = Obj("Tutorial");
-		GameObject pressSpace = Obj("pressSpace", tutorial, pos: new Vector3(0f, -100f, 0f), text: "Press Space Bar to continue...");
+		GameObject pressSpace = Obj("pressSpace", tutorial, pos: new Vector3(0f, -100f, 0f), text: "");
 		pressSpace.Add<PressSpace>(p => p.tm = pressSpace.GetComponent<TextMesh>());
 		tutorial.Add<TutorialEndGameHandler>();
 		tutorial.Add<TutorialImmigrants>(t => { t.bubble = Prefab("tutorialBubble"); t.pressSpace = pressSpace; });
@@ -224,6 +225,8 @@ public static partial class Scenes
 			GameObject bubble = Obj("bubble", sign, pos: new Vector3(0.2f, 0f, 0.2f), text: hints[i]);
 			string hint = hints[i];
 			TutorialBubble tb = bubble.Add<TutorialBubble>(b => { b.bubbleText = bubble.GetComponent<TextMesh>(); b.tutString = b.tutStringiOS = b.tutStringBM = hint; });
+			GameObject single = Obj("singleBubble", sign, pos: new Vector3(0f, 2f, 0.2f), mesh: true);
+			sign.Add<TutorialSingleBubble>(s => { s.myBubble = single; s.parentBubble = tb; });
 			sign.Add<TutorialTrigger>(t => { t.bubble = bubble; t.tutBubble = tb; t.pressSpace = pressSpace; });
 		}
 	}
