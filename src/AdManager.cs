@@ -36,11 +36,15 @@ public class AdManager : MonoBehaviour
 		if(playhavenManager == null) {
 			playhavenManager = GetComponent<PlayHaven.PlayHavenManager>();	
 		}
+		if(moreGamesRequester == null) {
+			moreGamesRequester = GetComponent<PlayHaven.PlayHavenContentRequester>();
+		}
     }
     
     //===MORE GAMES===
     public void ShowMoreGames()
     {
+		moreGamesRequester.Request();
     }
     
 	//===INTERSTITIAL===

@@ -225,6 +225,7 @@ public class GameController : MenuController
     {
         ToggleGameEventsAndPausing(!editModeEntered);
         SpawnUnderGroundDeco(!editModeEntered);
+        guiCtrl.GenericInputEnabled = true;
         if (editModeEntered)
         {
             TimeScaler.Resume();
@@ -232,7 +233,6 @@ public class GameController : MenuController
         }
         else
         {
-            guiCtrl.GenericInputEnabled = true;
             RecalculateDeathHeight();
             if (Options.MusicEnabled)
             {

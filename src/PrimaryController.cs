@@ -167,10 +167,6 @@ public class PrimaryController : MonoBehaviour
 	{
 		set
 		{
-			if (selectedLevel.Data == value)
-			{
-				return;
-			}
 			selectedLevel.Data = value;
 			if (selectedLevel.Status == LevelObject.StatusType.Submitted)
 			{

@@ -235,6 +235,7 @@ public static partial class Prefabs
 		});
 		GameObject ads = Obj("AdManager", root);
 		ads.Add<PlayHaven.PlayHavenManager>();
+		ads.Add<PlayHaven.PlayHavenContentRequester>(r => r.placement = "more_games");
 		ads.Add<AdNetwork>();
 		ads.Add<AdManager>();
 		ads.Add<UnityAdsManager>();

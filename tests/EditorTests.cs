@@ -236,6 +236,7 @@ public class EditorTests : GameTest
 		Assert.InRange(reached, 85f, 110f);
 		Assert.True(LevelEditor.singleton.enabled);
 		Assert.Equal(start, car.position);
+		Assert.Contains("dialog: submit", Do("click levelSettings", "look"));
 	}
 
 	[Fact]
@@ -258,14 +259,20 @@ public class EditorTests : GameTest
 	public void ClearLevelAfterTheConfirmResetsToTheTemplate()
 	{
 		LevelObject level = Open(TntAndCactus);
+		Do("click TNT(Clone)", "key LeftShift+D");
 		Assert.Contains("Clear Level", Do("click clearLevel", "look"));
 		Do("gui Cancel");
 		Assert.NotNull(Piece("TNT"));
+		Assert.Equal(2, Stored.Obstacles.Count);
 		Do("click clearLevel", "gui OK", "wait 0.1");
 		Assert.Null(Piece("TNT"));
-		Assert.Empty(Stored.Obstacles);
 		Assert.Empty(level.Decorations);
 		Assert.Equal(5, GameController.level.groundTiles.Count);
+
+		Boot();
+		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click edit", "wait 4");
+		Assert.Null(Piece("TNT"));
+		Assert.Empty(Stored.Obstacles);
 	}
 
 	// Rules underneath: tiles after a deleted or resized tile follow it; a tile is at least 2 long.

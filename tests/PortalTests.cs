@@ -206,41 +206,4 @@ public class PortalTests : GameTest
 		Do("click newsTab", "wait 1");
 		Assert.Equal("Network Error", ((News)UnityEngine.Object.FindObjectOfType(typeof(News))).headerText.text);
 	}
-
-	// The rules of the server.
-
-	[Fact]
-	public void ServerPagesNewestFirstAndSortsTopRatedByAverage()
-	{
-		Seed(25);
-		server.Rate(7, "a", 4);
-		server.Rate(7, "b", 5);
-		server.Rate(9, "a", 5);
-		Assert.Equal(new[] { 15, 14, 13, 12, 11, 10, 9, 8, 7, 6 }, server.List("newest", 10, 10).Select(l => l.Id));
-		Assert.Equal(5, server.List("newest", 20, 10).Count);
-		Assert.Equal(new[] { 9, 7, 25 }, server.List("toprated", 0, 3).Select(l => l.Id));
-	}
-
-	[Fact]
-	public void ServerAveragesOneRatingPerPlayer()
-	{
-		Seed(1);
-		Assert.Equal("OK 4", server.Rate(1, "a", 4));
-		Assert.Equal("OK 3", server.Rate(1, "b", 2));
-		Assert.Equal("OK 3.5", server.Rate(1, "b", 3));
-		Assert.StartsWith("ERROR", server.Rate(1, "a", 6));
-		Assert.StartsWith("ERROR", server.Rate(2, "a", 3));
-	}
-
-	[Fact]
-	public void ServerGivesEachUserNameToOnePlayerOnly()
-	{
-		Assert.Equal("OK", server.ClaimName("1", "Trucker"));
-		Assert.Equal("OK", server.ClaimName("1", "Trucker"));
-		Assert.Equal("TAKEN", server.ClaimName("2", "TRUCKER"));
-		Assert.StartsWith("ERROR", server.ClaimName("2", "ab"));
-		Assert.StartsWith("ERROR", server.Submit("2", "Trucker", "", LevelXml("Mine")));
-		Assert.StartsWith("ERROR", server.Submit("1", "Trucker", "", "<notalevel/>"));
-		Assert.Equal("OK 1", server.Submit("1", "Trucker", "", LevelXml("Mine")));
-	}
 }

@@ -177,10 +177,10 @@ public class ServicesTests : GameTest
 	}
 
 	[Fact]
-	public void MoreGamesDoesWhatTheAdManagerDoes()
+	public void MoreGamesRequestsThePromotionContent()
 	{
 		Boot("MainMenu");
-		string log = Logged(() => Assert.Contains("clicked more_games", Do("click more_games")));
+		string log = Logged(() => Assert.Contains("PlayHaven: content request more_games", Do("click more_games")));
 		Assert.DoesNotContain("Exception", log);
 		Assert.Contains("scene: MainMenu", Do("look"));
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the PlayHaven SDK (ads and promotions): the component types the game holds,
-// and the free-promotion callback slot. No content is requested.
+// the free-promotion callback slot, and a content request, which is printed and not sent.
 using UnityEngine;
 
 namespace PlayHaven
@@ -11,5 +11,11 @@ namespace PlayHaven
 
 	public class PlayHavenContentRequester : MonoBehaviour
 	{
+		public string placement;
+
+		public void Request()
+		{
+			System.Console.WriteLine("PlayHaven: content request " + placement);
+		}
 	}
 }
