@@ -233,7 +233,13 @@ public static partial class Prefabs
 		Obj("simplePlane", baby, layer: Layers.immigrantLayer, mesh: true);
 		baby.Add<Rigidbody>(r => r.mass = 0.5f);
 		TrailRenderer trail = Obj("rainbowTrail", baby).Add<TrailRenderer>(t => t.enabled = false);
-		baby.Add<Baby>(b => b.rainbowTrail = trail);
+		baby.Add<Baby>(b =>
+		{
+			b.rainbowTrail = trail;
+			b.babyMats = new[] { Art<Material>("baby0"), Art<Material>("baby1") };
+			b.snuggleMats = new[] { Art<Material>("snuggleBaby0"), Art<Material>("snuggleBaby1") };
+			b.bronyMats = new[] { Art<Material>("bronyBaby0"), Art<Material>("bronyBaby1") };
+		});
 		baby.Add<BabyIndicator>(i => i.babyIndicator = Prefab("babyIndicator"));
 		return baby;
 	}
