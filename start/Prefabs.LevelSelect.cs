@@ -48,6 +48,7 @@ public static partial class Prefabs
 		LevelsTab myTab = LsTab("MyLevels", top, -4f, "My Levels");
 		LevelsTab portalTab = LsTab("LevelPortal", top, -2f, "Community");
 		Obj("NEW!", top, pos: new Vector3(-1.2f, -0.7f, -0.1f), text: "NEW!").Add<LevelSelectNewIcon>();
+		LsButton("dlcMenu", top, 6.4f, -0.7f, 1.4f, 0.45f, "Store", "StoreButton");
 
 		// Next-medal and best-run panels; a click on the panel background shows the next medal again.
 		LsButton("selectNothing", center, 0f, 0f, 8f, 3.5f, null, "MedalInfoBackground").transform.localPosition = new Vector3(0f, 0f, 0.5f);
@@ -210,7 +211,8 @@ public static partial class Prefabs
 			s.levelNameText = levelName;
 			s.levelDescriptionText = levelDescription;
 			s.scrollerMoveCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-			s.offScreenPositions = new[] { new VectorTransformPair(new Vector3(0f, 6f, 0f), top.transform), new VectorTransformPair(new Vector3(0f, -6f, 0f), bottom.transform) };
+			s.offScreenPositions = new[] { new VectorTransformPair(new Vector3(0f, 6f, 0f), top.transform), new VectorTransformPair(new Vector3(0f, -6f, 0f), bottom.transform),
+				new VectorTransformPair(new Vector3(12f, 0f, 0f), center.transform), new VectorTransformPair(new Vector3(12f, 0f, 0f), trophy.transform), new VectorTransformPair(new Vector3(-12f, 0f, 0f), listBg.transform) };
 			s.playButtonGlowRenderer = glow.renderer;
 			s.playButtonGlowAnimation = glow.animation;
 			s.playLevelButton = playArt;
@@ -238,6 +240,8 @@ public static partial class Prefabs
 		ads.Add<AdNetwork>();
 		ads.Add<AdManager>();
 		ads.Add<UnityAdsManager>();
+		// On the HUD layer: the HUD camera shows it at the end of a level, the level's camera (and the editor's) never.
+		foreach (Transform part in root.GetComponentsInChildren<Transform>(true)) part.gameObject.layer = Layers.hudLayer;
 		return root;
 	}
 

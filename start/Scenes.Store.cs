@@ -2,8 +2,8 @@
 // pref key (level packs with the app ids that LevelSelect knows, unlock all levels, the power-up consumable, the
 // character sets with their toggles, the truck skins, the supporter packs), with mobile prices, descriptions, blank
 // icons, store ids and per-store flags (on Steam the menu itself makes every item free and drops the supporter packs).
-// Layout, local to the level-select screen anchor: the "Store" button by the level select's header; the menu lies 3.5 in
-// front of the level select (the camera sees x -5..5, y -2.75..4.75 there), hidden until it opens: fade plane, curtains,
+// Layout, local to the level-select screen anchor (the "Store" button is on the level select's header): the menu lies 3.5
+// in front of the level select (the camera sees x -5..5, y -2.75..4.75 there), hidden until it opens: fade plane, curtains,
 // pedestal, one item in view at a time (8 apart), its name and description, the price on a hang tag, and its buttons.
 // The buttons' colliders stay in the world while the menu is closed, so they sit where no level-select button is behind.
 using System.Collections.Generic;
@@ -59,7 +59,6 @@ public static partial class Scenes
 	// levelSelect: the screen anchor that the level select parents itself under.
 	static DLCMenu Store(GameObject levelSelect)
 	{
-		StoreButton("StoreButton", "dlcMenu", levelSelect, 6.4f, 4.6f, "Store");
 		// The achievement banner (over the level select, as in the game level): "unlock all levels" earns medal achievements.
 		GameObject banner = Obj("achievementBanner", levelSelect, pos: new Vector3(0f, 12f, 5f));
 		banner.Add<Achievement>(a => a.achievementText = Obj("achievementText", banner, text: "").GetComponent<TextMesh>());

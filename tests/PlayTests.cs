@@ -158,7 +158,7 @@ public class PlayTests : GameTest
 	public void BabyIsCaughtInSlowMotion()
 	{
 		Boot("GameLevel");
-		UnityEngine.Random.seed = 3;
+		UnityEngine.Random.seed = 1;
 		Do("wait 3.3");
 		DriveUntil(() => Object.FindObjectOfType(typeof(Baby)) != null);
 		float slowest = 1f;
@@ -259,6 +259,7 @@ public class PlayTests : GameTest
 		});
 		UnityEngine.Random.seed = 1;
 		Do("wait 3.3");
+		Assert.Contains("buttons: pause\n", Do("look"));
 		DriveUntil(() => !GameController.singleton.gameEventsEnabled, 25f);
 		int time = LevelTimer.singleton.CurrentTimeInMilliseconds, cargo = ImmigrantManager.Singleton.CaughtImmigrantCount;
 		LevelScore old = new LevelScore(before), best = new LevelScore(new LevelScore(GameController.levelObj, time, cargo));
@@ -277,7 +278,9 @@ public class PlayTests : GameTest
 		Assert.Contains("\"Score\": " + (before == "" ? time : 500), steam);
 		Assert.Equal(48 + merits >= 50, steam.Contains("medals50Achievement"));
 		Assert.Equal("", PlayerPrefs.GetString("gcAchievementDelayID"));
-		Assert.Contains("text: Take It Easy", Do("look"));
+		string seen = Do("look");
+		Assert.Contains("text: Take It Easy", seen);
+		Assert.Contains("dlcMenu, selectNothing", seen);
 	}
 
 	[Fact]

@@ -45,7 +45,7 @@ public class StoreTests : GameTest
 		Assert.Contains("text: NEW!", Do("wait 3", "click startgame", "wait 1", "look"));
 		string open = Do("click dlcMenu", "wait 3", "look");
 		Assert.Contains("text: Dune Pack", open);
-		Assert.Contains("buttons: dlcMenu, dlcBuy, dlcRestore, backtomenu", open);
+		Assert.Contains("buttons: dlcBuy, dlcRestore, backtomenu", open);
 		Assert.DoesNotContain("text: NEW!", open);
 		Assert.Equal(1, Pref("hasSeenDLCMenu2"));
 		Assert.False(LevelList.instance.InputEnabled);
