@@ -1,7 +1,7 @@
 // Scene "LevelEditorScene": the game level (GameLevel's table: truck, passengers, HUD, GameController...) plus the editor:
 // LevelEditor and LevelEditorCam (made first, so that their Start runs before GameController's, which initialises them
 // and enters edit mode), and on the HUD the palette (TabManager: 6 tabs along the top, 4 piece slots down the right
-// edge, outside the editor's GUI clip region), the clear-level box and the duplicate and level-settings buttons.
+// edge, outside the editor's GUI clip region), the clear-level box and the duplicate, level-settings and back buttons.
 using UnityEngine;
 using static Builder;
 
@@ -40,5 +40,6 @@ public static partial class Scenes
 		duplicate.Add<Button>(b => b.action = "duplicate");
 		editor.duplicateButtonCollider = duplicate.collider;
 		item("levelSettings", 0.94f, 0.18f, "Settings").Add<Button>(b => b.action = "levelSettings");
+		item("backToLevelSelect", 0.94f, 0.09f, "Back").Add<Button>(b => b.action = "backtolevelselect");
 	}
 }

@@ -69,6 +69,7 @@ public class EditorTests : GameTest
 		Assert.Contains("text: Ground", seen);
 		Assert.Contains("text: ground_flat", seen);
 		Assert.DoesNotContain("text: Ceiling", seen);
+		Assert.DoesNotContain("text: My Levels", seen);
 	}
 
 	[Fact]
@@ -93,8 +94,8 @@ public class EditorTests : GameTest
 		Assert.Equal(z, level.Decorations[0].pos.z, 2);
 		Assert.Equal(z, Stored.Decorations[0].pos.z, 2);
 
-		Boot();
-		Do("wait 3", "click startgame", "wait 1", "click MyLevels", "wait 1", "click edit", "wait 4");
+		Assert.Contains("screen: levelselect", Do("click backtolevelselect", "wait 3", "click MyLevels", "wait 1", "look"));
+		Do("click edit", "wait 4");
 		Assert.Equal(z, Piece("cactus").transform.localPosition.z, 2);
 	}
 
