@@ -45,13 +45,20 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
-	public void SiteButtonOpensItsAddressWithTheUrlDialog()
+	public void SiteButtonsOpenTheirAddressesWithTheUrlDialog()
 	{
 		Menu();
 		string shown = Do("click story", "look");
 		Assert.Contains("OpenURL: http://", shown);
 		Assert.Contains("dialog: url", shown);
 		Assert.DoesNotContain("dialog: url", Do("gui OK", "look"));
+		Do("click credits");
+		foreach (string site in new[] { "lorvevellabs", "lorvevellabsSupport", "lorvevellabs.com", "snuggletruck.com" })
+		{
+			string link = Do("click " + site, "look", "gui OK");
+			Assert.Contains("OpenURL: http://", link);
+			Assert.Contains("dialog: url", link);
+		}
 	}
 
 	[Fact]
