@@ -40,11 +40,13 @@ public static partial class Scenes
 		Obj("BoxVsMeshCollider").Add<BoxVsMeshCollider>(b => { b.rbVelocity = new Vector3(0f, -5f, 2f); b.colliders = new[] { boxes, meshes }; });
 	}
 
-	// The camera looks along -x at the terrain, which runs along +z; tiles are added ahead of its right edge.
+	// The camera looks along -x at the terrain, which runs along +z, and moves along it; tiles are added ahead of its right edge.
 	[Scene("CreateMesh")]
 	static void CreateMeshBench()
 	{
-		Obj("Main Camera", tag: "MainCamera", pos: new Vector3(30f, 0f, 0f), rot: new Vector3(0f, -90f, 0f)).Add<Camera>();
+		GameObject cam = Obj("Main Camera", tag: "MainCamera", pos: new Vector3(30f, 0f, 0f), rot: new Vector3(0f, -90f, 0f));
+		cam.Add<Camera>();
+		cam.Add<Rigidbody>(r => r.velocity = new Vector3(0f, 0f, 30f));
 		GameObject terrain = Obj("CreateMesh");
 		terrain.Add<Infinite>();
 		terrain.Add<CreateMesh>(c =>
@@ -88,6 +90,8 @@ public static partial class Scenes
 	{
 		Build("MainMenu");
 		Persistent();
+		// The project's folder of level XMLs that it writes into (Application.dataPath is the data folder here).
+		System.IO.Directory.CreateDirectory(Application.dataPath + "/Resources/Level XMLs");
 		Obj("MakeBucketFromServerLevels").Add<MakeBucketFromServerLevels>();
 	}
 }

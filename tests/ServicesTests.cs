@@ -82,10 +82,10 @@ public class ServicesTests : GameTest
 		Assert.True(terrainEnd() >= rightEdge());
 		int tiles = UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length;
 
-		cam.transform.position += new Vector3(0f, 0f, 1000f);
-		Do("wait 0.5");
+		Do("wait 10");
+		Assert.True(cam.transform.position.z > 250f);
 		Assert.True(terrainEnd() >= rightEdge());
-		Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length > tiles + 100);
+		Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(MeshCollider)).Length > tiles + 40);
 		Assert.NotNull(GameObject.Find("TerrainRock(Clone)"));
 	}
 
@@ -243,7 +243,6 @@ public class ServicesTests : GameTest
 		var names = (string[])typeof(MakeBucketFromServerLevels).GetField("levelNames", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 			.GetValue(new MakeBucketFromServerLevels());
 		Server(names);
-		Directory.CreateDirectory(Path.Combine(dataFolder, "Resources", "Level XMLs"));
 		Boot("MakeBucketFromServerLevels");
 		Do("wait " + (10 + 4 * names.Length));
 		foreach (string name in new[] { names[0], names[37], names[names.Length - 1] })
