@@ -44,10 +44,10 @@ public static partial class Scenes
 
 		Transform scrolling = Obj("ScrollingCredits", credits, pos: new Vector3(0f, -17f, 0f), text: "Credits\nGame design, code, art and music\nThanks for playing!").transform;
 		MenuButton("gotostart", credits, -5.5f, 5.5f, "Back");
-		MenuButton("lorvevellabs", credits, -4.5f, -4f, "Website");
+		MenuButton("lorvevellabs", credits, -4.5f, -4f, "Studio");
 		MenuButton("lorvevellabsSupport", credits, -1.5f, -4f, "Support");
-		MenuButton("lorvevellabs.com", credits, 1.5f, -4f, "lorvevellabs.com");
-		MenuButton("snuggletruck.com", credits, 4.5f, -4f, "snuggletruck.com");
+		MenuButton("lorvevellabs.com", credits, 1.5f, -4f, "Studio site");
+		MenuButton("snuggletruck.com", credits, 4.5f, -4f, "Game site");
 		Obj("LegalTimer", legal, pos: new Vector3(0f, 2f, 0f), text: "").Add<LegalTimer>();
 		MenuButton("gotostart", legal, -5.5f, 5.5f, "Back");
 
