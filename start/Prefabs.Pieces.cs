@@ -238,11 +238,13 @@ public static partial class Prefabs
 		return baby;
 	}
 
+	// DropShip lets it go at x=-3, behind the track: its body sits 3 in front of its pivot.
 	[Prefab("droppedImmigrant")]
 	static GameObject DroppedImmigrant()
 	{
 		GameObject imm = Obj("droppedImmigrant", layer: Layers.immigrantLayer, box: new Vector3(0.6f, 0.8f, 0.6f));
-		Obj("simplePlane", imm, layer: Layers.immigrantLayer, mesh: true);
+		imm.GetComponent<BoxCollider>().center = new Vector3(3f, 0f, 0f);
+		Obj("simplePlane", imm, layer: Layers.immigrantLayer, pos: new Vector3(3f, 0f, 0f), mesh: true);
 		imm.Add<Rigidbody>();
 		imm.Add<Immigrant>();
 		return imm;

@@ -99,14 +99,14 @@ public static partial class Scenes
 
 		// The passengers start in the truck's cargo area.
 		GameObject all = Obj("allImmigrants");
-		for (int i = 0; i < 6; i++)
+		for (int i = 0; i < 9; i++)
 		{
-			GameObject imm = Obj("immigrant" + i, all, layer: Layers.immigrantLayer, pos: new Vector3(i % 2 == 0 ? -0.5f : 0.5f, 3.1f, 3.5f + 0.7f * (i / 2)), box: new Vector3(0.6f, 0.6f, 0.6f));
+			GameObject imm = Obj("immigrant" + i, all, layer: Layers.immigrantLayer, pos: new Vector3(0.6f * (i % 3 - 1), 3.1f, 3.3f + 0.6f * (i / 3)), box: new Vector3(0.6f, 0.6f, 0.6f));
 			Obj("simplePlane", imm, layer: Layers.immigrantLayer, mesh: true);
 			imm.Add<Rigidbody>();
 			imm.Add<Immigrant>();
 		}
-		var screams = new AudioClip[6];
+		var screams = new AudioClip[9];
 		for (int i = 0; i < screams.Length; i++) screams[i] = A<AudioClip>("scream" + i);
 		all.Add<ImmigrantSounds>();
 		all.Add<AnimalSounds>(s => { s.screamClipsSnuggle = screams; s.babyScreamClipsSnuggle = new[] { A<AudioClip>("babyScream") }; });
@@ -185,9 +185,9 @@ public static partial class Scenes
 			b.babyPrefab = Prefab("Baby"); b.cargoTrigger = cargo.GetComponent<CargoTrigger>(); b.carRigidbody = carRb; b.babyLaunchPoint = launchPoint.transform;
 			b.babyLaunchVelocityRangeY = new Vector2(1f, 3f); b.babyLaunchVelocityRangeZ = new Vector2(0.5f, 1.5f); b.babyLaunchRotationRangeX = new Vector2(-5f, 5f);
 		});
-		Obj("DropShip", pos: new Vector3(-3f, 15f, 6f), mesh: true).Add<DropShip>(d =>
+		Obj("DropShip", pos: new Vector3(-3f, 15f, 18f), mesh: true).Add<DropShip>(d =>
 		{
-			d.cargos = new[] { Prefab("droppedImmigrant") }; d.parachutePrefab = Prefab("parachute"); d.velocityZRandomness = new Vector2(-1f, 1f);
+			d.cargos = new[] { Prefab("droppedImmigrant"), Prefab("TNT").transform.Find("tnt").gameObject }; d.parachutePrefab = Prefab("parachute"); d.velocityZRandomness = new Vector2(-1f, 1f);
 		});
 
 		if (GameController.levelObj != null && GameController.levelObj.Name == "Tutorial") TutorialSigns();

@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 public class PlayTests : GameTest
 {
-	// A flat forest level with one of each obstacle (and a row of pistons beside the track).
+	// A flat forest level with one of each obstacle.
 	const string Props = "<level name='Props' type='forest' fileversion='0.1' leaderboard=''><scoreparams><bronze time='80' cargo='1'/><silver time='60' cargo='2'/>"
 		+ "<gold time='40' cargo='3'/><visa cargo='6'/><smuggler time='30' cargo='3'/></scoreparams><babies/><tiles><tile type='startWithCollider' pos='0,0,0' zscale='1'/>"
 		+ "<tile type='ground_flat' pos='0,0,19.99' zscale='1'/><tile type='ground_flat' pos='0,0,39.98' zscale='1'/><tile type='ground_flat' pos='0,0,59.97' zscale='1'/>"
@@ -19,8 +19,7 @@ public class PlayTests : GameTest
 		+ "<tile type='EndFlag' pos='0,0,139.93' zscale='1'/></tiles><decorations/><obstacles>{1}</obstacles><specials>{2}</specials></level>";
 	const string Obstacles = "<obstacle type='TNT' pos='0,0,25' rot='0,0,0' scale='1,1,1'/><obstacle type='FenceBreak' pos='0,0,40' rot='0,0,0' scale='1,1,1'/>"
 		+ "<obstacle type='Quicksand' pos='0,0,55' rot='0,0,0' scale='1,1,1'/><obstacle type='JumpPlatform' pos='0,0,75' rot='0,0,0' scale='1,1,1'/>"
-		+ "<obstacle type='Elevator' pos='0,0,100' rot='0,0,0' scale='1,1,1'/><obstacle type='TeeterTotter' pos='0,0,120' rot='0,0,0' scale='1,1,1'/>"
-		+ "<obstacle type='PistonRow' pos='-8,4,60' rot='0,0,0' scale='1,1,1'/>";
+		+ "<obstacle type='Elevator' pos='0,0,100' rot='0,0,0' scale='1,1,1'/><obstacle type='TeeterTotter' pos='0,0,120' rot='0,0,0' scale='1,1,1'/>";
 
 	static LevelObject Level(string obstacles = "", string specials = "", float dip = 0f)
 	{
@@ -63,6 +62,13 @@ public class PlayTests : GameTest
 		host.RunFrames(1);
 	}
 
+	// Drives off until the drop ship lets its cargo go, then coasts while the parachute drifts back into the truck.
+	void CatchTheDrop()
+	{
+		DriveUntil(() => ((DropShip)Object.FindObjectOfType(typeof(DropShip))).dropped);
+		DriveUntil(() => ImmigrantManager.Singleton.CaughtImmigrants.Any(i => i.name.StartsWith("dropped")), 3f, KeyCode.None);
+	}
+
 	// Throws a passenger high out of the truck, so that it hits the ground hard.
 	static void Throw(Immigrant imm)
 	{
@@ -73,7 +79,7 @@ public class PlayTests : GameTest
 	[Fact]
 	public void LevelStartsWithThemeCountdownAndMarkers()
 	{
-		FromMenu(1);
+		FromMenu(1, () => UnityEngine.Random.seed = 1);
 		Assert.Equal("Take It Easy", GameController.levelObj.Name);
 		Do("key W 1");
 		Assert.False(GameInput.singleton.inputEnabled);
@@ -92,11 +98,12 @@ public class PlayTests : GameTest
 		Assert.Equal(-30f, GameController.singleton.deathHeight);
 		Assert.Contains(GameController.level.transform.Cast<Transform>(), t => t.name.StartsWith("dirtItem"));
 		Assert.Equal(2, GameObject.Find("/HUD/bottomHUD/progressBar").transform.Cast<Transform>().Count(t => t.name.Contains("baby")));
-		Assert.True(((DropShip)Object.FindObjectOfType(typeof(DropShip))).dropped);
 
 		float marker = GameObject.Find("/HUD/bottomHUD/truckMarker").transform.position.z;
 		DriveUntil(() => Object.FindObjectOfType(typeof(Baby)) != null);
 		Assert.True(Car.transform.position.z > 45f);
+		Assert.True(((DropShip)Object.FindObjectOfType(typeof(DropShip))).dropped);
+		Assert.Equal(60000f, GameObject.Find("tnt(Clone)").GetComponent<TNT>().explosionForce);
 		Assert.True(GameObject.Find("/HUD/bottomHUD/truckMarker").transform.position.z < marker - 1f);
 	}
 
@@ -130,24 +137,35 @@ public class PlayTests : GameTest
 	{
 		Boot("GameLevel");
 		UnityEngine.Random.seed = 1;
-		Do("wait 7");
+		Do("wait 3.3");
 		ImmigrantManager manager = ImmigrantManager.Singleton;
-		Assert.Equal(6, manager.CaughtImmigrantCount);
-		Assert.DoesNotContain(manager.AllImmigrants, i => i.name.StartsWith("dropped") && i.alive);
+		Assert.Equal(9, manager.CaughtImmigrantCount);
 
 		Immigrant first = GameObject.Find("/allImmigrants/immigrant0").GetComponent<Immigrant>();
 		Throw(first);
 		for (int i = 0; i < 40 && first.alive; i++) Do("wait 0.05");
 		Assert.False(first.alive);
 		Assert.True(Heard("scream0"));
-		Assert.Equal(5, manager.CaughtImmigrantCount);
-		Do("wait 2");
-		Assert.True(first == null);
+		Assert.Equal(8, manager.CaughtImmigrantCount);
 
-		foreach (Immigrant imm in manager.AllImmigrants) Throw(imm);
-		for (int i = 0; i < 40 && manager.AllImmigrants.Any(imm => imm.alive); i++) Do("wait 0.05");
-		Do("wait 0.2");
-		Assert.True(Time.timeScale < 1f);
+		CatchTheDrop();
+		Assert.Contains(manager.CaughtImmigrants, i => i.name.StartsWith("dropped"));
+		Assert.True(first == null);
+	}
+
+	// Mole Tunnel's pistons: driven under as they come down (once the drop ship's passenger has fallen beside the standing
+	// truck), they crush every passenger at once.
+	[Fact]
+	public void PistonsCrushAllPassengersAtOnce()
+	{
+		FromMenu(4, () => PlayerPrefs.SetInt("playerPoints", 7));
+		Assert.Equal("Mole Tunnel", GameController.levelObj.Name);
+		Transform piston = ((Piston)Object.FindObjectOfType(typeof(Piston))).transform;
+		Do("wait 7");
+		for (int i = 0; i < 100 && piston.position.y < 8.9f; i++) Do("wait 0.05");
+		DriveUntil(() => Time.timeScale < 1f, 5f);
+		Assert.DoesNotContain(ImmigrantManager.Singleton.AllImmigrants, i => i.alive);
+		Assert.Equal(1, PlayerPrefs.GetInt("massacreAchievement"));
 		Assert.StartsWith("immigrant", Camera.main.GetComponent<TruckCamera>().target.name);
 		Do("wait 3");
 		Assert.Equal("gameover", Screen);
@@ -168,7 +186,7 @@ public class PlayTests : GameTest
 			return ImmigrantManager.Singleton.CaughtImmigrants.Any(i => i is Baby);
 		}, 3f, KeyCode.None);
 		Assert.True(slowest < 0.9f);
-		Assert.Equal(7, ImmigrantManager.Singleton.CaughtImmigrantCount);
+		Assert.Equal(10, ImmigrantManager.Singleton.CaughtImmigrantCount);
 		Assert.Equal(1, PlayerPrefs.GetInt("fuzzyCatchAchievement"));
 		Assert.True(Heard("babyCatchSound"));
 		Assert.Contains(Object.FindObjectsOfType(typeof(Animation)).Cast<Animation>(), a => a.name.StartsWith("bonusPlane") && a.isPlaying);
@@ -214,12 +232,9 @@ public class PlayTests : GameTest
 		Transform platform = GameObject.Find("Level/JumpPlatform(Clone)/platform").transform;
 		Transform elevator = GameObject.Find("Level/Elevator(Clone)/elevator").transform;
 		GameObject tnt = GameObject.Find("Level/TNT(Clone)/tnt");
-		Piston piston = (Piston)Object.FindObjectOfType(typeof(Piston));
-		float pistonY = piston.transform.position.y;
 
 		DriveUntil(() => Car.transform.position.z > 20f);
 		Assert.Null(GameObject.Find("Level/startWithCollider(Clone)/startCollider"));
-		Assert.NotEqual(pistonY, piston.transform.position.y);
 
 		float speed = Car.rigidbody.velocity.z;
 		DriveUntil(() => tnt.collider.isTrigger, 2f);
@@ -249,7 +264,7 @@ public class PlayTests : GameTest
 
 	[Theory]
 	[InlineData("")]                // a first run is saved as it is
-	[InlineData("3%1%1%500%8%")]    // a better run on record stays
+	[InlineData("3%1%1%500%13%")]   // a better run on record stays
 	public void FinishingSavesTheBestRunAndSlidesInTheLevelSelect(string before)
 	{
 		FromMenu(1, () =>
@@ -257,8 +272,9 @@ public class PlayTests : GameTest
 			if (before != "") PlayerPrefs.SetString("_levelTake It Easy", before);
 			PlayerPrefs.SetInt("playerPoints", 48);
 		});
-		UnityEngine.Random.seed = 1;
+		UnityEngine.Random.seed = 10;
 		Do("wait 3.3");
+		CatchTheDrop();
 		DriveUntil(() => !GameController.singleton.gameEventsEnabled, 25f);
 		int time = LevelTimer.singleton.CurrentTimeInMilliseconds, cargo = ImmigrantManager.Singleton.CaughtImmigrantCount;
 		LevelScore old = new LevelScore(before), best = new LevelScore(new LevelScore(GameController.levelObj, time, cargo));
@@ -276,6 +292,7 @@ public class PlayTests : GameTest
 		string steam = File.ReadAllText(Path.Combine(dataFolder, "steam.json"));
 		Assert.Contains("\"Score\": " + (before == "" ? time : 500), steam);
 		Assert.Equal(48 + merits >= 50, steam.Contains("medals50Achievement"));
+		Assert.Equal(12, PlayerPrefs.GetInt("fuzzyRun"));
 		Assert.Equal("", PlayerPrefs.GetString("gcAchievementDelayID"));
 		Assert.Contains("text: Take It Easy", Do("look"));
 	}
