@@ -190,7 +190,7 @@ public static partial class Prefabs
 	{
 		GameObject fence = Obj("FenceBreak", tag: "obstacle", box: new Vector3(8f, 4f, 1f), trigger: true);
 		fence.GetComponent<BoxCollider>().center = new Vector3(0f, 2f, 0f);
-		GameObject boards = Obj("fence", fence, pos: new Vector3(0f, 1f, 0f), scale: new Vector3(8f, 2f, 0.2f), mesh: true);
+		GameObject boards = Obj("fence", fence, layer: Layers.noCollisionLayer, pos: new Vector3(0f, 1f, 0f), scale: new Vector3(8f, 2f, 0.2f), mesh: true, box: Vector3.one);
 		Animation anim = boards.Add<Animation>(a => a.clip = Art<AnimationClip>("smash"));
 		fence.Add<BorderTriggerAnimation>(b => { b.anim = anim; b.fence = true; });
 		fence.Add<BorderThemeManager>();
@@ -219,6 +219,7 @@ public static partial class Prefabs
 	static GameObject PowerupPickup(string name)
 	{
 		GameObject pickup = Obj(name, tag: "special", mesh: true, box: new Vector3(2.5f, 2.5f, 2.5f), trigger: true);
+		Obj("pick", pickup, layer: Layers.noCollisionLayer, box: new Vector3(2.5f, 2.5f, 2.5f));	// what the editor's clicks hit
 		PowerupType type = name == "powerupRocket" ? PowerupType.rocket : name == "powerupCargoNet" ? PowerupType.cargoNetOnly : PowerupType.freezetime;
 		pickup.Add<Powerup>(p => p.type = type);
 		pickup.Add<RotateMe>(r => { r.y = true; r.speed = 90f; });

@@ -74,12 +74,13 @@ public class EditorTests : GameTest
 	[Fact]
 	public void AClickSelectsAPieceAndAClickOnNothingDeselects()
 	{
-		Open(TntAndCactus);
+		Open(l => { TntAndCactus(l); l.Specials.Add(new SpecialInfo("powerupRocket", new Vector3(0f, 3f, 70f))); });
 		Assert.DoesNotContain("button: delete", Do("look"));
 		string selected = Do("click TNT(Clone)", "look");
 		Assert.Contains("button: delete", selected);
 		Assert.Contains("box: ", selected);
 		Assert.DoesNotContain("button: delete", Do("click " + At(500f, 100f), "look"));
+		Assert.Contains("button: delete", Do("click powerupRocket(Clone)", "look"));	// a pickup is only a trigger in play
 	}
 
 	[Fact]

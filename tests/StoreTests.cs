@@ -50,12 +50,16 @@ public class StoreTests : GameTest
 		Assert.Equal(1, Pref("hasSeenDLCMenu2"));
 		Assert.False(LevelList.instance.InputEnabled);
 		Assert.True(LevelSelect.Singleton.playlevelButtonColliderGO.collider.isTrigger);
+		Do("click play", "wait 2");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 		string closed = Do("click backtomenu", "wait 1", "look");
 		Assert.False(Menu.menuOpen);
 		Assert.DoesNotContain("Dune Pack", closed);
 		Assert.Contains("text: Learner's Permit", closed);
 		Assert.True(LevelList.instance.InputEnabled && GUIController.sharedInstance.InputEnabled);
 		Assert.False(LevelSelect.Singleton.playlevelButtonColliderGO.collider.isTrigger);
+		Do("click play", "wait 3");
+		Assert.Equal("GameLevel", Application.loadedLevelName);
 	}
 
 	[Fact]

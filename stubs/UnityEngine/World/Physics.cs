@@ -1,7 +1,8 @@
 // Stand-in for Unity's Physics, RaycastHit, Collision and ContactPoint (UnityEngine): not a simulation. Each physics step
 // moves the non-kinematic bodies (Rigidbody.Step) and sends OnTrigger*/OnCollision* Enter, Stay and Exit while the world
 // bounds of two enabled colliders (at least one on a Rigidbody) start, keep or stop overlapping. Raycasts test collider
-// bounds (triggers too, as in Unity 4), closest first, with layer masks. gravity is only stored.
+// bounds, closest first, with layer masks, and pass through triggers (the game blocks input by making colliders
+// triggers). gravity is only stored.
 using System;
 using System.Collections.Generic;
 
@@ -162,7 +163,7 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Shape s in Shapes())
 			{
-				if ((layerMask & (1 << s.col.gameObject.layer)) == 0) continue;
+				if (s.col.isTrigger || (layerMask & (1 << s.col.gameObject.layer)) == 0) continue;
 				float[] lo = { s.min.x, s.min.y, s.min.z }, hi = { s.max.x, s.max.y, s.max.z };
 				float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
 				int axis = -1;
