@@ -156,17 +156,13 @@ public class PortalTests : GameTest
 		Seed(0);
 		Menu();
 		Do("click MyLevels", "wait 1", "click NewLevel", "gui desertPreview", "wait 1", "click edit", "wait 3");
-		GameController.singleton.DoButtonAction("levelSettings");	// the editor's Settings button
-		Assert.Contains("dialog: submit", Do("look"));
+		Assert.Contains("dialog: submit", Do("click levelSettings", "wait 1", "look"));
 		Do("gui nameField", "type " + new string('\b', 8) + "Dune Run", "gui Submit Level");
 		Assert.Contains("dialog: username", Do("look"));
-		Portal.TryChooseUsername("builder");	// what typing the name and Save do
-		string taken = Do("wait 0.5", "look");
+		string taken = Do("type builder", "gui Save", "wait 0.5", "look");
 		Assert.Contains("label: The username builder is already taken. Please choose another one.", taken);
 		Assert.Contains("dialog: username", taken);
-		Do("gui OK");
-		Portal.TryChooseUsername("Dunester");
-		string done = Do("wait 0.5", "look");
+		string done = Do("gui OK", "type " + new string('\b', 7) + "Dunester", "gui Save", "wait 0.5", "look");
 		Assert.DoesNotContain("dialog: username", done);
 		Assert.DoesNotContain("dialog: submit", done);
 		Assert.Contains("dialog: modal", done);

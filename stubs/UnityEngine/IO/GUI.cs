@@ -67,7 +67,7 @@ namespace UnityEngine
 		}
 
 		// The focused field is the one named by a click, else the first enabled field drawn in the pass; it takes the typed
-		// text once.
+		// text once. A named field drawn disabled loses the focus.
 		internal static string Field(string text, bool multiline)
 		{
 			string name = nextName;
@@ -75,7 +75,7 @@ namespace UnityEngine
 			if (name != null) drawnNames.Add(name);
 			bool focused = focusName != null ? name == focusName : enabled && fieldIndex == 0;
 			if (enabled) fieldIndex++;
-			if (focused) focusDrawn = true;
+			if (focused && enabled) focusDrawn = true;
 			if (focused && enabled && !typedUsed)
 			{
 				typedUsed = true;
