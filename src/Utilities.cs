@@ -86,14 +86,14 @@ public static class Utilities
 		return b;
 	}
 	
-	// The screen rectangle, in GUI coordinates (y from the top), that covers the bounds' y/z face
-	// (the levels run along z and up y; the cameras look across x).
+	// The screen rectangle, in GUI coordinates (y from the top), that covers the bounds' corners
+	// (the levels run along z and up y, seen across x; the menus face the camera along z).
 	public static Rect BoundsYZToScreenRect(Bounds b, Camera cam)
 	{
 		float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < 8; i++)
 		{
-			Vector3 corner = b.center + new Vector3(0f, (i & 1) == 0 ? -b.extents.y : b.extents.y, (i & 2) == 0 ? -b.extents.z : b.extents.z);
+			Vector3 corner = b.center + new Vector3((i & 4) == 0 ? -b.extents.x : b.extents.x, (i & 1) == 0 ? -b.extents.y : b.extents.y, (i & 2) == 0 ? -b.extents.z : b.extents.z);
 			Vector3 p = cam.WorldToScreenPoint(corner);
 			minX = Mathf.Min(minX, p.x);
 			maxX = Mathf.Max(maxX, p.x);

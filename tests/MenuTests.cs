@@ -300,6 +300,8 @@ public class MenuTests : GameTest
 		var rows = ((LevelItem[])Object.FindObjectsOfType(typeof(LevelItem))).Where(i => i.Visible && i.medalRenderer.enabled);
 		Assert.Equal(new[] { "Pinecone Pass" }, rows.Select(i => i.levelObject.Name));
 		Assert.Equal("medalMaterials", rows.First().medalRenderer.sharedMaterial.name);
+		Do("click 0:0", "click 1:0/medal");	// the row's icons are on the list camera's screen
+		Assert.Equal("Pinecone Pass", Header);
 	}
 
 	[Fact]
