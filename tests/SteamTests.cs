@@ -166,9 +166,8 @@ public class SteamTests : GameTest
 		Boot("GameLevel");
 		Do("wait 4", "key W 1");
 		Assert.Contains("screen: game", Do("look"));
-		Steamworks.SteamInterface.Friends.ActivateGameOverlayToWebPage("http://example.com/");	// the player opens the overlay
-		Do("wait 0.5");
-		Assert.Contains("screen: pause", Do("look"));
+		Assert.Contains("[Steam overlay]", Do("key LeftShift+Tab"));
+		Assert.Contains("screen: pause", Do("wait 0.5", "look"));
 		Assert.Equal(0f, Time.timeScale);
 	}
 

@@ -40,7 +40,7 @@ namespace ManagedSteam
 			OpenOverlay("store page of app " + appID.AsUInt64 + " (" + flag + ")");
 		}
 
-		void OpenOverlay(string page)
+		internal void OpenOverlay(string page)
 		{
 			Console.WriteLine("[Steam overlay] " + page);
 			steam.Post(delegate

@@ -1,6 +1,7 @@
 // Stand-in for the Steam wrapper (ManagedSteam): the Steam interface with its Apps, Friends, Stats and
 // User parts. Calls that Steam answers later queue their results, and Update (called once a frame)
-// raises them, so a result always arrives on a later update than its call.
+// raises them, so a result always arrives on a later update than its call. Shift+Tab opens the overlay,
+// as the Steam client's hotkey does.
 using System;
 using System.Collections.Generic;
 
@@ -40,6 +41,10 @@ namespace ManagedSteam
 			foreach (Action raise in due)
 			{
 				raise();
+			}
+			if ((UnityEngine.Input.GetKey(UnityEngine.KeyCode.LeftShift) || UnityEngine.Input.GetKey(UnityEngine.KeyCode.RightShift)) && UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Tab))
+			{
+				Friends.OpenOverlay("home");
 			}
 		}
 
