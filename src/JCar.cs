@@ -3,7 +3,7 @@
  * list (wheels[0] is the front wheel, wheels[1] the back one) and starts the engine loop. The
  * subclass calls HandleMotor once per physics step; each call raycasts down from every wheel
  * against the colliders, lets the ground hold the body up (the car carries its own weight, so it
- * falls with Physics.gravity when nothing is under it), pushes the body along its forward axis
+ * falls with Physics.gravity when nothing is under it; a wheel presses on a body it stands on), pushes the body along its forward axis
  * while a wheel touches, updates MotorRPM from the forward speed and the gear, and sets the engine
  * pitch from the RPM while carControlsAudioPitch is on. Nothing here runs from Start, Update or
  * FixedUpdate, which the subclass declares for itself.
@@ -149,6 +149,11 @@ public class JCar : MonoBehaviour
 			if (needed > v.y)
 			{
 				w.hitForce = carBody.mass * (needed - v.y) / dt;
+			}
+			if (hit.rigidbody != null)
+			{
+				// the wheel presses on the body it stands on
+				hit.rigidbody.AddForceAtPosition(-up * w.hitForce, hit.point);
 			}
 			greatestWheelHitForce = Mathf.Max(greatestWheelHitForce, w.hitForce);
 			support = Mathf.Max(support, needed);

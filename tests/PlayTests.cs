@@ -247,6 +247,15 @@ public class PlayTests : GameTest
 		Assert.True(elevator.position.y > 5.5f);
 	}
 
+	[Fact]
+	public void TheSeeSawTipsOnceTheTruckIsPastItsHinge()
+	{
+		Play(Level("<obstacle type='TeeterTotter' pos='0,0,40' rot='0,0,0' scale='1,1,1'/>"));
+		Transform board = GameObject.Find("Level/TeeterTotter(Clone)/cubeTOP").transform;
+		Do("wait 3.3", "key W 1", "wait 5");
+		Assert.InRange(board.localEulerAngles.x, 0f, 10f);	// from its near end down (353) onto its far one
+	}
+
 	[Theory]
 	[InlineData("")]                // a first run is saved as it is
 	[InlineData("3%1%1%500%8%")]    // a better run on record stays

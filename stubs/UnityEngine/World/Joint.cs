@@ -1,5 +1,5 @@
 // Stand-in for Unity's Joint and HingeJoint (UnityEngine): data holders (no constraint is solved; the physics stand-in
-// keeps a jointed body in place).
+// keeps a jointed body in place and turns it only about its hinge, Rigidbody.cs).
 namespace UnityEngine
 {
 	[RequireComponent(typeof(Rigidbody))]

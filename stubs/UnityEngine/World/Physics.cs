@@ -83,7 +83,7 @@ namespace UnityEngine
 		static void Step(float dt)
 		{
 			foreach (Rigidbody rb in (Rigidbody[])Object.FindObjectsOfType(typeof(Rigidbody)))
-				if (!rb.isKinematic) rb.Step(dt, rb.GetComponent<Joint>() != null);
+				if (!rb.isKinematic) rb.Step(dt, rb.GetComponent<Joint>());
 
 			List<Shape> shapes = Shapes();
 			var live = new HashSet<Collider>(ReferenceEqualityComparer.Instance);
@@ -107,6 +107,14 @@ namespace UnityEngine
 			foreach (var kv in touching)
 				if (!now.ContainsKey(kv.Key) && live.Contains(kv.Value.a) && live.Contains(kv.Value.b)) Send(kv.Value, "Exit");
 			touching = now;
+		}
+
+		// Whether the collider's box touches a solid collider without a body (the ground).
+		internal static bool OnGround(Collider c)
+		{
+			foreach (Shape s in Shapes())
+				if (s.body == null && !s.col.isTrigger && s.col.bounds.Intersects(c.bounds)) return true;
+			return false;
 		}
 
 		static void Send(Pair p, string phase)

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Rigidbody and ForceMode (UnityEngine): no simulation; forces change the velocities (force*dt/mass
 // and the other ForceModes, torque likewise without an inertia tensor), and each physics step (Physics.cs) moves a
-// non-kinematic body by its velocity, with Unity's drag; no gravity pull, no collision response.
+// non-kinematic body by its velocity, with Unity's drag; no gravity pull, no collision response. A jointed body stays in
+// place and only turns about its hinge (the joint's axis through its anchor), and not further down into the ground.
 using System;
 
 namespace UnityEngine
@@ -55,14 +56,28 @@ namespace UnityEngine
 			AddForce(dir * (explosionForce * scale / m), mode);
 		}
 
-		internal void Step(float dt, bool jointed)
+		internal void Step(float dt, Joint joint)
 		{
 			velocity = velocity * Math.Clamp(1f - dt * drag, 0f, 1f);
 			angularVelocity = angularVelocity * Math.Clamp(1f - dt * angularDrag, 0f, 1f);
 			float w = angularVelocity.magnitude;
 			if (w > maxAngularVelocity) { angularVelocity = angularVelocity * (maxAngularVelocity / w); w = maxAngularVelocity; }
-			if (!jointed) transform.position = transform.position + velocity * dt;
-			if (w > 0f) transform.rotation = Quaternion.Euler(angularVelocity * (dt * 57.29578f)) * transform.rotation;
+			if (joint == null) transform.position = transform.position + velocity * dt;
+			else velocity = Vector3.zero;
+			if (w > 0f && joint == null) transform.rotation = Quaternion.Euler(angularVelocity * (dt * 57.29578f)) * transform.rotation;
+			else if (w > 0f) Turn(joint, dt);
+		}
+
+		// Turns about the hinge; a turn that would take the collider's box lower into a collider without a body is undone.
+		void Turn(Joint joint, float dt)
+		{
+			Vector3 axis = transform.TransformDirection(joint.axis).normalized, pivot = transform.TransformPoint(joint.anchor), from = transform.position;
+			angularVelocity = axis * Vector3.Dot(angularVelocity, axis);
+			Quaternion was = transform.rotation, turn = Quaternion.AngleAxis(Vector3.Dot(angularVelocity, axis) * dt * 57.29578f, axis);
+			float low = collider.bounds.min.y;
+			transform.rotation = turn * was;
+			transform.position = pivot + turn * (from - pivot);
+			if (collider.bounds.min.y < low && Physics.OnGround(collider)) { transform.rotation = was; transform.position = from; angularVelocity = Vector3.zero; }
 		}
 	}
 }
