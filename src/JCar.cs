@@ -188,6 +188,11 @@ public class JCar : MonoBehaviour
 			{
 				v.y = Mathf.Max(v.y, Mathf.Min((rayLift + bodyClearance - bodyHit.distance) / dt, maxPushOutSpeed));
 				spin *= 0.9f;
+				// Resting on its nose or tail, it topples the way its centre of mass leans past that end.
+				if (Mathf.Abs(carT.forward.y) > Mathf.Abs(up.y))
+				{
+					spin.x -= 1.5f * Physics.gravity.y / wheelBase * Mathf.Sign(carT.forward.y) * carT.forward.z * dt;
+				}
 			}
 		}
 		carBody.angularVelocity = spin;

@@ -331,6 +331,16 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void ATruckLeftOnItsTailTopplesAndTheRunEnds()
+	{
+		Boot("GameLevel");
+		Do("wait 3.3");
+		Car.transform.rotation = Quaternion.Euler(-105f, 0f, 0f);	// a crash left it on its tail, leaning back
+		Do("wait 8");
+		Assert.Equal("gameover", Screen);
+	}
+
+	[Fact]
 	public void TutorialHintsPauseTheGameAndFinishingGivesItsPoint()
 	{
 		FromMenu(0);
