@@ -3,7 +3,7 @@
  * list (wheels[0] is the front wheel, wheels[1] the back one) and starts the engine loop. The
  * subclass calls HandleMotor once per physics step; each call raycasts down from every wheel
  * against the colliders, lets the ground hold the body up (the car carries its own weight, so it
- * falls with Physics.gravity when nothing is under it), pushes the body along its forward axis
+ * falls with Physics.gravity when nothing is under it; a wheel presses on a body it stands on), pushes the body along its forward axis
  * while a wheel touches, updates MotorRPM from the forward speed and the gear, and sets the engine
  * pitch from the RPM while carControlsAudioPitch is on. Nothing here runs from Start, Update or
  * FixedUpdate, which the subclass declares for itself.
@@ -150,6 +150,11 @@ public class JCar : MonoBehaviour
 			{
 				w.hitForce = carBody.mass * (needed - v.y) / dt;
 			}
+			if (hit.rigidbody != null)
+			{
+				// the wheel presses on the body it stands on
+				hit.rigidbody.AddForceAtPosition(-up * w.hitForce, hit.point);
+			}
 			greatestWheelHitForce = Mathf.Max(greatestWheelHitForce, w.hitForce);
 			support = Mathf.Max(support, needed);
 		}
@@ -183,6 +188,11 @@ public class JCar : MonoBehaviour
 			{
 				v.y = Mathf.Max(v.y, Mathf.Min((rayLift + bodyClearance - bodyHit.distance) / dt, maxPushOutSpeed));
 				spin *= 0.9f;
+				// Resting on its nose or tail, it topples the way its centre of mass leans past that end.
+				if (Mathf.Abs(carT.forward.y) > Mathf.Abs(up.y))
+				{
+					spin.x -= 1.5f * Physics.gravity.y / wheelBase * Mathf.Sign(carT.forward.y) * carT.forward.z * dt;
+				}
 			}
 		}
 		carBody.angularVelocity = spin;

@@ -262,6 +262,15 @@ public class PlayTests : GameTest
 		Assert.True(elevator.position.y > 5.5f);
 	}
 
+	[Fact]
+	public void TheSeeSawTipsOnceTheTruckIsPastItsHinge()
+	{
+		Play(Level("<obstacle type='TeeterTotter' pos='0,0,40' rot='0,0,0' scale='1,1,1'/>"));
+		Transform board = GameObject.Find("Level/TeeterTotter(Clone)/cubeTOP").transform;
+		Do("wait 3.3", "key W 1", "wait 5");
+		Assert.InRange(board.localEulerAngles.x, 0f, 10f);	// from its near end down (353) onto its far one
+	}
+
 	[Theory]
 	[InlineData("")]                // a first run is saved as it is
 	[InlineData("3%1%1%500%13%")]   // a better run on record stays
@@ -339,6 +348,16 @@ public class PlayTests : GameTest
 		Assert.Contains("buttons: restart, backtomenu, backtolevelselect", Do("look"));
 		Do("click restart", "wait 1");
 		Assert.Equal("game", Screen);
+	}
+
+	[Fact]
+	public void ATruckLeftOnItsTailTopplesAndTheRunEnds()
+	{
+		Boot("GameLevel");
+		Do("wait 3.3");
+		Car.transform.rotation = Quaternion.Euler(-105f, 0f, 0f);	// a crash left it on its tail, leaning back
+		Do("wait 8");
+		Assert.Equal("gameover", Screen);
 	}
 
 	[Fact]
