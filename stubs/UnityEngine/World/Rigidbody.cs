@@ -62,18 +62,23 @@ namespace UnityEngine
 			angularVelocity = angularVelocity * Math.Clamp(1f - dt * angularDrag, 0f, 1f);
 			float w = angularVelocity.magnitude;
 			if (w > maxAngularVelocity) { angularVelocity = angularVelocity * (maxAngularVelocity / w); w = maxAngularVelocity; }
-			if (joint == null) transform.position = transform.position + velocity * dt;
-			else velocity = Vector3.zero;
-			if (w > 0f && joint == null) transform.rotation = Quaternion.Euler(angularVelocity * (dt * 57.29578f)) * transform.rotation;
-			else if (w > 0f) Turn(joint, dt);
+			if (joint != null)
+			{
+				velocity = Vector3.zero;
+				if (w > 0f) Turn(joint, dt);
+				return;
+			}
+			transform.position = transform.position + velocity * dt;
+			if (w > 0f) transform.rotation = Quaternion.Euler(angularVelocity * (dt * 57.29578f)) * transform.rotation;
 		}
 
 		// Turns about the hinge; a turn that would take the collider's box lower into a collider without a body is undone.
 		void Turn(Joint joint, float dt)
 		{
 			Vector3 axis = transform.TransformDirection(joint.axis).normalized, pivot = transform.TransformPoint(joint.anchor), from = transform.position;
-			angularVelocity = axis * Vector3.Dot(angularVelocity, axis);
-			Quaternion was = transform.rotation, turn = Quaternion.AngleAxis(Vector3.Dot(angularVelocity, axis) * dt * 57.29578f, axis);
+			float speed = Vector3.Dot(angularVelocity, axis);
+			angularVelocity = axis * speed;
+			Quaternion was = transform.rotation, turn = Quaternion.AngleAxis(speed * dt * 57.29578f, axis);
 			float low = collider.bounds.min.y;
 			transform.rotation = turn * was;
 			transform.position = pivot + turn * (from - pivot);
