@@ -1,4 +1,4 @@
-// Base of the tests: one at a time, each with a fresh data folder and a fresh world booted through the host.
+// Base of the tests: one at a time, each with a fresh data folder, a fresh world booted through the host and the same random numbers.
 using System;
 using System.IO;
 using UnityEngine;
@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(dataFolder);
 		Engine.DataFolder = dataFolder;
 		Engine.Reset();
+		UnityEngine.Random.seed = 0;
 	}
 
 	// Boots a scene (scene 0 by default) and lets it settle.
