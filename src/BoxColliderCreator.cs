@@ -232,7 +232,7 @@ public class BoxColliderCreator : MonoBehaviour
         //--iterate through tris, creating BoxCollider at the center of each set of four
         for (int i = 0; i < positionsArray.Length; i++)
         {
-            if (i % 2 == 0 && i < (positionsArray.Length - 2))
+            if (i % 2 == 0 && i < (positionsArray.Length - 3))
             {
                 //create new game object with box collider
                 Vector3 center = FindCenter(i, positionsArray);
@@ -264,7 +264,7 @@ public class BoxColliderCreator : MonoBehaviour
 	        //--iterate through tris, creating BoxCollider at the center of each set of four
 	        for (int i = 0; i < ceilingPositionsArray.Length; i++)
 	        {
-	            if (i % 2 == 0 && i < (ceilingPositionsArray.Length - 2))
+	            if (i % 2 == 0 && i < (ceilingPositionsArray.Length - 3))
 	            {
 	                //create new game object with box collider
 	                Vector3 center = FindCenter(i, ceilingPositionsArray);
@@ -339,7 +339,7 @@ public class BoxColliderCreator : MonoBehaviour
         //--check all created BoxColliders are larger than 3cm, destroy them and remove from the list if they are not
         //--(as of 10.08.2012 I do not actually know why these short cols are created, it has something to do with the way the .blend 
         //--model files are stored and the unity import process, I may be able to optimize the file format but for now this will do)
-        for (int i = 0; i < colliderList.Count - 1; i++)
+        for (int i = colliderList.Count - 1; i >= 0; i--)
         {
             BoxCollider boxCol = colliderList[i];
             if (boxCol.size.z < 0.03f)
@@ -381,6 +381,7 @@ public class BoxColliderCreator : MonoBehaviour
                 colliderList.Remove(boxColB);
                 Destroy(boxColA.gameObject);
                 Destroy(boxColB.gameObject);
+                i--;
             }
         }
 
@@ -390,7 +391,7 @@ public class BoxColliderCreator : MonoBehaviour
 		    //--check all created BoxColliders are larger than 3cm, destroy them and remove from the list if they are not
 	        //--(as of 10.08.2012 I do not actually know why these short cols are created, it has something to do with the way the .blend 
 	        //--model files are stored and the unity import process, I may be able to optimize the file format but for now this will do)
-	        for (int i = 0; i < ceilingColliderList.Count - 1; i++)
+	        for (int i = ceilingColliderList.Count - 1; i >= 0; i--)
 	        {
 	            BoxCollider boxCol = ceilingColliderList[i];
 	            if (boxCol.size.z < 0.03f)
@@ -414,8 +415,8 @@ public class BoxColliderCreator : MonoBehaviour
 	            //Find the difference between the angles of two neighbouring colliders
 	            float difAngle = Mathf.DeltaAngle(angleA, angleB);
 	
-	            //if the z angle of the next collider is at least zero and less than 90 collider extend that collider by input value (so there are no gaps) 
-	            if (difAngle >= 0.00f && difAngle < 90.00f)
+	            //if the z angle of the next collider is at least zero and less than 70 collider extend that collider by input value (so there are no gaps) 
+	            if (difAngle >= 0.00f && difAngle < 70.00f)
 	            {
 	                //expand z size and position slightly to make up for scaling gaps in terrain meshes
 					Vector3 boxSize = boxColA.size;
@@ -432,6 +433,7 @@ public class BoxColliderCreator : MonoBehaviour
 	                ceilingColliderList.Remove(boxColB);
 	                Destroy(boxColA.gameObject);
 	                Destroy(boxColB.gameObject);
+	                i--;
 	            }
 	        }
 		}

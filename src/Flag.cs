@@ -60,7 +60,6 @@ public class Flag : MonoBehaviour {
         // this is the info appropriate for when you you the top of the flag
         if (aCollider.gameObject.layer == Layers.carLayer) {
             GameController.singleton.EndGame();
-            StartCoroutine(fireworkSpawner.SpawnFireworks(HeightPercent(aCollider.transform.position.y)));
 
             // update flag height calculations if player decided to change the level size in the
             // level editor.
@@ -68,6 +67,7 @@ public class Flag : MonoBehaviour {
             {
                 CalculateFlagBounds();
             }
+            StartCoroutine(fireworkSpawner.SpawnFireworks(HeightPercent(aCollider.transform.position.y)));
 
             // this variable is useful so that we clamp the flag height at the top of the flag instead of
             // moving it beyond to the max. ex.

@@ -670,7 +670,7 @@ public class GameController : MenuController
         Debug.Log("adding, as time, " + levelTimer.CurrentTime);
         stats.Add("time", levelTimer.CurrentTime);
         Debug.Log("adding, as passengers_saved, " + ImmigrantManager.Singleton.CaughtImmigrantCount);
-        stats.Add("passengers_saved, ", ImmigrantManager.Singleton.CaughtImmigrantCount);
+        stats.Add("passengers_saved", ImmigrantManager.Singleton.CaughtImmigrantCount);
         EveryplayRecorder.Singleton.AddMetadataDict(stats);
     }
 

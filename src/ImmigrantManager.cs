@@ -44,8 +44,7 @@ public class ImmigrantManager : MonoBehaviour
 	public float lastCollisionAudioTime;
 	
 	/// <summary>
-	/// Assigned only when Snuggle is enabled; otherwise it keeps its earlier value, zero before the
-	/// first assignment.
+	/// The character sheet's cell count: the enabled pack's with Snuggle on, the immigrants' otherwise.
 	/// </summary>
 	int numberOfImmigrantsInSheet;
 	Sequence immigrantSheetSequence;
@@ -172,6 +171,10 @@ public class ImmigrantManager : MonoBehaviour
 			{
 			numberOfImmigrantsInSheet = numSnuggleCharacters;
 			}
+		}
+		else
+		{
+			numberOfImmigrantsInSheet = numImmigrantCharacters;
 		}
 	}
 	

@@ -397,8 +397,8 @@ public class JControlledCar : JCar {
 		float countersteer = 0.06f;
 		// Between 3 and 20 degrees off target, an extra torque proportional to the offset times
 		// the current x angular velocity is applied in the opposite sign, damping the swing.
-		if (angleBetween > 3 && angleBetween < 20) {
-			rb.AddTorque(-angleBetween * tiltSensitivity * currentXAngVel * countersteer, 0f, 0f, ForceMode.Acceleration);
+		if (Mathf.Abs(angleBetween) > 3 && Mathf.Abs(angleBetween) < 20) {
+			rb.AddTorque(-Mathf.Abs(angleBetween) * tiltSensitivity * currentXAngVel * countersteer, 0f, 0f, ForceMode.Acceleration);
 		}
 	}
 

@@ -59,6 +59,7 @@ public class Powerup : MonoBehaviour {
 	}
 	
 	private void OnDestroy() {
+		isFrozen = false;
 		if (Utilities.IsLevelEditor && LevelEditor.singleton != null) {
 			LevelEditor.singleton.LevelEditorModeChanged -= HandleLevelEditorModeChanged;
 		}

@@ -57,7 +57,7 @@ public class Quicksand : MonoBehaviour {
 	
 		if(this.inTrigger) {
 			var pos = this.quicksandCollider.localPosition;
-			var sink_amount = this.quicksandSpeed * (1f / Mathf.Max(0.01f, Mathf.Abs(this.car.velocity.z))) * Time.deltaTime;
+			var sink_amount = this.quicksandSpeed * (1f / Mathf.Max(0.01f, Mathf.Abs(this.car.velocity.z))) * this.updateTime;
 			sink_amount = Mathf.Clamp(sink_amount, 0f, 0.02f);
 			
 			pos.y -= sink_amount; 
@@ -68,7 +68,7 @@ public class Quicksand : MonoBehaviour {
 			
 			this.inTrigger = true;
 			
-			car.drag += (depth+1f)*Time.deltaTime;
+			car.drag += (depth+1f)*this.updateTime;
 			
 			car.drag = Mathf.Clamp(car.drag, 0f, 1f);
 		}
@@ -77,7 +77,7 @@ public class Quicksand : MonoBehaviour {
 		
 		if (quicksandCollider.localPosition.y < startHeight && inTrigger == false){
 			var pos = this.quicksandCollider.localPosition;
-			pos.y += this.quicksandRiseSpeed * Time.deltaTime;
+			pos.y += this.quicksandRiseSpeed * this.updateTime;
 			this.quicksandCollider.localPosition = pos;
 		}
 	}

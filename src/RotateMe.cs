@@ -23,7 +23,7 @@ public class RotateMe : MonoBehaviour {
 			rotation = new Vector3(0,0,speed*Time.deltaTime);
 		}
 		
-		transform.Rotate(transform.rotation.eulerAngles+rotation);
+		transform.Rotate(rotation);
 		
 	}
 	

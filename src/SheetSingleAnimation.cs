@@ -89,6 +89,7 @@ public class SheetSingleAnimation : MonoBehaviour
 	
 	public void ResetToBeginning() {
 		currentAnimationFrame = 0;
+		animationOffset = 0.0f;
 		sectionState = 0;//stoped
 		mat.mainTextureOffset = new Vector2(0, 0);
 	}

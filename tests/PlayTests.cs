@@ -197,7 +197,11 @@ public class PlayTests : GameTest
 	public void PowerupsArePickedUpAndFired()
 	{
 		Play(Level(specials: "<special type='powerupCargoNet' pos='0,1.5,15'/><special type='powerupRocket' pos='0,1.5,45'/>"), () => PlayerPrefs.SetInt("dlcNumUpPowerupsLeft", 1));
-		Do("wait 3.3");
+		Transform pickup = GameObject.Find("Level/powerupRocket(Clone)").transform;
+		float turned = pickup.eulerAngles.y;
+		Do("wait 1");
+		Assert.InRange(Mathf.DeltaAngle(turned, pickup.eulerAngles.y), 88f, 92f);	// 90 degrees a second
+		Do("wait 2.3");
 		GameObject button = GameObject.Find("/Car/powerupButton"), net = GameObject.Find("/Car/cargoNet");
 		Assert.False(button.renderer.enabled);
 		DriveUntil(() => button.renderer.enabled);
@@ -440,6 +444,23 @@ public class PlayTests : GameTest
 		LevelTimer.singleton.StopTimer(false);
 		Assert.InRange(LevelTimer.singleton.CurrentTime - clock - (5f - frozen), 0f, 0.2f);
 		Assert.Equal(left, PlayerPrefs.GetInt("dlcNumUpPowerupsLeft"));
+	}
+
+	// A restart during a freeze ends it: the next level's freeze stops the clock again.
+	[Fact]
+	public void AFreezeCutShortByARestartLeavesTheNextOneWhole()
+	{
+		Play(Level(specials: "<special type='powerupFreezeTime' pos='0,1.5,15'/>"));
+		for (int run = 0; run < 2; run++)
+		{
+			Do("wait 3.3");
+			DriveUntil(() => GameObject.Find("/Car/powerupButton").renderer.enabled);
+			Do("key Space");
+			float clock = LevelTimer.singleton.CurrentTime;
+			Do("wait 2");
+			Assert.InRange(LevelTimer.singleton.CurrentTime - clock, 0f, 0.2f);
+			Do("key R", "wait 2.5");
+		}
 	}
 
 	[Fact]

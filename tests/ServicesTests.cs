@@ -102,7 +102,7 @@ public class ServicesTests : GameTest
 
 		log = Logged(() => { GameController.singleton.EndGame(); Do("wait 10"); });
 		Assert.Contains("Everyplay: recording stopped", log);
-		Assert.Matches(@"playing last recording \{level_name=" + LevelSelect.Singleton.SelectedLevelName + @", time=\d+(\.\d+)?, passengers_saved, =\d\}", log);
+		Assert.Matches(@"playing last recording \{level_name=" + LevelSelect.Singleton.SelectedLevelName + @", time=\d+(\.\d+)?, passengers_saved=\d\}", log);
 		Assert.Contains("logEvent Everyplay: replay reviewed", FlurryBinding.calls);
 	}
 
