@@ -597,6 +597,7 @@ public class LevelEditor : MonoBehaviour
 			Destroy(draggedT.gameObject);
 			draggedT = null;
 			draggedTag = string.Empty;
+			groundEdges.Clear();
 			return;
 		}
 

@@ -177,6 +177,7 @@ public class EditorTests : GameTest
 	{
 		Open();
 		float[] before = TileZs;
+		Do("drag slot1 0 -10", "drag " + At(500f, 300f) + " -126 0");	// a tile let go over the palette, then the view moves on
 		DragIn("slot1", new Vector3(0f, 0f, 30f));
 		Assert.Equal(5, Stored.GroundTiles.Count);
 		DragIn("slot1", new Vector3(0f, 0f, 40f));
