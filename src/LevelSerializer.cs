@@ -10,6 +10,7 @@ using UnityEngine;
 using System.IO;
 using System.Xml;
 using System.Text;
+using System.Globalization;
 
 public class LevelSerializer : MonoBehaviour {
 	
@@ -23,7 +24,7 @@ public class LevelSerializer : MonoBehaviour {
 		// The writer fills this in-memory stream, which is later rewound and read back as the
 		// result string.
 		MemoryStream stream = new MemoryStream();
-		XmlTextWriter xmlWriter = new XmlTextWriter(stream, System.Text.Encoding.ASCII);
+		XmlTextWriter xmlWriter = new XmlTextWriter(stream, System.Text.Encoding.UTF8);
 		
 		xmlWriter.Formatting = Formatting.Indented;
 		xmlWriter.WriteStartDocument();
@@ -89,7 +90,7 @@ public class LevelSerializer : MonoBehaviour {
 			foreach(TileInfo tile in level.GroundTiles)
 			{
 				string pos = SerializeVector(tile.pos);
-				string zScale = tile.zScale.ToString();
+				string zScale = tile.zScale.ToString(CultureInfo.InvariantCulture);
 				
 				xmlWriter.WriteStartElement("tile");
 				xmlWriter.WriteAttributeString("type",CleanName(tile.type));
@@ -109,7 +110,7 @@ public class LevelSerializer : MonoBehaviour {
 			foreach(TileInfo tile in level.CeilingTiles)
 			{
 				string pos = SerializeVector(tile.pos);
-				string zScale = tile.zScale.ToString();
+				string zScale = tile.zScale.ToString(CultureInfo.InvariantCulture);
 				
 				xmlWriter.WriteStartElement("tile");
 				xmlWriter.WriteAttributeString("type",CleanName(tile.type));
@@ -250,11 +251,11 @@ public class LevelSerializer : MonoBehaviour {
 		
 		// Each component gets three decimals and commas separate them: (1.23456, 2, -0.5) gives
 		// "1.235,2.000,-0.500".
-		sb.Append(pos.x.ToString("F3"));
+		sb.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
 		sb.Append(',');
-		sb.Append(pos.y.ToString("F3"));
+		sb.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
 		sb.Append(',');
-		sb.Append(pos.z.ToString("F3"));
+		sb.Append(pos.z.ToString("F3", CultureInfo.InvariantCulture));
 		
 		return sb.ToString();
 	}
@@ -264,9 +265,9 @@ public class LevelSerializer : MonoBehaviour {
 		StringBuilder sb = new StringBuilder();
 		
 		// This overload writes only x and y in the same format, e.g. "4.000,0.250".
-		sb.Append(pos.x.ToString("F3"));
+		sb.Append(pos.x.ToString("F3", CultureInfo.InvariantCulture));
 		sb.Append(',');
-		sb.Append(pos.y.ToString("F3"));
+		sb.Append(pos.y.ToString("F3", CultureInfo.InvariantCulture));
 		
 		return sb.ToString();
 	}

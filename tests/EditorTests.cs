@@ -114,16 +114,22 @@ public class EditorTests : GameTest
 	[Fact]
 	public void TheScaleArrowStretchesAGroundTileAndTheTilesAfterItShift()
 	{
-		LevelObject level = Open();
-		float[] before = TileZs;
-		Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))));
-		Rect box = Box(Tile(1));
-		Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " 40 0");
-		float grown = Tile(1).GetComponent<GroundTile>().ScaledLength - 20f;
-		Assert.InRange(grown, 5f, 20f);
-		Assert.Equal(new[] { before[0], before[1], before[2] + grown, before[3] + grown, before[4] + grown }.Select(z => Math.Round(z, 2)), TileZs.Select(z => Math.Round(z, 2)));
-		Assert.Equal(1f + grown / 20f, Stored.GroundTiles[1].zScale, 2);
-		Assert.Equal(before[4] + grown, Stored.GroundTiles[4].pos.z, 2);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");	// a comma-decimal player
+		try
+		{
+			LevelObject level = Open();
+			float[] before = TileZs;
+			Do("click " + Point(Camera.main.WorldToScreenPoint(new Vector3(4f, -5f, 30f))));
+			Rect box = Box(Tile(1));
+			Do("drag " + At(box.xMax + 13f, box.yMin + 50f) + " 40 0");
+			float grown = Tile(1).GetComponent<GroundTile>().ScaledLength - 20f;
+			Assert.InRange(grown, 5f, 20f);
+			Assert.Equal(new[] { before[0], before[1], before[2] + grown, before[3] + grown, before[4] + grown }.Select(z => Math.Round(z, 2)), TileZs.Select(z => Math.Round(z, 2)));
+			Assert.Equal(1f + grown / 20f, Stored.GroundTiles[1].zScale, 2);
+			Assert.Equal(before[4] + grown, Stored.GroundTiles[4].pos.z, 2);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -252,9 +258,9 @@ public class EditorTests : GameTest
 		Assert.Contains("label: Level name can not be empty.", Do("gui nameField", clear, "gui Save", "look"));
 		Assert.Contains("label: A game level by the name Take It Easy already exists.", Do("gui OK", "gui nameField", "type Take It Easy", "gui Save", "look"));
 		Assert.Contains("label: You already have a level by the name Level(2)", Do("gui OK", "gui nameField", clear + "\b\b\b\bLevel(2)", "gui Save", "look"));
-		Do("gui OK", "gui nameField", clear + "Dune Run", "gui descriptionField", "type " + new string('\b', 21) + "Dune hills", "gui bronzeField", "type \b\b120", "gui Save");
+		Do("gui OK", "gui nameField", clear + "Dune Run", "gui descriptionField", "type " + new string('\b', 21) + "Dünen hills", "gui bronzeField", "type \b\b120", "gui Save");
 		Assert.DoesNotContain("dialog: ", Do("look"));
-		Assert.Equal(new object[] { "Dune Run", "Dune hills", 120 }, new object[] { Stored.Name, Stored.ShortDescription, Stored.BronzeTime });
+		Assert.Equal(new object[] { "Dune Run", "Dünen hills", 120 }, new object[] { Stored.Name, Stored.ShortDescription, Stored.BronzeTime });
 		Assert.Equal("Dune Run", level.Name);
 	}
 
