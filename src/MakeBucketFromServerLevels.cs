@@ -14,8 +14,9 @@ using System.IO;
 public class MakeBucketFromServerLevels : MonoBehaviour
 {
 	/// <summary>
-	/// Array order sets each level's index in levelsData. Each name is used as the search term, as
-	/// the output file name and as the bucket entry.
+	/// Array order sets each level's index in levelsData. Each name is used as the search term, and
+	/// (with each character that a file name cannot hold turned into '_') as the output file name
+	/// and as the bucket entry.
 	/// </summary>
 	private string[] levelNames = new string[]{"Bottomless pit", "Levelarch", "Bombs!", "The mountain", "Luoip", "Aieeeeeeeee", "Loop-the-Loop", "Omer1", "Hard Now", "asdasd", "HA HA", "collapes of boxes", "The pic", "hell", "Modded", "Beware", "Good luck", "Tres dur", "felix", "Hhhhhhh", "RunMe", "Air Time Ending", "Angry Tunnel", "Becareful", "Hizli", "Bad Trip", "Long moose jump", "Taco Run", "lole1", "Two Ways", "Bomber mine", "panastacio", "Mashead1", "Ache", "Mashead2", "Moutain climb", "Ridiculous", "\"Level(1)\"", "Highest mountain", "Desert Master", "Watch out!", "Shred", "Level FAVS", "Iop", "Almost there", "Desert of death !", "Deep", "kings", "Miner's Refrain", "Controlled Chaos", "Crossing-over", "Fly high", "Toxic ManKinds", "Rui", "Do you hate log?", "Mine Terror", "Death mountain", "Feel Among", "High in the sky", "Danger from above", "Rocekt", "DangerFromAbove2", "Rolling", "kikrio", "Hilllevel,',,....", "Awsome", "Goooooooooooood", "Fuzzies", "Rock Tunnel", "Bumpy Way", "Deadly descent", "Crazy name", "baby&rocket", "TNT attack", "Droppy Drop", "Beam Success", "My Level", "Estamas test", "Jiggedy jag", "Servic Destruct", "Crazy level", "Clook, no!", "Masterpiece", "Extreme trip", "Speed", "The Flip", "TNT fun", "Bang", "Crazy Spin - C", "^Princip^LEVEL", "Crabland"};
 	private string[] levelsData;
@@ -73,6 +74,7 @@ public class MakeBucketFromServerLevels : MonoBehaviour
 		// writes nothing, so that level's file comes out empty.
 		for(i = 0; i < levelsData.Length; i++) {
 			// CreateText overwrites any existing file with the same name.
+			levelNames[i] = string.Join("_", levelNames[i].Split(Path.GetInvalidFileNameChars()));
 			FileInfo file = new FileInfo(Application.dataPath + "/Resources/Level XMLs/" + levelNames[i] + ".xml");
 			StreamWriter writer = file.CreateText();
 			
@@ -88,7 +90,7 @@ public class MakeBucketFromServerLevels : MonoBehaviour
 			for(i = 0; i < levelNames.Length; i++) {
 				// SecurityElement.Escape replaces XML-special characters so the attribute stays
 				// well formed: for example the name "Level(1)", which includes its quotes, is
-				// written as &quot;Level(1)&quot;.
+				// written as &quot;Level(1)&quot; where a file name can hold quotes.
 				bucketWriter.WriteLine("<level name=\"" + System.Security.SecurityElement.Escape(levelNames[i]) + "\" />");
 			}
 			bucketWriter.WriteLine("</bucket>");
@@ -100,10 +102,11 @@ public class MakeBucketFromServerLevels : MonoBehaviour
 	
 	/// <summary>
 	/// Stores the text at the current levelsLoaded slot. It expects Start to have allocated
-	/// levelsData and to be in the loading loop.
+	/// levelsData; a text that arrives once the loading loop has ended is dropped.
 	/// </summary>
 	public void AddLevelData(string levelData) {
-		levelsData[levelsLoaded] = levelData;
+		if(levelsLoaded < levelsData.Length)
+			levelsData[levelsLoaded] = levelData;
 		Debug.Log("added level data " + levelsLoaded);
 	}
 }
