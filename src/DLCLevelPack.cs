@@ -11,7 +11,7 @@ public class DLCLevelPack
 
 	public string name;
 	public int appID;
-	public List<string> levels;
+	public List<string> levels = new List<string>();
 
 	public DLCLevelPack (TextReader reader)
 	{
@@ -52,7 +52,7 @@ public class DLCLevelPack
 	public void WriteToXml (TextWriter writer)
 	{
 		writer.WriteLine(VerySimpleXml.StartNode(rootNode));
-		writer.WriteLine(VerySimpleXml.StartNode(nameNode, 1) + name + VerySimpleXml.EndNode(nameNode));
+		writer.WriteLine(VerySimpleXml.StartNode(nameNode, 1) + name.Replace("\n","\\n") + VerySimpleXml.EndNode(nameNode));
 		writer.WriteLine(VerySimpleXml.StartNode(appIDNode, 1) + appID.ToString() + VerySimpleXml.EndNode(appIDNode));
 
 		foreach (string levelName in levels)
