@@ -51,7 +51,7 @@ public class LegalTimer : MonoBehaviour
 		int months = -1;
 		int days = -1;
 		
-		TimeSpanToDate(DateTime.Now, EventTime, out years, out months, out days);
+		TimeSpanToDate(EventTime.AddDays(-aTime.Days), EventTime, out years, out months, out days);
 		
 	    string minutes = aTime.Minutes.ToString();
 	    string seconds = aTime.Seconds.ToString();

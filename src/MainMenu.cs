@@ -308,6 +308,7 @@ public class MainMenu : MenuController
 				DLCMenu.singleton.StartCoroutine(DLCMenu.singleton.OpenDLCMenu(false));
 				return;
 			} else {
+				StopCoroutine("ScrollCredits");
 				guiCtrl.GoToScreen("start");
 				backdropChooser.Refresh();
 			}

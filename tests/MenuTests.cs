@@ -1,6 +1,7 @@
 // Issue 4 jobs: the main menu screens, music, reset, the level select (buckets, selection, medals, play, edit), the
 // tutorials, the gamepad and the dialogs, driven through the MainMenu scene and the LevelSelect/GUIDialogs prefabs.
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +38,11 @@ public class MenuTests : GameTest
 		string legal = Do("click legalimmigration", "wait 0.5", "look");
 		Assert.Contains("screen: legalimmigration", legal);
 		Assert.Contains(" Years, ", legal);
-		Assert.Contains("screen: levelselect", Do("click gotostart", "click startgame", "look"));
+		int[] left = Regex.Matches(Regex.Match(legal, "text: .* Years.*").Value, @"\d+").Select(m => int.Parse(m.Value)).ToArray();
+		System.DateTime now = new System.DateTime(2030, 6, 16).AddYears(-left[0]).AddMonths(-left[1]).AddDays(-left[2]).AddHours(-left[3]).AddMinutes(-left[4]).AddSeconds(-left[5]);
+		Assert.InRange((System.DateTime.Now - now).TotalMinutes, -1, 1);	// the countdown adds up to the time left
+		// Credits left with the back button stop scrolling, so they do not send the level select back to the start.
+		Assert.Contains("screen: levelselect", Do("click gotostart", "click credits", "key JoystickMenuBack", "click startgame", "wait 25", "look"));
 		Assert.Equal(40f, MenuCamera.transform.position.x);
 		Assert.Contains("screen: start", Do("click backtomenu", "look"));
 		Do("key Escape");
