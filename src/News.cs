@@ -187,7 +187,7 @@ public class News : MonoBehaviour {
 		float waitUntil = Time.realtimeSinceStartup + timeout;
 		while (Time.realtimeSinceStartup < waitUntil) {
 			if (mywww.isDone) {
-				yield return true;
+				yield break;
 			}
 			yield return null;
 		}
@@ -204,6 +204,7 @@ public class News : MonoBehaviour {
 		while(tempString.Length > maxLength){
 			string tempvar = tempString.Substring(0, maxLength);
 			int carrOffset = tempvar.LastIndexOf(" ")+1;
+			if(carrOffset == 0) carrOffset = maxLength;
 			
 			string tempfor = tempString.Substring(0, carrOffset);
 			

@@ -191,6 +191,12 @@ public class PortalTests : GameTest
 		Boot();
 		Do("wait 3");
 		Assert.False(((News)UnityEngine.Object.FindObjectOfType(typeof(News))).newItemNotification.enabled);
+
+		// A word longer than a line is broken at the line's length.
+		File.WriteAllText(Path.Combine(serverFolder, "files", "banner", "bannerinfo.txt"), new string('W', 50) + "\nNews.\nhttp://news.example/portal\n2");
+		Boot();
+		Do("wait 3");
+		Assert.Equal(new string('W', 47) + "\nWWW", ((News)UnityEngine.Object.FindObjectOfType(typeof(News))).headerText.text);
 	}
 
 	[Fact]
