@@ -257,7 +257,7 @@ public class SteamLeaderboardDisplay : MonoBehaviour
         if(DLCMenu.singleton.buyButton != null) {
             BoxCollider collider = DLCMenu.singleton.buyButton.GetComponent<BoxCollider>();
             if(collider != null) {
-                collider.isTrigger = true;
+                collider.isTrigger = !toggle;
             }
         }
     }

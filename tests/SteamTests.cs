@@ -94,6 +94,7 @@ public class SteamTests : GameTest
 		Assert.Empty(Rows(page));
 		Assert.DoesNotContain("closeLeaderboardDisplay", Buttons(page));
 		Assert.Contains("leaderboards", Buttons(page));
+		Assert.Contains("text: Owned", Do("click dlcMenu", "wait 3", "click dlcBuy", "wait 1.5", "look"));	// the store's buy button works again
 	}
 
 	[Fact]
