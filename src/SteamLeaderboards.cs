@@ -158,6 +158,12 @@ public class SteamLeaderboards : MonoBehaviour
 	{
 		GUIDialogs.Singleton.ShowProgressDialog = false;
 		
+		if(ioFailure)
+		{
+			GUIDialogs.Singleton.EnableModalDialog("Error", "Could not bring up leaderboard.\nPlease try again soon.");
+			return;
+		}
+		
 		if(SteamLeaderboardDisplay.instance == null)
 		{
 			Instantiate(LevelSelect.Singleton.steamLeaderboardDisplayPrefab);
