@@ -121,6 +121,7 @@ public class LevelSelect_Tutorial : MonoBehaviour
 		{
 			tutorialStepInProgress = false;
 			tutorialStepIdx++;
+			StartCoroutine(DoTutorialStep());
 			yield break;
 		}
 		
@@ -181,7 +182,7 @@ public class LevelSelect_Tutorial : MonoBehaviour
 			yield return new WaitForSeconds(fadeTextDuration);
 			
 			// If next step doesn't use owlbert, reverse animation.
-			if (currentStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn)
+			if (lastPlayedStep.owlbertPopIn != null && (currentStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn))
 			{
 				AnimationState lastPopState = owlbertAnimation[lastPlayedStep.owlbertPopIn.name];
 				lastPopState.speed = -1f;
@@ -204,7 +205,7 @@ public class LevelSelect_Tutorial : MonoBehaviour
 		
 		// If last step was empty because this is the first step, or because the last step didn't handle Owlbert,
 		// play owlbert's popin animation and wait for it to end before reading other things.
-		if (lastPlayedStep == null || (currentStep.owlbertPopIn != null && lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn))
+		if (currentStep.owlbertPopIn != null && (lastPlayedStep == null || lastPlayedStep.owlbertPopIn != currentStep.owlbertPopIn))
 		{
 			AnimationState popState = owlbertAnimation[currentStep.owlbertPopIn.name];
 			popState.speed = 1f;

@@ -225,6 +225,7 @@ public class MenuTests : GameTest
 	{
 		Menu(true);
 		GameController.levelObj = LevelSelect.Singleton.SelectedLevelObject;	// as after playing "Tutorial"
+		LevelSelect.Singleton.levelSelectTutorialPrefab.GetComponent<LevelSelect_Tutorial>().tutorialSteps[0].owlbertPopIn = null;	// Owlbert pops in from the second step
 		LevelSelect.Singleton.StartCoroutine(LevelSelect.Singleton.AnimateNewBestScores());
 		Do("wait 1");
 		Assert.False(GUIController.sharedInstance.LevelSelectInputEnabled);
