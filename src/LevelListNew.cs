@@ -542,11 +542,11 @@ public class LevelListNew : LevelList {
 		
 		if (this.lastSelectedLevelItem != null) {
             this.lastLevelItem = this.lastSelectedLevelItem;
-            
-            this.lastSelectedLevelItem = levelItem;
-
-            this.controllerGrid.SelectBlock(this.lastSelectedLevelItem.gameObject);
         }
+            
+        this.lastSelectedLevelItem = levelItem;
+
+        this.controllerGrid.SelectBlock(this.lastSelectedLevelItem.gameObject);
 	}
 	
 	void DeselectLevelItem () {

@@ -140,6 +140,7 @@ public class MenuTests : GameTest
 		Assert.Equal("Tutorial Medal", MedalTitle);
 		Do("click 0:1");
 		Assert.Equal("Take It Easy", Header);
+		Assert.Equal(new[] { 0f, 0.15f }, new[] { "0:0", "0:1" }.Select(r => GameObject.Find(r).GetComponent<LevelItem>().levelText.transform.localPosition.x));	// only the selected row stands out
 		Assert.Equal("Next: Bronze Medal", MedalTitle);
 		Assert.Equal("Not played yet", LevelSelect.Singleton.bestRunRegion.infoText.text);
 		Assert.True(LevelSelect_TrophyCase.singleton.earnedMedalRenderers[0].enabled);
