@@ -307,7 +307,7 @@ public class LevelListNew : LevelList {
 	}
 
     void Start() {
-        if (Platforms.IsiOS) {
+        if (Platforms.IsiOS || Platforms.IsBB10 || Platforms.IsWP8) {
             return;
         }
 		
@@ -801,13 +801,13 @@ public class LevelListNew : LevelList {
 			Debug.LogError ("We couldn't find the bucket item for the bucket: " + lastUnlockedBucket.name);
 			yield break;
 		}
-		int lastUnlockedBucketIndex = this.bucketItems.IndexOf (bucketItem);
+		int lastUnlockedBucketIndex = bucketItem.index;
 
 		for (int i = 0; i < lastUnlockedBucket.levelObjects.Count; i++) {
 			this.ScrollToLevel (lastUnlockedBucketIndex, i, false, true);
-			LevelItem levelItem = this.bucketItems[lastUnlockedBucketIndex].levelItems[i];
+			LevelItem levelItem = bucketItem.levelItems[i];
 			levelItem.Locked = false;
-			levelItem.levelText.text = lastUnlockedBucket.levelObjects[i].Name;
+			levelItem.levelText.text = (Options.SnuggleEnabled) ? lastUnlockedBucket.levelObjects[i].Name : lastUnlockedBucket.levelObjects[i].Name.Replace("Fuzzy", "Baby");
 			
 			Transform levelItemT = levelItem.transform;
 			Vector3 worldPos = levelItemT.position - levelItemT.forward * 0.1f;
