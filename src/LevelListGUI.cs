@@ -302,7 +302,7 @@ public class LevelListGUI : LevelList
 			{
 				levelTotalY += mySettings.bucketSize.y;
 			}
-			if (bucket.levelObjects == null)
+			if (!bucket.drawInLevelList || bucket.levelObjects == null)
 			{
 				continue;
 			}
@@ -367,7 +367,7 @@ public class LevelListGUI : LevelList
 			{
 				levelTotalY += mySettings.bucketSize.y;
 			}
-			if (bucket.levelObjects == null)
+			if (!bucket.drawInLevelList || bucket.levelObjects == null)
 			{
 				continue;
 			}
@@ -405,7 +405,7 @@ public class LevelListGUI : LevelList
 		buckets = _buckets;
 		smallerSize = smaller;
 		
-		// totalScrollSize counts the headers of shown buckets plus every bucket's levels.
+		// totalScrollSize counts the headers and levels of shown buckets.
 		mySettings.workingWindowRect = smallerSize ? mySettings.smallerWindowRect : mySettings.windowRect;
 		
 		// Find out how much scrollable space the buckets will require
@@ -417,7 +417,7 @@ public class LevelListGUI : LevelList
 			{
 				totalScrollSize += mySettings.bucketSize.y;
 			}
-			if (b.levelObjects != null)
+			if (b.drawInLevelList && b.levelObjects != null)
 			{
 				totalScrollSize += b.levelObjects.Count * mySettings.levelSize.y;
 			}
