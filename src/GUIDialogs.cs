@@ -534,6 +534,7 @@ public class GUIDialogs : MonoBehaviour
 	{
 		Vector2 tempLevelStyleDialogSize = levelStyleDialogSize;
 		float scaleFactor = 1.0f;
+		Matrix4x4 tMatrix = GUI.matrix;
 		
 		if (Platforms.IsWP8)
 		{
@@ -591,6 +592,7 @@ public class GUIDialogs : MonoBehaviour
 		}
 		
 		GUI.EndGroup();
+		GUI.matrix = tMatrix;
 	}
 	
 	private void UsernameSelectionDialogGUI()
