@@ -340,7 +340,10 @@ public class DLCMenu : MonoBehaviour
         }
 
         //Analytics
-        ResearchManager.Instance.OpenStore();
+        if (open)
+        {
+            ResearchManager.Instance.OpenStore();
+        }
 
         GUIController.sharedInstance.LevelSelectInputEnabled = true;
     }
