@@ -240,10 +240,12 @@ public class MainMenu : MenuController
 			}
 		}
 
-		if (Input.GetMouseButton(0)) {
-			scrollSpeed = 6f;
-		} else {
-			scrollSpeed = 1.2f;
+		if (Input.touches.Length == 0) {
+			if (Input.GetMouseButton(0)) {
+				scrollSpeed = 6f;
+			} else {
+				scrollSpeed = 1.2f;
+			}
 		}
 
 		if (InputEx.GetKeyDown(KeyCode.Escape)) {
