@@ -41,7 +41,7 @@ public class LevelDataTests : GameTest
 		Assert.Equal(lo.Decorations.Select(d => d.type + V(d.pos)), level.decorations.Select(g => LevelSerializer.CleanName(g.name) + V(g.transform.localPosition)));
 		Assert.Equal(lo.Babies.OrderBy(b => b.z).Select(V), level.babies.Select(b => V(b.localPosition)));
 		Assert.True(level.LevelLength >= lo.GroundTiles.Max(t => t.pos.z));
-		// A surface with an odd vertex count: its last vertex starts no box.
+		// A surface with an odd vertex count: the boxes are built without reading past its last vertex.
 		GameObject odd = new GameObject("odd");
 		odd.transform.parent = level.groundTiles.Last().transform;
 		odd.AddComponent<MeshCollider>().sharedMesh = new Mesh { vertices = new[] { new Vector3(0f, 0f, 1000f) } };
