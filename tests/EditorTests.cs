@@ -1,4 +1,4 @@
-// Issue 6 jobs: the level editor (LevelEditorScene) opened on an own level from My Levels, driven with the mouse and keys:
+// The level editor (LevelEditorScene) opened on an own level from My Levels, driven with the mouse and keys:
 // select, move, rotate, scale, delete, duplicate, palette drops, pan and zoom, play-testing, level settings, reset.
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Issue 4 jobs: the main menu screens, music, reset, the level select (buckets, selection, medals, play, edit), the
+// The main menu screens, music, reset, the level select (buckets, selection, medals, play, edit), the
 // tutorials, the gamepad and the dialogs, driven through the MainMenu scene and the LevelSelect/GUIDialogs prefabs.
 using System.Linq;
 using System.Text.RegularExpressions;

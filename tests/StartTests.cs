@@ -1,4 +1,4 @@
-// Issue 2 jobs: the splash, first-start bookkeeping, the fade plane and quitting.
+// The splash, first-start bookkeeping, the fade plane and quitting.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 8 jobs: the store (DLCMenu) on the level select - open and close, browse, buy and toggle on this Steam build,
+// The store (DLCMenu) on the level select - open and close, browse, buy and toggle on this Steam build,
 // Steam ownership, the app-store path (iOS/Android) - and the rules under them (one character set at a time,
 // consumable counts, level-pack buckets, unlock all levels).
 using System.Linq;
