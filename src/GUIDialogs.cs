@@ -386,7 +386,7 @@ public class GUIDialogs : MonoBehaviour
 		
 		if (e.type == EventType.KeyDown)
 		{
-			if (e.keyCode == KeyCode.Return || (int)e.keyCode == 271)
+			if (e.keyCode == KeyCode.Return || e.keyCode == KeyCode.KeypadEnter)
 			{
 				DoSearch();
 			}

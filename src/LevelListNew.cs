@@ -634,7 +634,7 @@ public class LevelListNew : LevelList {
         }
 		
 		int medalIdx = levelItem.levelObject.LastAchievedMedalIdx;
-		if (Options.SnuggleEnabled && medalIdx == 3) {
+		if (Options.SnuggleEnabled && medalIdx == LevelObject.visaIdx) {
 			medalIdx = 6;
 		}
 

@@ -440,14 +440,14 @@ public class LevelSelect : MonoBehaviour
 	{
 		if (Options.SnuggleEnabled)
 		{
-			earnedMedalMaterials[3] = visaMedalSnuggle;
-			unearnedMedalMaterials[3] = visaMedalUnearnedSnuggle;
+			earnedMedalMaterials[LevelObject.visaIdx] = visaMedalSnuggle;
+			unearnedMedalMaterials[LevelObject.visaIdx] = visaMedalUnearnedSnuggle;
 			earnedMedalText = new string[]{"Bronze Medal Earned!", "Silver Medal Earned!", "Gold Medal Earned!", "Ark Medal Earned!", "Speed Run Earned!", "Tutorial Medal Earned!"};
 		}
 		else
 		{
-			earnedMedalMaterials[3] = visaMedalOriginal;
-			unearnedMedalMaterials[3] = visaMedalUnearnedOriginal;
+			earnedMedalMaterials[LevelObject.visaIdx] = visaMedalOriginal;
+			unearnedMedalMaterials[LevelObject.visaIdx] = visaMedalUnearnedOriginal;
 			earnedMedalText = new string[]{"Bronze Medal Earned!", "Silver Medal Earned!", "Gold Medal Earned!", "Visa Card Earned!", "Smuggler's Run Earned!", "Tutorial Medal Earned!"};
 		}
 		RefreshSelection();

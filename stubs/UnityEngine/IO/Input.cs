@@ -96,7 +96,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	// Unity's values (the code compares (int)keyCode with 271 for KeypadEnter).
+	// Unity's values.
 	public enum KeyCode
 	{
 		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
