@@ -34,7 +34,7 @@ public class Baby : Immigrant
 		this.cargoTrigger = UnityEngine.GameObject.Find("/Car/cargoTrigger").transform;
 		this.truckCam = UnityEngine.Camera.main.GetComponent<TruckCamera>();
 		this.initialOffset = this.truckCam.startOffset;
-		if ((bool)Baby.babyCatchAudioSource)
+		if (Baby.babyCatchAudioSource)
 		{
 			if (!Baby.babyCatchAudioSource.isPlaying)
 			{
@@ -95,11 +95,11 @@ public class Baby : Immigrant
 
 	private void OnDestroy()
 	{
-		if ((bool)GameController.singleton)
+		if (GameController.singleton)
 		{
 			GameController.singleton.GameEndEvent -= EndGameHandler;
 		}
-		if ((bool)PersistentGameController.singleton)
+		if (PersistentGameController.singleton)
 		{
 			PersistentGameController.singleton.SnuggleEvent -= SnuggleSwitchHandler;
 		}

@@ -11,8 +11,7 @@ public class BabyHUDTextureChooser : UnityEngine.MonoBehaviour
 
 	public void Refresh()
 	{
-		bool flag = UnityEngine.PlayerPrefs.GetInt("enabledDlcCharactersBrony") == 1;
-		if (flag)
+		if (UnityEngine.PlayerPrefs.GetInt("enabledDlcCharactersBrony") == 1)
 		{
 			base.renderer.material = this.brony;
 		}

@@ -98,7 +98,7 @@ public class BabyIndicator : UnityEngine.MonoBehaviour
 		}
 		if (!this.immigrant.alive)
 		{
-			if ((bool)this.bi)
+			if (this.bi)
 			{
 				UnityEngine.Object.Destroy(this.bi);
 			}

@@ -1271,8 +1271,8 @@ public class LevelEditor : MonoBehaviour
 		int spaceHeight = dashLineSpaceHeight;
 		int rectHeight = (int)(rect.yMax - rect.yMin) - dashCornerSize * 2;
 		int rectWidth = (int)(rect.xMax - rect.xMin) - dashCornerSize * 2;
-		int numLinesVert = Mathf.FloorToInt((float)rectHeight / (float)(length + spaceHeight));
-		int numLinesHoriz = Mathf.FloorToInt((float)rectWidth / (float)(length + spaceHeight));
+		int numLinesVert = Mathf.FloorToInt((float)rectHeight / (length + spaceHeight));
+		int numLinesHoriz = Mathf.FloorToInt((float)rectWidth / (length + spaceHeight));
 
 		// calculate remainder
 		int deltaHeight = rectHeight % length;

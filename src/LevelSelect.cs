@@ -993,7 +993,7 @@ public class LevelSelect : MonoBehaviour
 		int currentPlayerPoints = PlayerPrefs.GetInt("playerPoints", 0);
 		int relativePoints = currentPlayerPoints - lastUnlockedBucket.pointsToUnlock;
 		int relativePointsToUnlock = nextLockedBucket.pointsToUnlock - lastUnlockedBucket.pointsToUnlock;
-		float newPercentage = (float)relativePoints / (float)relativePointsToUnlock;
+		float newPercentage = (float)relativePoints / relativePointsToUnlock;
 		int scoresAfterFull = 0;
 		
 		if (newPercentage > 1f)
@@ -1019,13 +1019,13 @@ public class LevelSelect : MonoBehaviour
 			
 			if (scoresAfterFull != 0)
 			{
-				newPercentage = (float)scoresAfterFull / (float)relativePointsToUnlock;
+				newPercentage = (float)scoresAfterFull / relativePointsToUnlock;
 				StartCoroutine(AnimateBucketProgressBar(0f, newPercentage, relativePointsToUnlock));
 			}
 			else
 			{
 				bucketProgressBar.SetRatio(relativePoints, relativePointsToUnlock);
-				float percentage = (float)relativePoints / (float)relativePointsToUnlock;
+				float percentage = (float)relativePoints / relativePointsToUnlock;
 				bucketProgressBar.SetPercentage(percentage);
 			}
 		}

@@ -86,7 +86,7 @@ namespace UnityEngine
 			c.owner.running.Remove(c);
 			if (c.waiters != null)
 				foreach (Coroutine w in c.waiters.ToArray())
-					if (!w.done && w.on == (object)c) Step(w);
+					if (!w.done && w.on == c) Step(w);
 		}
 
 		// A stopped coroutine does not resume the ones waiting on it.
