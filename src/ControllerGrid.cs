@@ -104,11 +104,11 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 			}
 		}
 		blocks = this.Blocks;
-		foreach (ControllerGridBlock controllerGridBlock2 in blocks)
+		foreach (ControllerGridBlock block in blocks)
 		{
-			if (this.CurrentUIBlock == controllerGridBlock2.Obj)
+			if (this.CurrentUIBlock == block.Obj)
 			{
-				this.currentBlock = controllerGridBlock2;
+				this.currentBlock = block;
 				break;
 			}
 		}
@@ -174,41 +174,41 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 			return;
 		}
 		this.SelectedIcon.SetActive(true);
-		float num = UnityEngine.Input.GetAxis("JoystickMenuAxisX") + ((!this.SimulateJoystickMoveRight) ? 0f : 1f);
-		float num2 = 0f - UnityEngine.Input.GetAxis("JoystickMenuAxisY");
+		float moveX = UnityEngine.Input.GetAxis("JoystickMenuAxisX") + ((!this.SimulateJoystickMoveRight) ? 0f : 1f);
+		float moveY = 0f - UnityEngine.Input.GetAxis("JoystickMenuAxisY");
 		this.SimulateJoystickMoveRight = false;
-		if (UnityEngine.Mathf.Abs(num) < 0.5f && UnityEngine.Mathf.Abs(num2) < 0.5f)
+		if (UnityEngine.Mathf.Abs(moveX) < 0.5f && UnityEngine.Mathf.Abs(moveY) < 0.5f)
 		{
 			this.moved = false;
 		}
 		this.firstMove = false;
-		ControllerGridBlock controllerGridBlock = this.currentBlock;
+		ControllerGridBlock previousBlock = this.currentBlock;
 		this.LastUIBlock = this.CurrentUIBlock;
-		if (num < -0.5f)
+		if (moveX < -0.5f)
 		{
 			this.moveSelectedBlock(-1, 0);
 		}
-		if (num > 0.5f)
+		if (moveX > 0.5f)
 		{
 			this.moveSelectedBlock(1, 0);
 		}
-		if (num2 < -0.5f)
+		if (moveY < -0.5f)
 		{
 			this.moveSelectedBlock(0, -1);
 		}
-		if (num2 > 0.5f)
+		if (moveY > 0.5f)
 		{
 			this.moveSelectedBlock(0, 1);
 		}
-		if (this.UseColorIndication && controllerGridBlock != this.currentBlock)
+		if (this.UseColorIndication && previousBlock != this.currentBlock)
 		{
-			if (controllerGridBlock.AltRenderedObj != null)
+			if (previousBlock.AltRenderedObj != null)
 			{
-				controllerGridBlock.AltRenderedObj.renderer.material.color = controllerGridBlock.DefaultColor;
+				previousBlock.AltRenderedObj.renderer.material.color = previousBlock.DefaultColor;
 			}
 			else
 			{
-				controllerGridBlock.Obj.renderer.material.color = controllerGridBlock.DefaultColor;
+				previousBlock.Obj.renderer.material.color = previousBlock.DefaultColor;
 			}
 		}
 		if (this.firstMove && this.Navigated != null)
@@ -217,16 +217,16 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 		}
 		if (UnityEngine.Input.GetButtonUp("JoystickMenuSelect"))
 		{
-			Button component = this.CurrentUIBlock.GetComponent<Button>();
-			if (component != null)
+			Button button = this.CurrentUIBlock.GetComponent<Button>();
+			if (button != null)
 			{
 				if (this.Menu != null)
 				{
-					this.Menu.DoButtonAction(component.action);
+					this.Menu.DoButtonAction(button.action);
 				}
 				else if (this.Game != null)
 				{
-					this.Game.DoButtonAction(component.action);
+					this.Game.DoButtonAction(button.action);
 				}
 			}
 		}
@@ -272,7 +272,7 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 				this.CurrentUIBlock.renderer.material.color = color;
 			}
 		}
-		this.selectRot += 5f * (float)((UnityEngine.Time.deltaTime == 0f || this.ForceStaticTimeStep) ? 0.016666668f : UnityEngine.Time.deltaTime);
+		this.selectRot += 5f * ((UnityEngine.Time.deltaTime == 0f || this.ForceStaticTimeStep) ? 0.016666668f : UnityEngine.Time.deltaTime);
 	}
 
 	public void SelectBlock(UnityEngine.GameObject obj)
@@ -305,30 +305,30 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 		}
 		this.moved = true;
 		this.firstMove = true;
-		int num = this.currentBlock.X + offsetX;
-		int num2 = this.currentBlock.Y + offsetY;
-		if ((float)num < this.bounds.xMin)
+		int targetX = this.currentBlock.X + offsetX;
+		int targetY = this.currentBlock.Y + offsetY;
+		if (targetX < this.bounds.xMin)
 		{
-			this.findClosestX((int)this.bounds.xMax, num2);
+			this.findClosestX((int)this.bounds.xMax, targetY);
 		}
-		else if ((float)num > this.bounds.xMax)
+		else if (targetX > this.bounds.xMax)
 		{
-			this.findClosestX((int)this.bounds.xMin, num2);
+			this.findClosestX((int)this.bounds.xMin, targetY);
 		}
-		else if ((float)num2 < this.bounds.yMin)
+		else if (targetY < this.bounds.yMin)
 		{
-			this.findClosestY(num, (int)this.bounds.yMax);
+			this.findClosestY(targetX, (int)this.bounds.yMax);
 		}
-		else if ((float)num2 > this.bounds.yMax)
+		else if (targetY > this.bounds.yMax)
 		{
-			this.findClosestY(num, (int)this.bounds.yMin);
+			this.findClosestY(targetX, (int)this.bounds.yMin);
 		}
 		else
 		{
 			ControllerGridBlock[] blocks = this.Blocks;
 			foreach (ControllerGridBlock controllerGridBlock in blocks)
 			{
-				if (controllerGridBlock != this.currentBlock && controllerGridBlock.X == num && controllerGridBlock.Y == num2)
+				if (controllerGridBlock != this.currentBlock && controllerGridBlock.X == targetX && controllerGridBlock.Y == targetY)
 				{
 					this.currentBlock = controllerGridBlock;
 					this.CurrentUIBlock = controllerGridBlock.Obj;
@@ -337,25 +337,25 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 			}
 			if (offsetX != 0)
 			{
-				this.findClosestY(num, num2);
+				this.findClosestY(targetX, targetY);
 			}
 			else
 			{
-				this.findClosestX(num, num2);
+				this.findClosestX(targetX, targetY);
 			}
 		}
 	}
 
 	private void findClosestX(int x, int y)
 	{
-		int num = int.MaxValue;
+		int closestDistance = int.MaxValue;
 		ControllerGridBlock[] blocks = this.Blocks;
 		foreach (ControllerGridBlock controllerGridBlock in blocks)
 		{
-			int num2 = UnityEngine.Mathf.Abs(controllerGridBlock.X - x);
-			if (controllerGridBlock.Y == y && num2 < num)
+			int distance = UnityEngine.Mathf.Abs(controllerGridBlock.X - x);
+			if (controllerGridBlock.Y == y && distance < closestDistance)
 			{
-				num = num2;
+				closestDistance = distance;
 				this.currentBlock = controllerGridBlock;
 				this.CurrentUIBlock = controllerGridBlock.Obj;
 			}
@@ -364,14 +364,14 @@ public class ControllerGrid : UnityEngine.MonoBehaviour
 
 	private void findClosestY(int x, int y)
 	{
-		int num = int.MaxValue;
+		int closestDistance = int.MaxValue;
 		ControllerGridBlock[] blocks = this.Blocks;
 		foreach (ControllerGridBlock controllerGridBlock in blocks)
 		{
-			int num2 = UnityEngine.Mathf.Abs(controllerGridBlock.Y - y);
-			if (controllerGridBlock.X == x && num2 < num)
+			int distance = UnityEngine.Mathf.Abs(controllerGridBlock.Y - y);
+			if (controllerGridBlock.X == x && distance < closestDistance)
 			{
-				num = num2;
+				closestDistance = distance;
 				this.currentBlock = controllerGridBlock;
 				this.CurrentUIBlock = controllerGridBlock.Obj;
 			}
