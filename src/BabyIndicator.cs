@@ -83,10 +83,10 @@ public class BabyIndicator : UnityEngine.MonoBehaviour
 			{
 				this.bi.renderer.enabled = true;
 				float x = this.mainCam.WorldToViewportPoint(base.transform.position).x;
-				float z = this.hudCamera.ViewportToWorldPoint(new UnityEngine.Vector3(0f, 1f, 0f)).z;
-				float z2 = this.hudCamera.ViewportToWorldPoint(new UnityEngine.Vector3(1f, 1f, 0f)).z;
+				float leftZ = this.hudCamera.ViewportToWorldPoint(new UnityEngine.Vector3(0f, 1f, 0f)).z;
+				float rightZ = this.hudCamera.ViewportToWorldPoint(new UnityEngine.Vector3(1f, 1f, 0f)).z;
 				UnityEngine.Vector3 position = this.bi.transform.position;
-				position.z = UnityEngine.Mathf.Lerp(z, z2, x);
+				position.z = UnityEngine.Mathf.Lerp(leftZ, rightZ, x);
 				this.bi.transform.position = position;
 			}
 		}

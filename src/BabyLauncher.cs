@@ -105,9 +105,9 @@ public class BabyLauncher : UnityEngine.MonoBehaviour
 		{
 			baby.rainbowTrail.enabled = true;
 		}
-		float num = this.carRigidbody.velocity.y + UnityEngine.Random.Range(this.babyLaunchVelocityRangeY.x, this.babyLaunchVelocityRangeY.y);
-		float num2 = this.carRigidbody.velocity.z + UnityEngine.Random.Range(this.babyLaunchVelocityRangeZ.x, this.babyLaunchVelocityRangeZ.y);
-		this.baby.rigidbody.velocity = new UnityEngine.Vector3(0f, num, num2);
+		float velocityY = this.carRigidbody.velocity.y + UnityEngine.Random.Range(this.babyLaunchVelocityRangeY.x, this.babyLaunchVelocityRangeY.y);
+		float velocityZ = this.carRigidbody.velocity.z + UnityEngine.Random.Range(this.babyLaunchVelocityRangeZ.x, this.babyLaunchVelocityRangeZ.y);
+		this.baby.rigidbody.velocity = new UnityEngine.Vector3(0f, velocityY, velocityZ);
 		this.baby.rigidbody.AddTorque(UnityEngine.Random.Range(this.babyLaunchRotationRangeX.x, this.babyLaunchRotationRangeX.y), 0f, 0f);
 		this.baby.rigidbody.drag = 0.15f;
 		if (this.BabyBornEvent != null)

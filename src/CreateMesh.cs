@@ -34,15 +34,15 @@ public class CreateMesh : MonoBehaviour {
 	void AddTile() {
 		float tileWidth = Random.Range(tileWidthRange.x, tileWidthRange.y);
 		
-		Vector3 temp = new Vector3(camT.position.x - tileDepthRange.x, this.yBottom, this.lastHorizontalPoint);
-		GameObject newTileGo = Instantiate(tilePrefab, temp, Quaternion.identity) as GameObject;
+		Vector3 tilePos = new Vector3(camT.position.x - tileDepthRange.x, this.yBottom, this.lastHorizontalPoint);
+		GameObject newTileGo = Instantiate(tilePrefab, tilePos, Quaternion.identity) as GameObject;
 		
 		float thisTileYTop = Random.Range(this.yTopRange.x, yTopRange.y);
 		float lastTileYTop = lastTileEndHeight;
 		
 		Vector3[] vertices = new Vector3[6];
 		Vector2[] uv = new Vector2[vertices.Length];
-		int val = 0;
+		int vertexIdx = 0;
 		
 		int[] tri = new int[]{
 			    0, 3, 1,
@@ -50,15 +50,15 @@ public class CreateMesh : MonoBehaviour {
 				1, 4, 2,
 				2, 4, 5 } ;
 				
-		Vector3 tempv = Vector3.zero;
+		Vector3 vertex = Vector3.zero;
 		
-		vertices[val++] = new Vector3(-(this.tileDepthRange.y - this.tileDepthRange.x), lastTileYTop, 0);
-		vertices[val++] = new Vector3(0, lastTileYTop, 0);
-		vertices[val++] = new Vector3(0, this.yBottom, 0);
+		vertices[vertexIdx++] = new Vector3(-(this.tileDepthRange.y - this.tileDepthRange.x), lastTileYTop, 0);
+		vertices[vertexIdx++] = new Vector3(0, lastTileYTop, 0);
+		vertices[vertexIdx++] = new Vector3(0, this.yBottom, 0);
 				
-		vertices[val++] = new Vector3(-(this.tileDepthRange.y - this.tileDepthRange.x), thisTileYTop, tileWidth);
-		vertices[val++] = new Vector3(0, thisTileYTop, tileWidth);
-		vertices[val++] = new Vector3(0, this.yBottom, tileWidth);		
+		vertices[vertexIdx++] = new Vector3(-(this.tileDepthRange.y - this.tileDepthRange.x), thisTileYTop, tileWidth);
+		vertices[vertexIdx++] = new Vector3(0, thisTileYTop, tileWidth);
+		vertices[vertexIdx++] = new Vector3(0, this.yBottom, tileWidth);		
 		
 		Mesh mesh = new Mesh();
 		
@@ -66,8 +66,8 @@ public class CreateMesh : MonoBehaviour {
 		mesh.triangles = tri;
 				
 		for(int i = 0; i < vertices.Length; i++){
-			tempv = vertices[i];
-			uv[i] = new Vector2(tempv.z / 100f, tempv.y / 100f);
+			vertex = vertices[i];
+			uv[i] = new Vector2(vertex.z / 100f, vertex.y / 100f);
 		}
 		mesh.uv = uv;
 
@@ -79,7 +79,7 @@ public class CreateMesh : MonoBehaviour {
 		MeshCollider mc = newTileGo.GetComponent<MeshCollider>();
 		mc.sharedMesh = mesh;
 		
-		this.lastHorizontalPoint = temp.z + tileWidth;
+		this.lastHorizontalPoint = tilePos.z + tileWidth;
 		this.lastTileEndHeight = thisTileYTop;
 		
 		numTiles++;
@@ -88,9 +88,9 @@ public class CreateMesh : MonoBehaviour {
 			// Make a location to spawn the rock, put it in the middle-ish
 			Vector3 rockLoc = Vector3.zero;
 			
-			rockLoc.x = temp.x - (this.tileDepthRange.y - this.tileDepthRange.x) + 4.9f;
+			rockLoc.x = tilePos.x - (this.tileDepthRange.y - this.tileDepthRange.x) + 4.9f;
 			rockLoc.y = (lastTileYTop + thisTileYTop) / 2 + this.yBottom;
-			rockLoc.z = temp.z + tileWidth / 2;
+			rockLoc.z = tilePos.z + tileWidth / 2;
 			
 			SpawnRock(rockLoc);
 		}

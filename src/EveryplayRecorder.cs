@@ -12,9 +12,9 @@ public class EveryplayRecorder : UnityEngine.MonoBehaviour
 		{
 			if (EveryplayRecorder.singleton == null)
 			{
-				UnityEngine.GameObject gameObject = new UnityEngine.GameObject();
-				gameObject.name = "Temp EveryplayRecorder";
-				gameObject.AddComponent<EveryplayRecorder>();
+				UnityEngine.GameObject go = new UnityEngine.GameObject();
+				go.name = "Temp EveryplayRecorder";
+				go.AddComponent<EveryplayRecorder>();
 			}
 			return EveryplayRecorder.singleton;
 		}

@@ -78,13 +78,13 @@ public class GameController : MenuController
             {
                 foreach (GameObject g in level.groundTiles)
                 {
-                    List<GameObject> backs = Utilities.GetChildrenWithTagContains(g.transform, "front");
-                    foreach (GameObject back in backs)
+                    List<GameObject> fronts = Utilities.GetChildrenWithTagContains(g.transform, "front");
+                    foreach (GameObject front in fronts)
                     {
-                        float size = Utilities.IsGameLevel ?back.renderer.bounds.min.y:back.transform.position.y-30f;
-                        if (size < result)
+                        float bottom = Utilities.IsGameLevel ?front.renderer.bounds.min.y:front.transform.position.y-30f;
+                        if (bottom < result)
                         {
-                            result = size;
+                            result = bottom;
                         }
                     }
                 }
@@ -711,8 +711,8 @@ public class GameController : MenuController
     private void RestartLevel()
     {
         TimeScaler.Resume();
-        int level = Application.loadedLevel;
-        ApplicationEx.LoadLevel(level, 2.0f);
+        int levelIndex = Application.loadedLevel;
+        ApplicationEx.LoadLevel(levelIndex, 2.0f);
     }
 
     void BackToMenu()

@@ -605,7 +605,7 @@ public class LevelEditor : MonoBehaviour
 		if(draggedTag == "ground" || draggedTag == "ceiling")
 		{
 			// drop only within the ground edges
-			bool true_fBase = false;
+			bool tileDropped = false;
 			for(int i = 0; i < groundEdges.Count; i++)
 			{
 				Rect rect = groundEdges[i].rect;
@@ -645,13 +645,13 @@ public class LevelEditor : MonoBehaviour
 					else if(draggedTag == "ceiling")
 						level.AddCeilingTile(newGroundGO, levelObj);
 						
-					true_fBase = true;
+					tileDropped = true;
 					break;
 				}
 			}
 			
 			// play sound differently if dropped or not
-			AudioManager.Singleton.Play(true_fBase ? dropSound : cancelDropSound);
+			AudioManager.Singleton.Play(tileDropped ? dropSound : cancelDropSound);
 		}// end ground/ceiling editor placement
 		else if(draggedTag == "decoration")
 		{
@@ -1163,15 +1163,15 @@ public class LevelEditor : MonoBehaviour
 			if(draggedTag == "ground" || draggedTag == "ceiling")
 			{
 				// draw the line of where to drop the tile
-				bool fBase = false;
+				bool activeLineDrawn = false;
 				for(int i = 0; i < groundEdges.Count; i++)
 				{
 					Rect rect = groundEdges[i].rect;
 					Rect lineRect = new Rect(rect.x + rect.width*0.5f - 1, 0, 2, ScreenEx.height);
 					lineRect.y -= guiClipHeight; // offset for popped GUI box
-					if(rect.Contains(mousePos) && !fBase)
+					if(rect.Contains(mousePos) && !activeLineDrawn)
 					{
-						fBase = true;
+						activeLineDrawn = true;
 						
 						// draw a thicker line
 						lineRect = new Rect(rect.x + rect.width*0.5f - 3, 0, 6, ScreenEx.height);

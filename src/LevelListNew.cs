@@ -84,11 +84,11 @@ public class LevelListNew : LevelList {
                                            select item;
             }
 
-            BucketItem item2 = this.freeBucketItemQuery.FirstOrDefault<BucketItem>();
-            if (item2 == null) {
-                item2 = this.CreateBucketItem();
+            BucketItem bucketItem = this.freeBucketItemQuery.FirstOrDefault<BucketItem>();
+            if (bucketItem == null) {
+                bucketItem = this.CreateBucketItem();
             }
-            return item2;
+            return bucketItem;
         }
     }
     private LevelItem NextLevelItem
@@ -276,8 +276,8 @@ public class LevelListNew : LevelList {
 	
 	private void joystickNavigated () {
         bool foundLevel = false;
-        foreach (LevelItem foo in this.levelItems) {
-            if (this.controllerGrid.CurrentUIBlock == foo.gameObject) {
+        foreach (LevelItem item in this.levelItems) {
+            if (this.controllerGrid.CurrentUIBlock == item.gameObject) {
                 foundLevel = true;
                 break;
             }
@@ -289,8 +289,8 @@ public class LevelListNew : LevelList {
             foundLevel = false;
         }
 
-        foreach (LevelItem foo in this.levelItems) {
-            if (this.controllerGrid.LastUIBlock == foo.gameObject) {
+        foreach (LevelItem item in this.levelItems) {
+            if (this.controllerGrid.LastUIBlock == item.gameObject) {
                 foundLevel = true;
                 break;
             }
@@ -766,10 +766,10 @@ public class LevelListNew : LevelList {
 		this.viewportHeight = top - bottom;
 		this.topCamHeight = top - this.viewportHeight * 0.5f;
 		
-		GameObject bucketItemPrefab = GameObject.Instantiate (this.bucketItemPrefab) as GameObject;
-		top -= Utilities.GetBoundsContainingRenderers (bucketItemPrefab.GetComponentsInChildren<Renderer>()).size.y * 0.5f;
+		GameObject bucketItemInstance = GameObject.Instantiate (this.bucketItemPrefab) as GameObject;
+		top -= Utilities.GetBoundsContainingRenderers (bucketItemInstance.GetComponentsInChildren<Renderer>()).size.y * 0.5f;
 		this.itemStartHeight = top;
-		GameObject.Destroy (bucketItemPrefab);
+		GameObject.Destroy (bucketItemInstance);
 		
 		this.heightParamsCalculated = true;
 	}

@@ -202,13 +202,13 @@ public class News : MonoBehaviour {
 		}
 		
 		while(tempString.Length > maxLength){
-			string tempvar = tempString.Substring(0, maxLength);
-			int carrOffset = tempvar.LastIndexOf(" ")+1;
+			string firstChunk = tempString.Substring(0, maxLength);
+			int carrOffset = firstChunk.LastIndexOf(" ")+1;
 			if(carrOffset == 0) carrOffset = maxLength;
 			
-			string tempfor = tempString.Substring(0, carrOffset);
+			string lineText = tempString.Substring(0, carrOffset);
 			
-			output += tempfor;
+			output += lineText;
 			
 			tempString = tempString.Substring(carrOffset, (tempString.Length - carrOffset));
 			

@@ -239,11 +239,11 @@ public class RepeatingBackground : MonoBehaviour
 		}
 		
 		if (useOverlay) {
-			int layer = Random.Range(0, backgroundOverlayPrefabs.Length);
-			GameObject backgroundOverlay = Instantiate(backgroundOverlayPrefabs[layer], Vector3.zero, Quaternion.Euler(0f, 180f, 0f)) as GameObject;
+			int overlayIndex = Random.Range(0, backgroundOverlayPrefabs.Length);
+			GameObject backgroundOverlay = Instantiate(backgroundOverlayPrefabs[overlayIndex], Vector3.zero, Quaternion.Euler(0f, 180f, 0f)) as GameObject;
 			backgroundOverlay.transform.parent = tr;
 			
-			switch(layer){
+			switch(overlayIndex){
 				case 0:
 					backgroundOverlay.transform.localPosition = overlayPos0;
 					break;

@@ -148,9 +148,9 @@ public class Rocket : MonoBehaviour {
 
 		if (this.flashTime > this.flashInterval) {
             if (this.powerup) {
-                var cnInitialAlpha = this.powerup.cargoNet.renderer.material.color.a == 0.3f ? 1f : 0.3f;
+                var cnNewAlpha = this.powerup.cargoNet.renderer.material.color.a == 0.3f ? 1f : 0.3f;
 				var cgNewColor = this.powerup.cargoNet.renderer.material.color;
-				cgNewColor.a = cnInitialAlpha;
+				cgNewColor.a = cnNewAlpha;
                 this.powerup.cargoNet.renderer.material.color = cgNewColor;
             }
 

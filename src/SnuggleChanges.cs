@@ -59,14 +59,14 @@ public class SnuggleChanges : MonoBehaviour {
 		
 		//Check restrict platform
 		if(restrictPlatform != null && restrictPlatform.Length > 0) {
-			bool platformForbidden = false;
+			bool platformAllowed = false;
 			for(int i = 0; i < restrictPlatform.Length; i++) {
 				if(platform == restrictPlatform[i] || restrictPlatform[i] == Platform.any) {
-					platformForbidden = true;
+					platformAllowed = true;
 					break;
 				}
 			}
-			if(!platformForbidden) {
+			if(!platformAllowed) {
 				//remove this gameObject
 				if(Application.isEditor)
 					GameObject.DestroyImmediate(gameObject);
